@@ -1,0 +1,12 @@
+namespace Fox
+{
+    public interface IUserPreferences
+    {
+        /// <summary>
+        /// Sound effects are turned on or off here.
+        /// </summary>
+        bool UseSfx { get; set; }
+
+        bool UseMusic { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Valdaro.Core
+{
+    /// <summary>
+    /// Whether the enter motion follows a curve or a tween.
+    /// </summary>
+    public enum EnterAnimationType
+    {
+        ControlledByCurve,
+        ControlledByTween,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Valdaro.Core
+{
+    public enum ReviveMethod
+    {
+        WatchedAd,
+        UseCoins,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valdaro.Core
+{
+    public enum StageSource
+    {
+        Default,
+        DebugLibrary,
+        DebugStage,
+    }
+}

@@ -1,0 +1,9 @@
+using Valdaro.Core;
+
+namespace Valdaro.Gameplay
+{
+    public interface IObjectiveFailedData
+    {
+        FailReason Reason { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Valdaro.Services
+{
+    public enum LeaderboardGroup
+    {
+        Global, Friends
+    }
+}
