@@ -1,4 +1,3 @@
-using SimpleJSON;
 using Fox;
 using UnityEngine.UI;
 using Fox.Helpers;

@@ -1,5 +1,4 @@
 using System;
-using SimpleJSON;
 using System.Globalization;
 using System.IO;
 using Fox;

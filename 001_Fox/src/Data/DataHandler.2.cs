@@ -6,8 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
-using Fox.Events;
-using Fox.Events.EventArguments;
 using Fox.Extensions;
 using Fox.Helpers;
 using JetBrains.Annotations;
@@ -1326,6 +1324,18 @@ namespace Fox.Data
                     log.LogError(msg);
                     break;
             }
+        }
+
+        /// <summary>
+        /// One line for a finished call: its status code, and on failure the server's error message
+        /// (or the raw error text), as a warning.
+        /// </summary>
+        protected static void LogResult(string operation, HttpResult result)
+        {
+            if (result.Succeeded)
+                Log($"{operation} succeeded ({result.ResponseCode})");
+            else
+                LogWarning($"{operation} failed ({result.MostDetailedStatusCode}): {result.ErrorData?.Message ?? result.Error}");
         }
         #endregion
 

@@ -1,5 +1,4 @@
 using System;
-using Fox.Async;
 using UnityEngine;
 
 namespace Fox.Data

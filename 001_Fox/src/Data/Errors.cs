@@ -11,7 +11,7 @@ namespace Fox.Data
 	/// Registry of known result codes keyed by numeric code, built by reflection over this class's
 	/// public static ResultCode properties.
 	/// </summary>
-	public static class Errors
+	public static partial class Errors
 	{
 		private static Dictionary<int, ResultCode> CodeMap;
 		

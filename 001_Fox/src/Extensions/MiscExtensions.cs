@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
 using Debug = UnityEngine.Debug;
@@ -617,6 +619,114 @@ namespace Fox.Extensions
         public static void AddField(this List<IMultipartFormSection> form, string key, string value)
         {
             form.Add(new MultipartFormDataSection(key, value));
+        }
+
+        public static T Second<T>(this IEnumerable<T> source)
+        {
+            return source.ElementAt(1);
+        }
+
+        /// <summary>
+        /// Each item's text wrapped in the qualifier (none when empty) and joined with the
+        /// delimiter; a null item is written as empty text.
+        /// </summary>
+        public static string ToDelimited(this IEnumerable source, string qualifier, string delimiter)
+        {
+            return string.Join(delimiter, source.Cast<object>().Select(item => qualifier + item + qualifier));
+        }
+
+        public static string ToCommaDelimited<T>(this IEnumerable<T> source)
+        {
+            return source.ToDelimited("", ", ");
+        }
+
+        /// <summary>
+        /// Reads the first of the values that names a member of the enum T (by name, ignoring
+        /// case, or by number). False and default(T) when none does.
+        /// </summary>
+        public static bool TryCast<T>(this string[] values, out T result) where T : struct
+        {
+            result = default(T);
+            if (values == null)
+                return false;
+
+            foreach (var value in values)
+            {
+                if (Enum.TryParse(value, true, out result))
+                    return true;
+            }
+
+            result = default(T);
+            return false;
+        }
+
+        public static bool IsFlagSet<T>(this T value, T flag) where T : Enum
+        {
+            return value.HasFlag(flag);
+        }
+
+        /// <summary>
+        /// Converts to the member of TTarget with the same name, ignoring case (Day gives DAY).
+        /// False and default(TTarget) when TTarget has no such member.
+        /// </summary>
+        public static bool TryConvertEnum<TTarget>(this Enum value, out TTarget result) where TTarget : struct
+        {
+            if (Enum.TryParse(value.ToString(), true, out result) && Enum.IsDefined(typeof(TTarget), result))
+                return true;
+
+            result = default(TTarget);
+            return false;
+        }
+
+        /// <summary>
+        /// The whole file as text, in UTF-8 unless another encoding is given.
+        /// </summary>
+        public static string ReadAllText(this FileInfo file, Encoding encoding = null)
+        {
+            return File.ReadAllText(file.FullName, encoding ?? Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// A uniformly chosen element drawn with UnityEngine.Random; default(T) when empty.
+        /// </summary>
+        public static T GetRandomElement<T>(this IEnumerable<T> source)
+        {
+            var items = source as IList<T> ?? source.ToList();
+            if (items.Count == 0)
+                return default(T);
+            return items[UnityEngine.Random.Range(0, items.Count)];
+        }
+
+        /// <summary>
+        /// Fisher-Yates shuffle in place, drawn with UnityEngine.Random.
+        /// </summary>
+        public static void Shuffle<T>(this IList<T> list)
+        {
+            for (var i = list.Count - 1; i > 0; i--)
+            {
+                var j = UnityEngine.Random.Range(0, i + 1);
+                var temp = list[i];
+                list[i] = list[j];
+                list[j] = temp;
+            }
+        }
+
+        /// <summary>
+        /// Removes the first occurrence of each given item; items not in the list are skipped.
+        /// </summary>
+        public static void RemoveRange<T>(this List<T> list, IEnumerable<T> items)
+        {
+            foreach (var item in items.ToArray())
+                list.Remove(item);
+        }
+
+        /// <summary>
+        /// Real null for a missing or destroyed Unity object, so ?. and ?? can be used on the
+        /// result.
+        /// </summary>
+        public static T SaveGet<T>(this T obj) where T : UnityEngine.Object
+        {
+            return obj != null ? obj : null;
         }
     }
 }

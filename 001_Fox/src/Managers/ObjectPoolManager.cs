@@ -1,7 +1,6 @@
 namespace Fox.Managers
 {
     using System.Collections.Generic;
-    using Interfaces;
     using JetBrains.Annotations;
     using UnityEngine;
 

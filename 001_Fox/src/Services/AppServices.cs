@@ -14,7 +14,6 @@ namespace Fox.Services
     using VoxelBusters.NativePlugins;
     using VoxelBusters.NativePlugins.Internal;
     using I2.Loc;
-    using VoxelBusters.CoreLibrary;
     using RuntimePlatform = UnityEngine.RuntimePlatform;
 
     public partial class AppServices : Singleton<AppServices>, IAppServices

@@ -25,7 +25,7 @@ namespace Fox.UI
 
         private GameObject ListItemPrefab => _configuration.ListItemPrefab;
         private GameObject ListItemDivider => _configuration.ListItemDivider;
-        private Transform ListItemRoot => _configuration.ListItemRoot;
+        public Transform ListItemRoot => _configuration.ListItemRoot;
         private Image RefreshSpinner => _configuration.RefreshSpinner;
         private CanvasGroup RefreshSpinnerGroup => _configuration.RefreshSpinnerGroup;
         private bool CacheItems => _configuration.CacheItems;
@@ -33,7 +33,7 @@ namespace Fox.UI
         private Color RefreshPendingColor => _configuration.RefreshPendingColor;
         private float RefreshReadyAlpha => _configuration.RefreshReadyAlpha;
         private float RefreshPendingAlpha => _configuration.RefreshPendingAlpha;
-        private RefreshableScrollRect ScrollRect => _configuration.ScrollRect;
+        public RefreshableScrollRect ScrollRect => _configuration.ScrollRect;
         public event Action<ItemSelection<TItemType, TDataType>> ItemSelected;
         public event Action RefreshRequestConfirmed;
         public event Action<RefreshDragState> RefreshStateChanged;
@@ -148,7 +148,7 @@ namespace Fox.UI
                 // Uses Equals, so an earlier item equal to the last one also gets its dividers
                 // toggled.
                 if (item.Equals(lastItem))
-                    listItem.ToggleDividers(true);
+                    listItem.ToggleDividers(true, true);
 
                 Items.Add(listItem);
             }

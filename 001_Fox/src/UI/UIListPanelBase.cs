@@ -24,6 +24,7 @@ namespace Fox.UI
 
         protected ItemContainerConfiguration ContainerConfiguration => _containerConfiguration;
         public RefreshableScrollRect ScrollRect => _containerConfiguration.ScrollRect;
+        public Transform ListItemRoot => _containerConfiguration.ListItemRoot;
 
         /// <summary>
         /// Copies the old references into the configuration, overwriting whatever it held.

@@ -195,6 +195,30 @@ namespace Valdaro.Core {
             toggle.onValueChanged.AddListener(callback);
             toggle.onValueChanged.AddListener(value => toggle.PlayTap());
         }
+
+        /// <summary>
+        /// Replaces the button's listeners: the tap sound plays first, then the callback.
+        /// </summary>
+        public static void SafeAddListenerWithTap(this Button button, UnityAction callback) {
+            button.SafeAddListeners(() => button.PlayTap(), callback);
+        }
+
+        /// <summary>
+        /// Replaces the button's listeners: the back/cancel tap sound plays first, then the callback.
+        /// </summary>
+        public static void SafeAddListenerWithBackTap(this Button button, UnityAction callback) {
+            button.SafeAddListeners(() => button.PlayBackTap(), callback);
+        }
+
+        /// <summary>
+        /// Replaces the button's listeners: the tap sound plays first, then the callbacks in order.
+        /// </summary>
+        public static void SafeAddListenersWithTap(this Button button, params UnityAction[] callbacks) {
+            var all = new UnityAction[callbacks.Length + 1];
+            all[0] = () => button.PlayTap();
+            callbacks.CopyTo(all, 1);
+            button.SafeAddListeners(all);
+        }
         #endregion
 
         #region Conversion/Calculation Methods

@@ -4,7 +4,6 @@ using System;
 using Fox;
 using Fox.Extensions;
 using Fox.Helpers;
-using Fox.VideoAds;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using UnityEngine;

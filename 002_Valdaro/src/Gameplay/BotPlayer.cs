@@ -165,7 +165,7 @@ namespace Valdaro.Gameplay
 
             // While dropping off and a move is in progress, a pickup may be chosen instead if
             // there is room.
-            if (_gameManager.CurrentInput != Control.None)
+            if (_gameManager.CurrentInput != MoveInput.None)
             {
                 if (_lift.HasAnyRoom)
                 {

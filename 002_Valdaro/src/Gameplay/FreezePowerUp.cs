@@ -6,6 +6,8 @@ using UnityEngine.EventSystems;
 
 namespace Valdaro.Gameplay
 {
+    using Animation = UnityEngine.Animation;
+
     /// <summary>
     /// Freezes the first platform tapped for the configured freeze time; tapping the same platform
     /// again ends it early.
@@ -35,7 +37,7 @@ namespace Valdaro.Gameplay
             
             _powerUpConstants = ContentManager.PowerUps.Constants;
             _visual.SetActive(false);
-            this.GetSoundManager().PlayClip(AudioLibNames.PowerUpFreezeActivate);
+            this.GetSoundManager().PlayClip(AudioClips.Game.PowerUpFreezeActivate);
             
             this.StartCoroutine(CheckForTap);
         }

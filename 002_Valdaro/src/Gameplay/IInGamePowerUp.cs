@@ -2,7 +2,7 @@ using System;
 
 using Valdaro.Core;
 
-using PowerUpImplementation;
+using static Valdaro.Gameplay.PowerUpImplementation;
 
 namespace Valdaro.Gameplay
 {

@@ -123,7 +123,7 @@ namespace Valdaro.Gameplay
             {
                 switch (Objective.GenerationMode)
                 {
-                    case ObjectiveRequirementMode.Object:
+                    case ObjectiveRequirementMode.Static:
                         return Objective.Requirements;
                     case ObjectiveRequirementMode.Generated:
                     case ObjectiveRequirementMode.Endless:

@@ -9,7 +9,6 @@ using JetBrains.Annotations;
 using Valdaro.Services;
 using Valdaro.Visuals;
 using UnityEngine;
-using Constants = Valdaro.Core.ContentManager.Stages.Constants;
 
 namespace Valdaro.Gameplay
 {
@@ -167,7 +166,7 @@ namespace Valdaro.Gameplay
 
         private Rect GetBoundingRect()
         {
-            float height = Constants.LevelHeight - 0.8f;
+            float height = ContentManager.Stages.Constants.LevelHeight - 0.8f;
             Rect r = new Rect(
                 Direction > 0 ? -11.1f : 1.1f,
                 Transform.position.y - 0.6f,

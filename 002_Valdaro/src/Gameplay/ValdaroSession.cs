@@ -171,7 +171,7 @@ namespace Valdaro.Gameplay
             _upgrades = upgrades;
             // Only the current stage takes the new lift at once; later stage sessions pick it up
             // from the stored fields.
-            CurrentStage.UpdateLift(newLift, upgrades, applyLongCat: false);
+            CurrentStage.UpdateLift(newLift, upgrades, createLiftNow: false);
         }
 
         public bool CanReviveUsingMethod(ReviveMethod method, FailReason failReason)

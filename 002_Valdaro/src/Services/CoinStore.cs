@@ -1,5 +1,5 @@
 using System;
-using Valdaro.Core.ContentManager;
+using static Valdaro.Core.ContentManager;
 using Newtonsoft.Json;
 
 namespace Valdaro.Services

@@ -4,7 +4,6 @@ using Fox.Helpers;
 using Fox.UI;
 using I2.Loc;
 using JetBrains.Annotations;
-using Valdaro.Common.Scripts.Services;
 using Valdaro.Core;
 using Valdaro.Core.Data;
 using Valdaro.Core.ViewModels;
@@ -324,7 +323,7 @@ namespace Valdaro.Services
 		#region Setup
 		private void SetupUserData()
 		{
-			this.ReadDataOrDefault(SettingsFile, out _settings);
+			this.ReadDataOrDefault(SettingsFile, out _settings, false);
 
 			this.ReadDataOrDefault(UserStatsFile, out _userStats, UseReleaseSecurity);
 			if (this.ReadDataOrDefault(ProfileFile, out _profile, UseReleaseSecurity))

@@ -128,8 +128,8 @@ namespace Valdaro.Services
         /// <summary>
         /// Chance is given in percent, so 25 means roughly one try in four shows the offer.
         /// </summary>
-        bool TryShowPrizeWheelOffer(float chanceInPercentage);
-        bool TryShowAdButtonOffer(float chanceInPercentage);
+        bool TryShowPrizeWheelOffer(float chanceInPercentage = 100f);
+        bool TryShowAdButtonOffer(float chanceInPercentage = 100f);
         void TriggerHapticFeedback();
         void TriggerHapticFeedback(iOSHapticFeedback.iOSFeedbackType feedbackType);
         bool TryUnlockLift(ILiftProfile profile);

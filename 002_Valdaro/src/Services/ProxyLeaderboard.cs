@@ -173,6 +173,15 @@ namespace Valdaro.Services
             Delay(UnityEngine.Random.Range(.2f,1.4f),()=>callback.SafeInvoke(true, _players.Take(numberOfEntries).Cast<ILeaderboardEntry>().ToArray(),LeaderboardManager.Instance.LocalPlayerEntry,null));
         }
 
+        /// <summary>
+        /// Reports success after the same imitated latency as FetchScores; the proxy entries are
+        /// fixed, so the score and the board choice are not stored.
+        /// </summary>
+        public void PostScore(int score, Action<bool> callback, bool endless = false)
+        {
+            Delay(UnityEngine.Random.Range(.2f,1.4f),()=>callback.SafeInvoke(true));
+        }
+
         public void ShowLeaderboard(bool endless)
         {
         }

@@ -23,7 +23,7 @@ namespace Valdaro.UI
         [UsedImplicitly] [SerializeField] private Image _purplePassengerImage;
         [UsedImplicitly] [SerializeField] private Image _orange2PassengerImage;
 
-        public void Init(string colorId, bool showPopup, UnityAction cancelAction)
+        public void Init(string colorId, bool showPopup, UnityAction cancelAction = null)
         {
             // Every portrait is switched off first so a reused popup never shows two at once.
             _bluePassengerImage.gameObject.SetActive(false);
@@ -68,7 +68,7 @@ namespace Valdaro.UI
                 case "Blue":
                     if (!showPopup)
                     {
-                        Hide();
+                        Hide(true);
                         cancelAction?.Invoke();
                         return;
                     }
@@ -80,7 +80,7 @@ namespace Valdaro.UI
                 case "Green":
                     if (!showPopup)
                     {
-                        Hide();
+                        Hide(true);
                         cancelAction?.Invoke();
                         return;
                     }
@@ -90,7 +90,7 @@ namespace Valdaro.UI
                     break;
                 
                 default:
-                    Hide();
+                    Hide(true);
                     cancelAction?.Invoke();
                     return;
             }
@@ -99,7 +99,7 @@ namespace Valdaro.UI
             // either here or through the early returns above.
             base.BackButton.SafeAddListeners(() =>
             {
-                Hide();
+                Hide(true);
             }, cancelAction);
         }
     }

@@ -42,7 +42,7 @@ namespace Valdaro.UI
             {
                 _restartButton.interactable = false;
 
-                Hide();
+                Hide(false);
                 
                 // An ad plays only after at least three play presses, when the user has not turned
                 // ads off, and when the game constants allow it.
@@ -52,7 +52,7 @@ namespace Valdaro.UI
                     _soundManager.PlayClip("MainMenuPlay");
                     // Play resumes from the ad callback whatever the result, so a failed or
                     // skipped ad still starts the next objective.
-                    _adsManager.ShowAd<IStageSession>(null, (session, result) =>
+                    _adsManager.ShowAd(null, (session, result) =>
                     {
                         // The press count is reset only on the ad path, so the count keeps growing
                         // until an ad runs.
@@ -73,14 +73,14 @@ namespace Valdaro.UI
             {
                 _resumeButton.interactable = false;
                 
-                Hide();
+                Hide(false);
                 
                 if (_gameManager.UserStats.CurrentPlayButtonPresses >= 3 && !_gameManager.UserStats.AdsDisabled &&
                     ContentManager.GameConstants.UseAdsEveryXPlay)
                 {
                     _soundManager.PlayClip("MainMenuPlay");
                     // Same ad gate as restart, but the game goes on from the checkpoint stage.
-                    _adsManager.ShowAd<IStageSession>(null, (session, result) =>
+                    _adsManager.ShowAd(null, (session, result) =>
                     {
                         _gameManager.ResetPlayButtonPressesStats();
                         _screenManager.ShowScreen<HUDPanel>();

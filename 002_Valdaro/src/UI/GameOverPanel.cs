@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using Fox;
-using Fox.Async;
 using Fox.Extensions;
 using Fox.UI;
 using I2.Loc;
@@ -20,6 +19,8 @@ using Button = UnityEngine.UI.Button;
 
 namespace Valdaro.UI
 {
+  using Animation = UnityEngine.Animation;
+
   /// <summary>
   /// Game-over screen with two layouts: a tower layout for stage runs with an optional lift
   /// selector, and an endless layout with survival time, record and offers. Init must run before
@@ -796,7 +797,7 @@ namespace Valdaro.UI
       else
       {
         _liftSelector.RemoveLift();
-        _gameManager.SetCurrentLift(_currentSelectedLift);
+        _gameManager.SetCurrentLift(_currentSelectedLift, true);
       }
 
       _noUndergroundCanvasGroup.DOFade(0f, 0.5f);

@@ -22,7 +22,7 @@ namespace Valdaro.UI
 
         #endregion
 
-        public void Init(string headline, string infotext, string submitText, string cancelText,
+        public void Init(string headline, string infotext, string submitText = null, string cancelText = null,
             UnityAction submitAction = null, UnityAction cancelAction = null)
         {
             // Back hides via Hide(true) and submit via Hide(false), so the flag tells the popup

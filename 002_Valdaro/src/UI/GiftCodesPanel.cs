@@ -8,7 +8,6 @@ using I2.Loc;
 using JetBrains.Annotations;
 using Valdaro.Core;
 using Valdaro.Core.Data;
-using Valdaro.Core.Skins;
 using Valdaro.Core.ViewModels;
 using Valdaro.Services;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Fox.Analytics;
 using Fox.Extensions;
 using Fox.UI;
 using I2.Loc;

@@ -9,7 +9,7 @@ using Fox;
 using Fox.Extensions;
 using Fox.UI;
 using I2.Loc;
-using iOSHapticFeedback;
+using static iOSHapticFeedback;
 using JetBrains.Annotations;
 using Valdaro.Core;
 using Valdaro.Gameplay;

@@ -6,6 +6,8 @@ using UnityEngine.UI;
 
 namespace Valdaro.UI
 {
+    using Animation = UnityEngine.Animation;
+
     /// <summary>
     /// Serializable bundle of lift selection screen references and layout values, embedded in
     /// another component and edited in the Inspector.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Fox.Analytics;
 using Fox.Extensions;
 using Valdaro.Core;
 using Valdaro.Gameplay;

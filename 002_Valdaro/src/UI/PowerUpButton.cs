@@ -7,7 +7,7 @@ using I2.Loc;
 using JetBrains.Annotations;
 using Valdaro.Core;
 using Valdaro.Gameplay;
-using Valdaro.Gameplay.PowerUpImplementation;
+using static Valdaro.Gameplay.PowerUpImplementation;
 using Valdaro.Services;
 using Valdaro.User;
 using TMPro;

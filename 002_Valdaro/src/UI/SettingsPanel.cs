@@ -25,6 +25,8 @@ namespace Valdaro.UI
     /// </summary>
     public class SettingsPanel : ScreenBaseOverride
     {
+        private static GameConstants GameConstants => ContentManager.GameConstants;
+
         [UsedImplicitly, SerializeField]
         private SettingsSection _settingsSection;
 

@@ -9,6 +9,7 @@ namespace Valdaro.UI
     using JetBrains.Annotations;
     using TMPro;
     using UnityEngine;
+    using Animation = UnityEngine.Animation;
     using UnityEngine.Events;
     using UnityEngine.UI;
 

@@ -381,8 +381,7 @@ namespace Valdaro.Visuals
         {
             switch (session.State)
             {
-                case SessionState.Ready:
-                case SessionState.Playing:
+                case SessionState.Running:
                     HandleGameCamera(session, deltaTime);
                     break;
                 case SessionState.Completed:

@@ -8,7 +8,6 @@ using Fox.Helpers;
 using Fox.Visuals;
 using JetBrains.Annotations;
 using Valdaro.Core;
-using Valdaro.Core.ContentManager.Passengers;
 using Valdaro.Gameplay;
 using Valdaro.Services;
 using TMPro;
@@ -21,6 +20,7 @@ namespace Valdaro.Visuals
 {
     public class PassengerVisual : NorreVio, IPassengerVisual, IGameComponent
     {
+        private static PassengerConstants Constants => ContentManager.Passengers.Constants;
         public Transform Transform => transform;
         public float ActualSpeed => _actualSpeed;
         Vector3 IPassengerVisual.Position => base.Position;

@@ -1,12 +1,10 @@
-using Fox.Networking;
-
 namespace Fox.Data
 {
     /// <summary>
     /// Gift-redeem result codes. Each property builds a new ResultCode on every read; codes 10 to
     /// 15 must stay unique within this set.
     /// </summary>
-    public static class Errors
+    public static partial class Errors
     {
         public static ResultCode GiftCodeMaxRedeemCountReached => new ResultCode(10, "GiftCodeMaxRedeemCountReached");
         public static ResultCode NoGiftsToRedeem => new ResultCode(11, "NoGiftsToRedeem");
