@@ -20,9 +20,9 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
+        public GameObject(string name, params Type[] components) : this(name, Engine.CurrentSceneHandle, components.Contains(typeof(RectTransform)))
         {
-            foreach (var type in components)
+            foreach (var type in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
                 AddComponent(type);
         }
 

@@ -11,6 +11,7 @@ namespace Valdaro.UI
     /// Opens the remove-ads offer. NoAdButtonPressed gets false when the offer opens and true when
     /// it has closed, so the owning panel can pause and resume around it.
     /// </summary>
+    [RequireComponent(typeof(Button))]
     public class NoAdsButton : MonoBehaviour
     {
         public event Action<bool> NoAdButtonPressed;
