@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's runtime: the registry of GameObjects, the MonoBehaviour messages found by
-// reflection (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines and invokes
+// reflection (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines and invokes
 // run each frame, Instantiate's tree clone and Destroy at the end of the frame.
 using System;
 using System.Collections;
@@ -243,6 +243,10 @@ namespace UnityEngine
                         mb.StartCoroutine(routine);
                 }
             }
+
+            foreach (var mb in LiveBehaviours())
+                if (mb.Started && mb.isActiveAndEnabled)
+                    Send(mb, "FixedUpdate");
 
             foreach (var mb in LiveBehaviours())
                 if (mb.Started && mb.isActiveAndEnabled)
