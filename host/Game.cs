@@ -22,6 +22,13 @@ namespace Valdaro.Host
         /// <summary>Registers the scenes and loads the first one, as the player does on launch.</summary>
         public static void Boot()
         {
+            // VALDARO_TRACE=1 prints the stack trace under each logged exception.
+            if (Environment.GetEnvironmentVariable("VALDARO_TRACE") == "1")
+                Application.logMessageReceived += (message, stackTrace, type) =>
+                {
+                    if (type == LogType.Exception)
+                        Console.WriteLine(stackTrace);
+                };
             Scenes.Register();
             SceneManager.LoadScene("MFLogo");
         }
@@ -36,7 +43,22 @@ namespace Valdaro.Host
             }
         }
 
-        private static IEnumerable<T> Active<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy);
+        private static IEnumerable<T> Active<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(Visible);
+
+        /// <summary>Active, and under no disabled Canvas: a screen hidden by disabling its own canvas (and
+        /// raycaster) is neither shown nor tappable, as in Unity.</summary>
+        private static bool Visible(Component c)
+        {
+            if (!c.gameObject.activeInHierarchy)
+                return false;
+            for (var t = c.transform; t != null; t = t.parent)
+            {
+                var canvas = t.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled)
+                    return false;
+            }
+            return true;
+        }
 
         public static string[] ShownScreens() => Active<ScreenBase>().Select(s => s.GetType().Name).Distinct().ToArray();
 
@@ -85,11 +107,11 @@ namespace Valdaro.Host
             foreach (var screen in Active<ScreenBase>())
             {
                 lines.Add($"[{screen.GetType().Name}]");
-                var texts = screen.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t));
+                var texts = screen.GetComponentsInChildren<TMP_Text>().Where(Visible).Select(t => t.text).Where(t => !string.IsNullOrEmpty(t));
                 lines.Add("  texts: " + string.Join(" | ", texts));
-                var buttons = screen.GetComponentsInChildren<Selectable>().Where(s => s is Button || s is Toggle).Select(s => s is Toggle t ? $"{s.name}({(t.isOn ? "on" : "off")})" : s.name);
+                var buttons = screen.GetComponentsInChildren<Selectable>().Where(Visible).Where(s => s is Button || s is Toggle).Select(s => s is Toggle t ? $"{s.name}({(t.isOn ? "on" : "off")})" : s.name);
                 lines.Add("  buttons: " + string.Join(", ", buttons));
-                var triggers = screen.GetComponentsInChildren<EventTrigger>().Select(t => t.name);
+                var triggers = screen.GetComponentsInChildren<EventTrigger>().Where(Visible).Select(t => t.name);
                 if (triggers.Any())
                     lines.Add("  controls: " + string.Join(", ", triggers));
             }

@@ -14,6 +14,7 @@ namespace Valdaro.Host
         {
             SceneManager.RegisterScene("MFLogo", MFLogo);
             SceneManager.RegisterScene("Main", BuildMain);
+            SceneManager.RegisterScene("Cutscene_Crown", BuildCutsceneCrown);
         }
 
         /// <summary>The splash: MFLogoPanel on its canvas with its own camera, and the AnalyticsManager that

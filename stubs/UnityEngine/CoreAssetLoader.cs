@@ -157,7 +157,8 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = new GameObject(name, owner != null ? owner.SceneHandle : Engine.CurrentSceneHandle, typeof(RectTransform).IsAssignableFrom(type));
+                // A placeholder an asset (a ScriptableObject) refers to is itself an asset: it lives in no scene.
+                var go = new GameObject(name, owner != null ? owner.SceneHandle : 0, typeof(RectTransform).IsAssignableFrom(type));
                 if (owner != null)
                     go.transform.SetParent(owner.transform, false);
                 if (type == typeof(GameObject))
@@ -183,7 +184,17 @@ namespace UnityEngine
                 : (Object)RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        private static bool IsPlainSerializable(Type type) => type.IsClass && type.IsSerializable && type != typeof(string) && !typeof(IEnumerable).IsAssignableFrom(type);
+        private static bool IsPlainSerializable(Type type) => type.IsClass && type.IsSerializable && type != typeof(string) && (!typeof(IEnumerable).IsAssignableFrom(type) || IsProjectClass(type));
+
+        /// <summary>A class of the project's own (no stand-in or system base): serialized by its fields, as Unity
+        /// does, even when it is also a collection (FieldDictionary).</summary>
+        private static bool IsProjectClass(Type type)
+        {
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+                if (t.Assembly == typeof(Object).Assembly || t.Assembly == typeof(object).Assembly || (t.Namespace ?? "").StartsWith("System"))
+                    return false;
+            return type.IsClass && !type.IsArray;
+        }
 
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
@@ -206,6 +217,14 @@ namespace UnityEngine
 
         private sealed class FieldResolver : DefaultContractResolver
         {
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                // An asset or component (a Transform, a content library) is an object of fields, never a JSON list.
+                if (typeof(IEnumerable).IsAssignableFrom(objectType) && (typeof(Object).IsAssignableFrom(objectType) || (objectType.IsSerializable && IsProjectClass(objectType))))
+                    return CreateObjectContract(objectType);
+                return base.CreateContract(objectType);
+            }
+
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 if (objectType.Assembly != typeof(Object).Assembly && (typeof(Object).IsAssignableFrom(objectType) || IsPlainSerializable(objectType)))

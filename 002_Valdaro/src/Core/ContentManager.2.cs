@@ -353,6 +353,9 @@ namespace Valdaro.Core
             possiblePassengers.Shuffle();
 
             var activeTypes = possiblePassengers.Take(freeSlots).ToList();
+            // Keeps a single-unit type in the pool, so small rolls always find a passenger that fits.
+            if (defaultSingleUnitType != null && activeTypes.Count > 0 && !activeTypes.Any(p => p.Type.Weight == 1))
+                activeTypes[activeTypes.Count - 1] = defaultSingleUnitType;
 
             int remainingWeight = UnitsToDeliver;
             while (remainingWeight > 0)
