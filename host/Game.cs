@@ -80,9 +80,25 @@ namespace Valdaro.Host
             if (target == null)
                 return false;
             var data = Pointer(target.gameObject);
-            target.OnPointerDown(data);
-            ((IPointerClickHandler)target).OnPointerClick(data);
+            Dispatch(() =>
+            {
+                target.OnPointerDown(data);
+                ((IPointerClickHandler)target).OnPointerClick(data);
+            });
             return true;
+        }
+
+        /// <summary>As Unity's event system does, an exception in a handler is logged and the game goes on.</summary>
+        private static void Dispatch(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         /// <summary>Pointer down (or up) on the active EventTrigger whose object has this name.</summary>
@@ -92,9 +108,9 @@ namespace Valdaro.Host
             if (target == null)
                 return false;
             if (down)
-                target.OnPointerDown(Pointer(target.gameObject));
+                Dispatch(() => target.OnPointerDown(Pointer(target.gameObject)));
             else
-                target.OnPointerUp(Pointer(target.gameObject));
+                Dispatch(() => target.OnPointerUp(Pointer(target.gameObject)));
             return true;
         }
 

@@ -23,9 +23,10 @@ namespace UnityEngine
             set => _renderMode = value;
         }
 
+        // A nested canvas renders through its root canvas's camera.
         public Camera worldCamera
         {
-            get => _worldCamera;
+            get => _worldCamera != null || transform.parent == null ? _worldCamera : transform.parent.GetComponentInParent<Canvas>()?.worldCamera;
             set => _worldCamera = value;
         }
 

@@ -104,13 +104,16 @@ namespace UnityEngine
             var fields = data.Properties().Where(p => !p.Name.StartsWith("$")).ToList();
             if (fields.Count > 0)
                 serializer.Populate(new JObject(fields).CreateReader(), target);
-            Fill(target, owner, 0);
+            Fill(target, owner, 0, fields.Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name).ToList());
         }
 
-        public static void Fill(object target, GameObject owner, int depth)
+        /// <summary>Gives the serialized fields left out blank placeholders; a field the data sets to null stays None.</summary>
+        public static void Fill(object target, GameObject owner, int depth, ICollection<string> none = null)
         {
             foreach (var field in SerializedFields(target.GetType()))
             {
+                if (none != null && none.Contains(field.Name))
+                    continue;
                 var value = field.GetValue(target);
                 var type = field.FieldType;
                 if (value == null || (value is Object o && !o))
@@ -217,6 +220,18 @@ namespace UnityEngine
 
         private sealed class FieldResolver : DefaultContractResolver
         {
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                // As Unity does, a serialized class without a parameterless constructor is made without one.
+                if (IsProjectClass(objectType) && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                {
+                    contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+                    contract.DefaultCreatorNonPublic = false;
+                }
+                return contract;
+            }
+
             protected override JsonContract CreateContract(Type objectType)
             {
                 // An asset or component (a Transform, a content library) is an object of fields, never a JSON list.

@@ -418,7 +418,7 @@ namespace UnityEngine
                 result = list;
                 return true;
             }
-            if (!type.IsSerializable)
+            if (!type.IsSerializable && !(value is Events.UnityEventBase))
                 return false;
             var clone = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true)

@@ -1,6 +1,12 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents holding runtime listeners.
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents holding runtime listeners and the
+// persistent (Inspector-wired) calls that a prefab's data gives: {"m_PersistentCalls": [{"target": "#Path",
+// "method": "Name"}]} calls the method of that name on a component of the target object, with the event's
+// argument or, where the call names one ("argument": "#Path"), that object (or its component of the
+// parameter's type).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -14,9 +20,38 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+    [Serializable]
+    public class PersistentCall
+    {
+        public GameObject target;
+        public string method;
+        public GameObject argument;
+    }
+
     public abstract class UnityEventBase
     {
+        public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
         public abstract void RemoveAllListeners();
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var call in m_PersistentCalls.Where(c => c.target != null))
+            {
+                var found = call.target.GetComponents<Component>()
+                    .Select(c => Tuple.Create(c, c.GetType().GetMethod(call.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)))
+                    .FirstOrDefault(m => m.Item2 != null);
+                if (found == null)
+                    throw new MissingMethodException(call.target.name, call.method);
+                var parameters = found.Item2.GetParameters();
+                if (parameters.Length == 1 && call.argument != null)
+                {
+                    var type = parameters[0].ParameterType;
+                    args = new object[] { type == typeof(GameObject) ? (object)call.argument : call.argument.GetComponent(type) };
+                }
+                found.Item2.Invoke(found.Item1, parameters.Length == 0 ? null : args);
+            }
+        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -31,6 +66,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (var listener in _listeners.ToArray())
                 listener();
         }
@@ -48,6 +84,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (var listener in _listeners.ToArray())
                 listener(arg0);
         }

@@ -126,7 +126,7 @@ namespace Valdaro.UI
             _upgradeCapacityCostLabel = _upgradeCapacityButton.GetComponentInChildren<TextMeshProUGUI>();
             _upgradeSpeedCostLabel = _upgradeSpeedButton.GetComponentInChildren<TextMeshProUGUI>();
 
-            _buyLiftButton = configuration.BuyButton.GetComponentInChildren<Button>();
+            _buyLiftButton = configuration.BuyButton.GetComponentInChildren<Button>(true);
             _liftPriceLabel = configuration.LiftPriceLabel;
             _noInternetGO = configuration.NoInternetGO;
 
