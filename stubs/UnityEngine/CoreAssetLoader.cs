@@ -104,15 +104,16 @@ namespace UnityEngine
             var fields = data.Properties().Where(p => !p.Name.StartsWith("$")).ToList();
             if (fields.Count > 0)
                 serializer.Populate(new JObject(fields).CreateReader(), target);
-            Fill(target, owner, 0, fields.Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name).ToList());
+            Fill(target, owner, 0, new JObject(fields));
         }
 
         /// <summary>Gives the serialized fields left out blank placeholders; a field the data sets to null stays None.</summary>
-        public static void Fill(object target, GameObject owner, int depth, ICollection<string> none = null)
+        public static void Fill(object target, GameObject owner, int depth, JToken data = null)
         {
             foreach (var field in SerializedFields(target.GetType()))
             {
-                if (none != null && none.Contains(field.Name))
+                var given = (data as JObject)?[field.Name];
+                if (given != null && given.Type == JTokenType.Null)
                     continue;
                 var value = field.GetValue(target);
                 var type = field.FieldType;
@@ -124,13 +125,13 @@ namespace UnityEngine
                 }
                 else if (value is IList list && !(value is Array && type.GetElementType().IsValueType))
                 {
-                    foreach (var item in list)
-                        if (item != null && !(item is Object) && IsPlainSerializable(item.GetType()) && depth < MaxPlaceholderDepth)
-                            Fill(item, owner, depth + 1);
+                    for (var i = 0; i < list.Count; i++)
+                        if (list[i] != null && !(list[i] is Object) && IsPlainSerializable(list[i].GetType()) && depth < MaxPlaceholderDepth)
+                            Fill(list[i], owner, depth + 1, (given as JArray)?.ElementAtOrDefault(i));
                 }
                 else if (!(value is Object) && IsPlainSerializable(type) && depth < MaxPlaceholderDepth)
                 {
-                    Fill(value, owner, depth + 1);
+                    Fill(value, owner, depth + 1, given);
                 }
             }
         }
