@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Fox.UI;
 using TMPro;
 using UnityEngine;
@@ -114,7 +115,61 @@ namespace Valdaro.Host
             return true;
         }
 
+        /// <summary>Lets the saves the game hands to the thread pool finish before the program ends.</summary>
+        public static int Settle()
+        {
+            do
+                System.Threading.Thread.Sleep(300);
+            while (System.Threading.ThreadPool.PendingWorkItemCount > 0);
+            return 0;
+        }
+
         public static void Key(KeyCode key, bool down) => Input.SetKey(key, down);
+
+        /// <summary>A finger taps the screen where the main camera shows the world point (x, y): the press lands
+        /// on no UI element, so the event system's selection is cleared, as Unity's input module does.</summary>
+        public static void TapWorld(float x, float y)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
+            EventSystem.current?.SetSelectedGameObject(null);
+            Input.SetMouseButton(0, true);
+            Wait(FrameStep);
+            Input.SetMouseButton(0, false);
+        }
+
+        /// <summary>Drags the active Slider whose object has this name to the value.</summary>
+        public static bool Slide(string name, float value)
+        {
+            var target = Active<Slider>().FirstOrDefault(s => s.name == name);
+            if (target == null)
+                return false;
+            target.value = value;
+            return true;
+        }
+
+        /// <summary>The player leaves the app (false) or comes back to it (true): OnApplicationFocus goes to every
+        /// active script, as Unity sends it.</summary>
+        public static void Focus(bool focus)
+        {
+            foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.isActiveAndEnabled))
+            {
+                for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    var method = t.GetMethod("OnApplicationFocus", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(bool) }, null);
+                    if (method == null)
+                        continue;
+                    try
+                    {
+                        method.Invoke(mb, new object[] { focus });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException ?? e);
+                    }
+                    break;
+                }
+            }
+        }
 
         /// <summary>The shown screens with their active texts and the buttons that can be tapped.</summary>
         public static string Look()

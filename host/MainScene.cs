@@ -4,7 +4,7 @@
 // Settings read here: VALDARO_SERVER (the gift-code/token server, default http://127.0.0.1:5057),
 // VALDARO_EXTERNAL_LIBS=1 (GameManager loads newer libraries from ExternalLibUrl),
 // VALDARO_FORCE_RELEASE_SECURITY=1 (save files encrypted in a development build too),
-// VALDARO_BOT=1 (a BotPlayer plays the stages).
+// VALDARO_BOT=1 (a BotPlayer plays the stages), VALDARO_TEST_LAB_SCENARIO=N (TestLoopHandler runs game-loop scenario N).
 using System;
 using System.Linq;
 using Fox.Helpers;
@@ -61,11 +61,13 @@ namespace Valdaro.Host
             var placementDummy = Node("PlacementDummy");
             var canvasGo = Node("Canvas", null, true);
 
-            // Camera rig: GameCamera moves with the lift; its parent is shifted so the view's bottom edge sits
-            // at y 0; the intro camera's rig is destroyed when the intro ends.
+            // Camera rig: GameCamera, on the main camera's own object (its transitions tween the camera's
+            // transform to the heights it follows at), moves with the lift; its parent is shifted so the view's
+            // bottom edge sits at y 0; the intro camera's rig is destroyed when the intro ends. GameCamera starts
+            // at its follow height for the reference four floors (its _verticalOffsetFromLift).
             var gameCameraGo = Node("GameCamera", rig.transform);
-            gameCameraGo.transform.localPosition = new Vector3(0f, 0f, -10f);
-            var cameraGo = Node("Main Camera", gameCameraGo.transform);
+            gameCameraGo.transform.localPosition = new Vector3(0f, 5.65f, -10f);
+            var cameraGo = gameCameraGo;
             cameraGo.tag = "MainCamera";
             var camera = Add<Camera>(cameraGo);
             camera.orthographicSize = OrthographicSize;
@@ -76,9 +78,9 @@ namespace Valdaro.Host
             introCamera.orthographicSize = OrthographicSize;
             Add<SpriteRenderer>("IntroPlane", introRig.transform);
             Add<Animator>(gameCameraGo);
-            Add<CameraShake>(gameCameraGo, @"{ ""camTransform"": ""#GameCamera/Main Camera"", ""shakeAmount"": 0.08, ""decreaseFactor"": 1, ""_shakeDuration"": 0.25 }");
+            Add<CameraShake>(gameCameraGo, @"{ ""camTransform"": ""#GameCamera"", ""shakeAmount"": 0.08, ""decreaseFactor"": 1, ""_shakeDuration"": 0.25 }");
             var gameCamera = Add<GameCamera>(gameCameraGo, @"{
-                ""_camera"": ""#GameCamera/Main Camera"",
+                ""_camera"": ""#GameCamera"",
                 ""_introCamera"": ""#GameCamera/IntroCameraRig/IntroCamera"",
                 ""_introPlane"": ""#GameCamera/IntroCameraRig/IntroPlane"",
                 ""_cameraShake"": ""#GameCamera"",
@@ -132,6 +134,8 @@ namespace Valdaro.Host
             Add<OneSignalService>(oneSignalGo, $@"{{ ""_appId"": ""valdaro-onesignal-app"", ""_logger"": {Logger("Push")} }}");
             Node("PooledObjects", poolGo.transform);
             Add<ObjectPoolManager>(poolGo, @"{ ""_pooledObjectRoot"": ""#PooledObjects"" }");
+            // VALDARO_TEST_LAB_SCENARIO=N: the game is started by a Test Lab harness with game-loop scenario N.
+            int.TryParse(Environment.GetEnvironmentVariable("VALDARO_TEST_LAB_SCENARIO"), out Firebase.TestLab.TestLabManager.LaunchScenario);
             Add<TestLoopHandler>(testLoopGo);
             Add<EventSystem>(eventSystemGo);
             Add<DragThresholdUtil>(eventSystemGo);
@@ -241,13 +245,20 @@ namespace Valdaro.Host
             string Sources(string pool) => "[" + string.Join(", ", Enumerable.Range(0, 4).Select(i => $@"""#{pool}/Source{i}""")) + "]";
             string Clips(string[] names, bool looping) => @"{ ""_items"": [" +
                 string.Join(", ", names.Select(n => $@"{{ ""_name"": ""{n}"", ""_volume"": 1, ""_looping"": {Json(looping)} }}")) + "] }";
-            Add<SoundManager>(soundGo, $@"{{
+            var soundManager = Add<SoundManager>(soundGo, $@"{{
                 ""_musicSource"": ""#Music"", ""_stingerSource"": ""#Stinger"",
                 ""_sourcePoolUI"": {{ ""_sourceRoot"": ""#UISources"", ""_sources"": {Sources("UISources")} }},
                 ""_sourcePoolSFX"": {{ ""_sourceRoot"": ""#SFXSources"", ""_sources"": {Sources("SFXSources")} }},
                 ""_clips"": {Clips(ClipNames, false)},
                 ""_musicClips"": {Clips(MusicNames, true)},
                 ""_stingerClips"": {Clips(StingerNames, false)} }}");
+            // Each blank clip carries its entry's name (the stages' environment clips too), so the audio
+            // stand-in's record tells the clips apart.
+            foreach (var field in new[] { "_clips", "_musicClips", "_stingerClips" })
+                foreach (var clip in ((AudioClipDictionary)typeof(SoundManager).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(soundManager)).Items)
+                    clip.Clip.name = clip.Name;
+            foreach (var stage in Valdaro.Core.ContentManager.Stages.Where(s => s.EnvironmentClip?.Clip != null))
+                stage.EnvironmentClip.Clip.name = stage.EnvironmentClip.Name;
         }
 
         /// <summary>The leaderboard manager with its two proxy boards (friends always; global in the editor)

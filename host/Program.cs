@@ -7,7 +7,7 @@ namespace Valdaro.Host
 {
     public static class Program
     {
-        private const string Help = "commands: wait SECONDS | tap NAME | press NAME | release NAME | key KEY down|up | touch COUNT | link URL | look | quit";
+        private const string Help = "commands: wait SECONDS | tap NAME | press NAME | release NAME | key KEY down|up | touch COUNT | tapworld X Y | slide NAME VALUE | focus off|on | link URL | look | quit";
 
         public static int Main(string[] args)
         {
@@ -40,6 +40,17 @@ namespace Valdaro.Host
                     case "touch":
                         Input.touchCount = int.Parse(arg);
                         break;
+                    case "tapworld":
+                        var point = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        Game.TapWorld(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture));
+                        break;
+                    case "slide":
+                        var slide = arg.Split(' ');
+                        Report(Game.Slide(string.Join(" ", slide[..^1]), float.Parse(slide[^1], CultureInfo.InvariantCulture)), "no active slider named " + arg);
+                        break;
+                    case "focus":
+                        Game.Focus(arg != "off");
+                        break;
                     case "link":
                         Branch.OpenLink(arg);
                         break;
@@ -47,16 +58,16 @@ namespace Valdaro.Host
                         Console.WriteLine(Game.Look());
                         break;
                     case "quit":
-                        return 0;
+                        return Game.Settle();
                     default:
                         Console.WriteLine(Help);
                         break;
                 }
                 Game.Wait(Game.FrameStep);
                 if (Application.QuitRequested)
-                    return 0;
+                    return Game.Settle();
             }
-            return 0;
+            return Game.Settle();
         }
 
         private static void Report(bool done, string failure)

@@ -121,7 +121,13 @@ public static class Branch
         _sessionCallback = callback;
         var link = _pendingLink;
         _pendingLink = null;
-        StandIns.LaterFrame.Run(() => Deliver(link));
+        if (link != null)
+        {
+            Deliver(link);
+            return;
+        }
+
+        StandIns.LaterFrame.Run(() => Deliver(null));
     }
 
     /// <summary>

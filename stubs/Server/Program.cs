@@ -5,7 +5,7 @@
 // VALDARO_SERVER_DATA (folder for the log file; default data/ next to the program), VALDARO_SERVER_CONTENT
 // (folder of static files; default wwwroot/ next to the program), VALDARO_SERVER_GIFTCODES (the gift-code
 // file; default giftcodes.json next to the program), VALDARO_SERVER_CLIENT_ID / VALDARO_SERVER_CLIENT_SECRET
-// (the client DataHandler logs in as; default its own serialized defaults).
+// (the client DataHandler logs in as; default the host's Main scene values).
 using System;
 using System.IO;
 using Microsoft.AspNetCore.Builder;
@@ -30,7 +30,7 @@ namespace Valdaro.Server
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
 
             var clientId = Setting("VALDARO_SERVER_CLIENT_ID", "MobileApp");
-            var tokens = new TokenService(clientId, Setting("VALDARO_SERVER_CLIENT_SECRET", "<client-secret>"));
+            var tokens = new TokenService(clientId, Setting("VALDARO_SERVER_CLIENT_SECRET", "valdaro-mobile-secret"));
             var gifts = new GiftCodeService(GiftCodeFile.Load(Setting("VALDARO_SERVER_GIFTCODES", Path.Combine(AppContext.BaseDirectory, "giftcodes.json"))), tokens, clientId);
             var logs = new LogIntake(Setting("VALDARO_SERVER_DATA", Path.Combine(AppContext.BaseDirectory, "data")));
             var content = Path.GetFullPath(Setting("VALDARO_SERVER_CONTENT", Path.Combine(AppContext.BaseDirectory, "wwwroot")));

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.AudioSource, AudioClip, AudioListener and UnityEngine.Audio.AudioMixer /
 // AudioMixerGroup: plain state, no sound. A source plays from Play until Stop, or until its clip's length has
-// passed in unscaled time (a looping source wraps round); a mixer keeps the values set on its parameters.
+// passed in unscaled time (a looping source wraps round); each start is logged as the record of what plays
+// ("[Audio stand-in] Music plays MainMenuTheme"); a mixer keeps the values set on its parameters.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,6 +97,7 @@ namespace UnityEngine
             if (!_isPaused)
             {
                 _time = 0f;
+                Debug.Log($"[Audio stand-in] {name} plays {_clip.name}{(_loop ? " (loop)" : "")}");
             }
             _isPaused = false;
             _isPlaying = true;

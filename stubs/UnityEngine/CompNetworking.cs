@@ -254,7 +254,7 @@ namespace UnityEngine.Networking
     {
         private const int MaxRedirects = 32;
 
-        private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseProxy = false, UseCookies = false });
+        private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseProxy = false, UseCookies = false }) { Timeout = TimeSpan.FromSeconds(20) };
 
         internal sealed class Result
         {
@@ -265,7 +265,30 @@ namespace UnityEngine.Networking
             public string NetworkError;
         }
 
+        private static int _pending;
+
+        /// <summary>Network time is not game time: a frame waits (up to the client's timeout) for the answers on their way.</summary>
+        internal static void AwaitPending()
+        {
+            var deadline = DateTime.UtcNow + Client.Timeout;
+            while (Volatile.Read(ref _pending) > 0 && DateTime.UtcNow < deadline)
+                Thread.Sleep(5);
+        }
+
         internal static async Task<Result> Send(string method, string url, byte[] body, string contentType, List<KeyValuePair<string, string>> headers, CancellationToken cancel)
+        {
+            Interlocked.Increment(ref _pending);
+            try
+            {
+                return await SendNow(method, url, body, contentType, headers, cancel);
+            }
+            finally
+            {
+                Interlocked.Decrement(ref _pending);
+            }
+        }
+
+        private static async Task<Result> SendNow(string method, string url, byte[] body, string contentType, List<KeyValuePair<string, string>> headers, CancellationToken cancel)
         {
             try
             {

@@ -1,10 +1,13 @@
 // Stand-in for UnityEngine physics: LayerMask (built-in layer names; the host may name the project's own
 // layers with LayerMask.SetLayerName), Ray, RaycastHit, Collider/BoxCollider and Physics.Raycast (a ray
 // against the world boxes of the active colliders), and a Rigidbody2D that turns its object about the z axis
-// by its angular velocity each frame, with angular drag, torque and sleeping. No collisions are simulated.
+// by its angular velocity each frame, with angular drag, torque and sleeping. The one collision simulated is
+// a turning body's own CircleCollider2D sweeping past another one (a wheel's peg past a needle): an
+// inelastic knock that raises OnCollisionEnter2D on the body's object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -163,9 +166,17 @@ namespace UnityEngine
         Impulse = 1
     }
 
-    /// <summary>Handed to OnCollisionEnter2D; the stand-in simulates no collisions.</summary>
+    /// <summary>Handed to OnCollisionEnter2D when a turning body's circle knocks another.</summary>
     public class Collision2D
     {
+    }
+
+    /// <summary>A circle of _radius round its object's position (x and y of the world).</summary>
+    public class CircleCollider2D : Component
+    {
+        [SerializeField] private float _radius = 0.5f;
+
+        internal float WorldRadius => _radius * Math.Abs(transform.lossyScale.x);
     }
 
     public class Rigidbody2D : Component
@@ -227,12 +238,66 @@ namespace UnityEngine
             _angularVelocity += _torque / _inertia * Mathf.Rad2Deg * deltaTime;
             _torque = 0f;
             _angularVelocity *= 1f / (1f + deltaTime * _angularDrag);
-            transform.rotation = Quaternion.Euler(0f, 0f, _angularVelocity * deltaTime) * transform.rotation;
+            var turn = _angularVelocity * deltaTime;
+            foreach (var own in GetComponentsInChildren<CircleCollider2D>())
+            {
+                foreach (var other in Object.FindObjectsOfType<CircleCollider2D>().Where(o => o.GetComponentInParent<Rigidbody2D>() != this))
+                {
+                    if (SweepsPast(own, other, turn))
+                    {
+                        Knock(other.GetComponentInParent<Rigidbody2D>());
+                    }
+                }
+            }
+            transform.rotation = Quaternion.Euler(0f, 0f, turn) * transform.rotation;
             _slowFor = Math.Abs(_angularVelocity) < SleepSpeed ? _slowFor + deltaTime : 0f;
             if (_slowFor >= TimeToSleep)
             {
                 _angularVelocity = 0f;
                 AwakeBodies.Remove(this);
+            }
+        }
+
+        /// <summary>Whether this turn (degrees about the body's position) carries the own circle across the
+        /// other's bearing at a distance where the two circles touch.</summary>
+        private bool SweepsPast(CircleCollider2D own, CircleCollider2D other, float turn)
+        {
+            var p = own.transform.position - transform.position;
+            var q = other.transform.position - transform.position;
+            var gap = Math.Abs(Mathf.Sqrt(p.x * p.x + p.y * p.y) - Mathf.Sqrt(q.x * q.x + q.y * q.y));
+            if (gap > own.WorldRadius + other.WorldRadius)
+            {
+                return false;
+            }
+            var bearing = (float)((Math.Atan2(q.y, q.x) - Math.Atan2(p.y, p.x)) * Mathf.Rad2Deg);
+            bearing = (bearing % 360f + 540f) % 360f - 180f;
+            return turn > 0f ? bearing > 0f && bearing <= turn : bearing < 0f && bearing >= turn;
+        }
+
+        /// <summary>Inelastic knock: the angular momentum is shared with the other body's inertia (a collider
+        /// on no body does not give way and stops the turn); the other body is not set turning.</summary>
+        private void Knock(Rigidbody2D other)
+        {
+            _angularVelocity *= other == null ? 0f : _inertia / (_inertia + other._inertia);
+            var collision = new Collision2D();
+            foreach (var behaviour in GetComponents<MonoBehaviour>())
+            {
+                for (var type = behaviour.GetType(); type != null; type = type.BaseType)
+                {
+                    var method = type.GetMethod("OnCollisionEnter2D", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(Collision2D) }, null);
+                    if (method != null)
+                    {
+                        try
+                        {
+                            method.Invoke(behaviour, new object[] { collision });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException ?? e);
+                        }
+                        break;
+                    }
+                }
             }
         }
 

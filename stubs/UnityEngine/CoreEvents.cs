@@ -2,7 +2,7 @@
 // persistent (Inspector-wired) calls that a prefab's data gives: {"m_PersistentCalls": [{"target": "#Path",
 // "method": "Name"}]} calls the method of that name on a component of the target object, with the event's
 // argument or, where the call names one ("argument": "#Path"), that object (or its component of the
-// parameter's type).
+// parameter's type); a method taking an int gets the call's own number ("intArgument": 2).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +26,7 @@ namespace UnityEngine.Events
         public GameObject target;
         public string method;
         public GameObject argument;
+        public int intArgument;
     }
 
     public abstract class UnityEventBase
@@ -44,12 +45,17 @@ namespace UnityEngine.Events
                 if (found == null)
                     throw new MissingMethodException(call.target.name, call.method);
                 var parameters = found.Item2.GetParameters();
+                var callArgs = args;
                 if (parameters.Length == 1 && call.argument != null)
                 {
                     var type = parameters[0].ParameterType;
-                    args = new object[] { type == typeof(GameObject) ? (object)call.argument : call.argument.GetComponent(type) };
+                    callArgs = new object[] { type == typeof(GameObject) ? (object)call.argument : call.argument.GetComponent(type) };
                 }
-                found.Item2.Invoke(found.Item1, parameters.Length == 0 ? null : args);
+                else if (parameters.Length == 1 && parameters[0].ParameterType == typeof(int))
+                {
+                    callArgs = new object[] { call.intArgument };
+                }
+                found.Item2.Invoke(found.Item1, parameters.Length == 0 ? null : callArgs);
             }
         }
     }

@@ -9,7 +9,11 @@ namespace UnityEngine
         public static event Action LateTick;
 
         /// <summary>Host side: runs one frame of the given length in seconds.</summary>
-        public static void Step(float deltaTime) => Engine.Step(deltaTime);
+        public static void Step(float deltaTime)
+        {
+            Networking.HttpExchange.AwaitPending();
+            Engine.Step(deltaTime);
+        }
 
         internal static void RaiseLateTick()
         {

@@ -363,10 +363,11 @@ namespace Valdaro.Gameplay
         }
 
         /// <summary>
-        /// The lives argument is not used here; lives are set through SetRemainingLives.
+        /// The lives carried over from the previous objective are set through SetRemainingLives.
         /// </summary>
         public void Activate(int lives)
         {
+            SetRemainingLives(lives);
             foreach (var level in Levels)
             {
                 level.Activate();

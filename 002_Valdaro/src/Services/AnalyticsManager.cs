@@ -264,7 +264,7 @@ namespace Valdaro.Services
                 { "SessionCount", _sessionCount },
             });
             
-            GameAnalyticsWrapper.NewResourceEvent(GAResourceFlowType.Source, "Coin", coinsAmount, "Reward", stage == null ? "Gift" : "DailyGift");
+            GameAnalyticsWrapper.NewResourceEvent(GAResourceFlowType.Source, "Coin", coinsAmount, "Reward", stage == null ? "DailyGift" : "Gift");
         }
 
         public void ReportCoinPickup(int coinsAmount, Stage stage, Objective objective)

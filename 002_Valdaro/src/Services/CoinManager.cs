@@ -210,7 +210,7 @@ namespace Valdaro.Services
         public void ClaimAdOffer(bool wasDoubled)
         {
             var award = ContentManager.GameConstants.AdOfferCoinsGiven * (wasDoubled ? 2 : 1);
-            var newBalanceData = _coinStore.AddDailyBonus(award);
+            var newBalanceData = _coinStore.Save(award, BalanceChangeReason.CoinGift);
             
             if (award == 1)
             {

@@ -369,9 +369,9 @@ namespace Valdaro.Services
 				TExternalLib externalLib;
 				try
 				{
-					externalLib = JsonConvert.DeserializeObject<TExternalLib>(rawData);
+					externalLib = JsonConvert.DeserializeObject<TExternalLib>(rawData) ?? throw new JsonException("The loaded library is empty.");
 				}
-				catch (JsonReaderException)
+				catch (JsonException)
 				{
 					Debug.LogError("Failed to deserialize the loaded library, falling back on the local asset.");
 					callback.SafeInvoke();
@@ -1385,7 +1385,7 @@ namespace Valdaro.Services
 				return;
 			}
 
-			if (reason != FailReason.TooManyDead)
+			if (reason != FailReason.EndlessModeDeath)
 			{
 				UpdateUserProgression(true);
 			}
@@ -2116,7 +2116,9 @@ namespace Valdaro.Services
 			
 			SaveUserStats();
 
-			Pause(false);
+			// The three-finger skip at start comes before any stage session exists.
+			if (StageSession != null)
+				Pause(false);
 			_screenManager.ShowPopup<GenericPopup>().Init("RESTART", "Tutorial skipped, please restart the app.");
 		}
 

@@ -205,8 +205,24 @@ namespace Valdaro.Services
             // Runs whenever the app regains focus, as well as once in Awake.
             ProcessNotifications();
         }
+        /// <summary>
+        /// The player is here: what was scheduled for the absence is cancelled, and, once push is
+        /// accepted, each library notification is scheduled again from now, after its delay.
+        /// </summary>
         private void ProcessNotifications()
         {
+            _localPushService.CancelAllNotifications();
+            _notificationStore.Notifications.Clear();
+            if (!_remotePushService.HasAcceptedNotifications)
+            {
+                SaveStore();
+                return;
+            }
+
+            foreach (var notification in ContentManager.Notifications)
+            {
+                ScheduleNotification(notification, TimeSpan.FromHours(notification.DelayInHours), notification.Interval);
+            }
         }
 
         private void ScheduleNotification(Notification notification, TimeSpan delay, NotificationRepeatInterval interval)

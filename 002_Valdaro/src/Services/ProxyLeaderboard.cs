@@ -4,6 +4,7 @@ using System.Linq;
 using Fox;
 using Fox.Extensions;
 using JetBrains.Annotations;
+using Valdaro.Core;
 using Valdaro.UI;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -184,6 +185,7 @@ namespace Valdaro.Services
 
         public void ShowLeaderboard(bool endless)
         {
+            this.GetScreenManager().ShowScreen<LeaderboardPanel>();
         }
 
         /// <summary>

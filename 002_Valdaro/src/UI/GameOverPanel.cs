@@ -180,7 +180,7 @@ namespace Valdaro.UI
         // The quit is only carried out in the popup's confirm callback; cancelling leaves the run
         // as it is.
         _screenManager.ShowPopup<GenericPopup>().Init(ScriptLocalization.Popups.QuitGameHead, ScriptLocalization.Popups.QuitAreYouSure,
-          ScriptLocalization.Popups.QuitGameCancelButton, ScriptLocalization.Popups.QuitGameOKButton, null, () =>
+          ScriptLocalization.Popups.QuitGameOKButton, ScriptLocalization.Popups.QuitGameCancelButton, () =>
           {
             _analyticsManager.ReportQuit(true, _gameManager.StageSession.Stage,
               _gameManager.StageSession.CurrentObjective

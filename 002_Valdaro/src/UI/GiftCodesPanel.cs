@@ -146,9 +146,10 @@ namespace Valdaro.UI
             _giftCodeService.RedeemGift(giftId, _padField.CurrentInput,
                 (code, receivedGift) =>
                 {
-                    // A non-zero code is treated as a failure and cast to ResultCode for the error
-                    // text; zero means the gift was granted.
-                    if (code != 0)
+                    _screenManager.HideValdaroLoader();
+                    // A code other than OK (200) is treated as a failure and cast to ResultCode for
+                    // the error text; OK means the gift was granted.
+                    if (code != Fox.Data.Errors.OK.Code)
                     {
                         HandleRedeemError((ResultCode) code);
                     }

@@ -2197,6 +2197,13 @@ namespace Valdaro.UI
                 life.transform.SetParent(_topBarLivesParent, false);
                 life.name = "life";
                 var uiLife = life.GetComponent<UILife>();
+                // Lives lost in the earlier objectives of the stage stay lost: those hearts (the first
+                // ones, which PassengerDied consumes first) start consumed.
+                if (i < data.Objective.MaximumDeathCount - data.RemainingLives)
+                {
+                    uiLife.Consumed = true;
+                    uiLife.FillImage.SetAlpha(0);
+                }
             }
             if (data.RemainingLives == 1)
             {

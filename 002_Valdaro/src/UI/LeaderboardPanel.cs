@@ -56,6 +56,14 @@ namespace Valdaro.UI
         private IGameManager _gameManager;
 
 
+        protected override void Initialize()
+        {
+            base.Initialize();
+            _manager = this.GetLeaderboardManager();
+            _screenManager = this.GetScreenManager();
+            _gameManager = this.GetGameManager();
+        }
+
         public override void Show(IPanelSubmitResult previousPanelResult, IGUITheme theme, bool isBackNav = false)
         {
             base.Show(previousPanelResult, theme, isBackNav);
@@ -76,6 +84,23 @@ namespace Valdaro.UI
 
             bool shouldLogin = (!_manager.GlobalLeaderboard.IsAvailable ||
                                 !NPBinding.GameServices.LocalUser.IsAuthenticated) && !Application.isEditor;
+            if (!shouldLogin)
+            {
+                LoadGroup(_currentGroup, true);
+                return;
+            }
+
+            _manager.GlobalLeaderboard.Init(true, success =>
+            {
+                if (success)
+                {
+                    LoadGroup(_currentGroup, true);
+                }
+                else
+                {
+                    ShowFailPopup();
+                }
+            });
         }
 
         private void ShowFailPopup()

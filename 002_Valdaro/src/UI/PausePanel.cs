@@ -74,8 +74,8 @@ namespace Valdaro.UI
             _menuButton.SafeAddListenerWithBackTap(delegate
             {
                 _screenManager.ShowPopup<GenericPopup>().Init(ScriptLocalization.Popups.QuitGameHead,
-                    ScriptLocalization.Popups.QuitAreYouSure, ScriptLocalization.Popups.QuitGameCancelButton,
-                    ScriptLocalization.Popups.QuitGameOKButton, null, delegate
+                    ScriptLocalization.Popups.QuitAreYouSure, ScriptLocalization.Popups.QuitGameOKButton,
+                    ScriptLocalization.Popups.QuitGameCancelButton, delegate
                     {
                         // Quit is reported with the current stage and objective before
                         // QuitCurrentGame runs, while the stage session still holds them.

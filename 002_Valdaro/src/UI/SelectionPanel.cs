@@ -89,6 +89,15 @@ namespace Valdaro.UI
                 _endlessmodeButton.interactable = false;
                 _towermodeButton.interactable = false;
                 _gameManager.UpdatePlayButtonPressesStats();
+                // Once a checkpoint past the first stage is saved, the first tower tap offers to
+                // resume from it or restart; closing the popup goes on to the stage selection.
+                if (!_gameManager.UserStats.HasSeenCheckpointPopup && _gameManager.UserStats.CheckpointStage != "Gold Mine")
+                {
+                    _gameManager.ConfirmCheckpointPopupSeen();
+                    _screenManager.ShowPopup<CheckpointPopup>().Init(ContentManager.Stages.TowerStages.Find(s => s.Id == _gameManager.UserStats.CheckpointStage),
+                        () => _screenManager.ShowScreen<TowerStageSelectionPanel>());
+                    return;
+                }
                 _screenManager.ShowScreen<TowerStageSelectionPanel>();
             });
             _endlessmodeButton.SafeAddListenerWithTap(() =>

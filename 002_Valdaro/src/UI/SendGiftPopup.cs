@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Fox;
 using Fox.Extensions;
 using Fox.Services;
@@ -65,8 +66,11 @@ namespace Valdaro.UI
 
             _giftCodeService.GetGiftToShare((code, result) =>
             {
-                // The fetched result is stored but the share itself uses only _linkConfig.
+                // The fetched code rides in the shared link as the GiftCodeId and GiftCode that
+                // GiftCodesPanel reads from a deeplink.
                 _currentGiftCode = result;
+                _linkConfig.ClearMetaData();
+                _linkConfig.AddMetaData(new KeyValuePair<string, string>("GiftCodeId", result?.Id), new KeyValuePair<string, string>("GiftCode", result?.Code));
                 ShareGiftCode();
             });
         }

@@ -129,7 +129,7 @@ namespace Valdaro.UI
             this._menuButton.SafeAddListenerWithBackTap(() =>
                                                         {
                                                         	this._liftSelector.Pause();
-                                                            this._screenManager.ShowPopup<GenericPopup>().Init(ScriptLocalization.Popups.QuitGameHead, ScriptLocalization.Popups.QuitAreYouSure, ScriptLocalization.Popups.QuitGameCancelButton, ScriptLocalization.Popups.QuitGameOKButton, () => { this._liftSelector.Resume(); }, () =>
+                                                            this._screenManager.ShowPopup<GenericPopup>().Init(ScriptLocalization.Popups.QuitGameHead, ScriptLocalization.Popups.QuitAreYouSure, ScriptLocalization.Popups.QuitGameOKButton, ScriptLocalization.Popups.QuitGameCancelButton, () =>
                                                                                                                                        {
                                                                                                                                            // Quit runs in this order: sound, end the game,
                                                                                                                                            // navigate to selection, then resume the selector
@@ -138,7 +138,7 @@ namespace Valdaro.UI
                                                                                                                                        	this._gameManager.QuitCurrentGame();
                                                                                                                                        	this.NavigateTo<SelectionPanel>();
                                                                                                                                            this._liftSelector.Resume();
-                                                                                                                                       });
+                                                                                                                                       }, () => { this._liftSelector.Resume(); });
                                                         });
 
             this._resumeGameButton.SafeAddListenerWithTap(() =>

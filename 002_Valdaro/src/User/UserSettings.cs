@@ -33,7 +33,7 @@ namespace Valdaro.User
         /// All public properties are read once by reflection and cached per instance. HasChanges
         /// then compares each of them, including any property added later.
         /// </summary>
-        public PropertyInfo[] Properties {
+        [JsonIgnore] public PropertyInfo[] Properties {
             get {
                 return _properties ?? (_properties = GetType().GetProperties());
             }

@@ -1,0 +1,414 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Fox;
+using Fox.Helpers;
+using I2.Loc;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Valdaro.Core;
+using Valdaro.Services;
+using Valdaro.User;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Valdaro.Tests
+{
+    /// <summary>
+    /// J16-J20, J22, J24 as the player reaches them from the start: leaderboards, sharing and rating,
+    /// notifications, settings and language, sound, analytics, bot play and the test loop.
+    /// </summary>
+    public class ServicesTests
+    {
+        /// <summary>A player who finished the tutorial and Gold Mine (Subway is next, stage order 3).</summary>
+        private const string SubwayNext = @"{ ""HasCompletedTutorial"": true, ""HasSeenGameModesPopup"": true, ""CheckpointStage"": ""Gold Mine"",
+            ""CompletedStages"": [""Tutorial"", ""Gold Mine""], ""UnlockedStages"": [""Tutorial"", ""Gold Mine"", ""Subway""],
+            ""UnlockedPassengerTypes"": [{""ColorId"": ""Blue"", ""TypeId"": ""Normal""}, {""ColorId"": ""Green"", ""TypeId"": ""Normal""},
+                {""ColorId"": ""Orange"", ""TypeId"": ""Normal""}, {""ColorId"": ""Blue"", ""TypeId"": ""Heavy""}],
+            ""UnlockedPassengerVariations"": [""Normal"", ""Heavy""],
+            ""SeenPickups"": [""Coins"", ""ColorSwap"", ""GiftBox"", ""Inverted"", ""Lives"", ""Speed"", ""Time""] }";
+
+        private const string ToEndless = "tap SettingsButton; wait 2; tap EnableEndlessButton; tap BackButton; wait 2; " +
+                                         "tap StartGameButton; wait 1; tap EndlessmodeButton; wait 5; tap PopupBackButton";
+
+        private static void Seed(HostRun host, string stats = SubwayNext, int sessions = 0, bool pushAccepted = false)
+        {
+            var debug = Path.Combine(host.DataPath, "Debug");
+            Directory.CreateDirectory(debug);
+            File.WriteAllText(Path.Combine(debug, "stats.ld"), stats);
+            if (sessions > 0)
+                File.WriteAllText(Path.Combine(debug, "profile.ld"), $"{{ \"AppSessionCount\": {sessions}, \"SelectedLiftId\": \"1\", \"Lifts\": [{{ \"LiftId\": \"1\", \"AquiredAt\": \"2026-01-01T00:00:00Z\" }}] }}");
+            if (pushAccepted)
+                File.WriteAllText(Path.Combine(host.DataPath, "playerprefs.json"), "{ \"OneSignalStandIn.Permission\": 2 }");
+        }
+
+        /// <summary>The text of the n-th "look" (1-based) of a run.</summary>
+        private static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
+
+        /// <summary>Plays a tower stage by completing each objective with the game's debug key, then flies up to
+        /// the stage-end gift and opens it.</summary>
+        private static string PlayTowerStage(string stage, int objectives) =>
+            "tap SettingsButton; wait 2; tap EnableObjectiveCompleteButton; tap BackButton; wait 2; " +
+            $"tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap {stage}; wait 1; tap PlayButton; wait 6; " +
+            string.Concat(Enumerable.Repeat("tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; key S down; wait 0.2; key S up; wait 6; ", objectives)) +
+            "wait 8; press UpButton; wait 8; release UpButton; wait 2; tapworld 0 5; wait 5";
+
+        [Fact]
+        public void LeaderboardButtonShowsTheBoardAndTheEndlessScoreIsPosted()
+        {
+            using (var host = new HostRun())
+            {
+                Seed(host);
+                var run = host.Run("wait 4; tap LeaderboardButton; wait 2; " + ToEndless + "; wait 90; look; tap ShareButton; wait 1");
+
+                Assert.Contains("[Game services stand-in] Leaderboard TOP_PLAYERS (ALL_TIME) shown and closed", run);
+                Assert.Contains("screens: GameOverPanel", Look(run, 1));
+                // The endless score is the survived time in milliseconds.
+                var posted = int.Parse(Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard EndlessMode").Groups[1].Value);
+                var record = float.Parse(Regex.Match(host.ReadSave("stats.ld"), @"""HighestEndlessScore"": ([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+                Assert.InRange(posted, (int)(record * 1000) - 1, (int)(record * 1000) + 1);
+                // J17: the endless score's share sheet.
+                Assert.Matches($@"Share sheet: text ""I kept the lift running for {record:F} seconds in Valdaro's endless mode. Can you beat it\?\nhttps://play.google.com/", run);
+            }
+        }
+
+        [Fact]
+        public void ShareAppRateAndNewPassengerSheetsComeOnTheirCountsOnce()
+        {
+            using (var host = new HostRun())
+            {
+                Seed(host, sessions: 2);
+                var run = host.Run("wait 4; look; tap PopupSubmitButton; wait 3; " + PlayTowerStage("Subway", 2) + "; " +
+                                   "tap ClaimGiftButton; wait 1; look; tap PopupBackButton; wait 1; tap ClaimGiftButton; wait 16; " +
+                                   "tap PopupBackButton; wait 2; tap ShareButton; wait 3");
+
+                // Third session: the share prompt; sharing gives the share coins.
+                Assert.Contains("Share Valdaro | Tell your friends about Valdaro and get 25 coins!", Look(run, 1));
+                Assert.Contains("[Share stand-in] Share sheet: text \"\", url \"https://play.google.com/store/apps/details?id=com.calteren.valdaro\"", run);
+                // Subway is stage order 3: the rate prompt comes before the gift is claimed, once (the
+                // other popup shown is the share prompt).
+                Assert.Contains("Enjoying Valdaro? | Tell us what you think in the store. | Rate | Later", Look(run, 2));
+                Assert.Equal(2, Regex.Matches(run, @"\[screen\] [^\n]*GenericPopup").Count);
+                Assert.Contains("CoinGift {Stage=Subway", run);
+                // J16: the completed stage's score goes to the tower board.
+                Assert.Matches(@"Successfully posted the score \d+ to the leaderboard TOP_PLAYERS", run);
+                // The unlocked passenger's card is shared as an image.
+                Assert.Contains("Share sheet: text \"\", url \"\", image attached", run);
+                Assert.Contains("Share_PassengerUnlock {PassengerNames=Commuter", run);
+
+                Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": true", File.ReadAllText(Path.Combine(host.DataPath, "notifications_shareApp.json")));
+                Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": false", File.ReadAllText(Path.Combine(host.DataPath, "notifications_rateApp.json")));
+            }
+        }
+    }
+    /// <summary>
+    /// J18-J20, J22, J24 from the start.
+    /// </summary>
+    public class ServicesStartTests
+    {
+        private static HostRun Seeded(bool pushAccepted = false)
+        {
+            var host = new HostRun();
+            Directory.CreateDirectory(Path.Combine(host.DataPath, "Debug"));
+            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "stats.ld"), @"{ ""HasCompletedTutorial"": true, ""HasSeenGameModesPopup"": true,
+                ""CompletedStages"": [""Tutorial""], ""UnlockedStages"": [""Tutorial"", ""Gold Mine""],
+                ""UnlockedPassengerTypes"": [{""ColorId"": ""Blue"", ""TypeId"": ""Normal""}, {""ColorId"": ""Green"", ""TypeId"": ""Normal""}],
+                ""UnlockedPassengerVariations"": [""Normal""], ""SeenPickups"": [""Coins"", ""ColorSwap"", ""GiftBox"", ""Inverted"", ""Lives"", ""Speed"", ""Time""] }");
+            if (pushAccepted)
+                File.WriteAllText(Path.Combine(host.DataPath, "playerprefs.json"), "{ \"OneSignalStandIn.Permission\": 2 }");
+            return host;
+        }
+
+        private static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
+
+        [Fact]
+        public void LocalNotificationsAreCancelledAndScheduledAgainOnReturnAndTheStatisticsKept()
+        {
+            using (var host = Seeded(pushAccepted: true))
+            {
+                var run = host.Run("wait 4; focus off; wait 1; focus on; wait 1; focus off; wait 1; focus on; wait 1");
+
+                // Push is accepted on this device: the progress tag goes to OneSignal once it is ready.
+                Assert.Contains("[OneSignal stand-in] Tag TutorialDone = ", run);
+                var returns = run.Split("> focus on").Skip(1).ToArray();
+                Assert.Contains("Cancelled 0 notification(s)", returns[0]);
+                Assert.Contains("Cancelled 3 notification(s)", returns[1]);
+                foreach (var back in returns)
+                {
+                    Assert.Matches($@"Scheduled \d+ for {DateTime.Now.AddDays(1):yyyy-MM-dd} [\d:]+: Your daily gift is ready to open!", back);
+                    Assert.Matches($@"Scheduled \d+ for {DateTime.Now.AddDays(3):yyyy-MM-dd} [\d:]+: Your passengers miss you", back);
+                    Assert.Matches($@"Scheduled \d+ for {DateTime.Now.AddDays(2):yyyy-MM-dd} [\d:]+: The next floors of the tower", back);
+                }
+
+                var store = JsonConvert.DeserializeObject<NotificationStore>(host.ReadSave("uns.ld"));
+                Assert.Equal(new[] { "DailyBonus", "ComeBack", "TowerWaiting" }, store.Notifications.Select(n => n.Type));
+                Assert.Equal(new[] { NotificationRepeatInterval.Day, NotificationRepeatInterval.Week, NotificationRepeatInterval.None }, store.Notifications.Select(n => n.Interval));
+                Assert.All(store.Stats.Values, stat => Assert.Equal((2, 0), (stat.TimesSent, stat.TimesOpened)));
+                Assert.Equal("<null>", store.Tags["TutorialDone"]);
+            }
+        }
+
+        [Fact]
+        public void SettingsLanguageAndToolsAreSavedAndAppliedOnTheNextStart()
+        {
+            using (var host = Seeded())
+            {
+                var first = host.Run("wait 4; tap SettingsButton; wait 2; tap MusicToggle; tap LeftHandToggle; " +
+                                     "slide SpeedFactorSlider 1.5; slide EndlessFloorsSlider 7; tap UnlockLiftsButton; tap AddCoinsButton; tap LevelToggle; wait 10; " +
+                                     "tap LanguageSelectionButton; wait 1; look; tap Swedish; tap PopupBackButton; wait 1; " +
+                                     "tap CreditsButton; wait 1; tap PrivacyPolicyButton; tap PopupBackButton; wait 1; look");
+                Assert.Contains("texts: English | Swedish", Look(first, 1));
+                var settings = Look(first, 2);
+                Assert.Contains("Session count: 1", settings);
+                Assert.Contains("Speed Factor: 1.50 | Min interval 3.00 | Max interval 5.00 | Floors 7.00", settings);
+                Assert.Contains("LockLiftsButton", settings);
+                Assert.Contains("Application.OpenURL https://valdaro.example.com/sv/privacy", first);
+                Assert.Contains("\"UseLeftHandedMode\": true,\n  \"UseMusic\": false,\n  \"UseSfx\": true", host.ReadSave("settings.ld"));
+                Assert.Contains("\"IgnoredStages\": [\n    \"Tutorial\"\n  ]", host.ReadSave("settings.ld"));
+                Assert.Contains("\"Balance\": 5200", host.ReadSave("ucs.ld"));
+                Assert.DoesNotContain("\"AquiredAt\": null", host.ReadSave("profile.ld"));
+
+                var second = host.Run("wait 4; look; tap SettingsButton; wait 2; look; tap ResetUserButton; wait 1; look; tap PopupSubmitButton; wait 2");
+                // The language, the music and the left-handed HUD are as they were left; sound effects still play.
+                Assert.Contains("Nybörjaren | Nybörjaren | Nybörjaren | En pålitlig första hiss.", Look(second, 1));
+                Assert.Contains("Högsta våning", Look(second, 1));
+                Assert.Contains("LeftHandToggle(on), MusicToggle(off), SfxToggle(on)", Look(second, 2));
+                Assert.DoesNotContain("Music plays", second);
+                Assert.Contains("plays ButtonTap", second);
+                Assert.Contains("Återställ framsteg | Alla dina framsteg försvinner. Är du säker? | Återställ | Avbryt", Look(second, 3));
+                Assert.Contains("Reseting user stats", second);
+                // Reset: the coins are back to the starting balance.
+                Assert.Contains("\"Balance\": 200,", host.ReadSave("ucs.ld"));
+            }
+        }
+        private const string ToGoldMine = "tap SettingsButton; wait 2; tap EnableObjectiveCompleteButton; tap BackButton; wait 2; " +
+                                          "tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap Gold Mine; wait 1; tap PlayButton; wait 6";
+
+        private const string CompleteObjective = "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; key S down; wait 0.2; key S up; wait 6";
+
+        [Fact]
+        public void MenuAndStageMusicClipsAndStingersPlayUntilTheSettingsMuteThem()
+        {
+            using (var host = Seeded())
+            {
+                var run = host.Run("wait 5; " + ToGoldMine + "; " + CompleteObjective + "; " +
+                                   "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; tap PauseButton; wait 1; tap MusicToggle; tap SfxToggle; " +
+                                   "tap BackButton; wait 4; key S down; wait 0.2; key S up; wait 6; " + CompleteObjective + "; wait 16; look");
+                var muted = run.Split("> tap SfxToggle");
+
+                Assert.Contains("[Audio stand-in] Music plays MainMenuTheme (loop)", muted[0]);
+                Assert.Contains("Source0 plays ButtonTap", muted[0]);
+                Assert.Contains("plays GoldMineEnvironment (loop)", muted[0]);
+                Assert.Matches(@"Music plays InGame(Two|Three) \(loop\)", muted[0]);
+                Assert.Contains("plays ObjectiveCompleteBadgeAppear", muted[0]);
+                // Music and sound effects off: the stage ends without a clip or stinger.
+                Assert.Contains("HandleStageCompleted", muted[1]);
+                Assert.DoesNotContain("[Audio stand-in]", muted[1]);
+                Assert.Contains("\"UseMusic\": false,\n  \"UseSfx\": false", host.ReadSave("settings.ld"));
+            }
+        }
+
+        [Fact]
+        public void ProgressionResourceAndDesignEventsCarryTheGamesValues()
+        {
+            using (var host = Seeded())
+            {
+                var run = host.Run("wait 5; tap UpgradeSpeedButton; wait 2; " + ToGoldMine + "; " + CompleteObjective + "; " +
+                                   "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; tap PauseButton; wait 1; tap MenuButton; wait 1; tap PopupSubmitButton; wait 3");
+
+                Assert.Matches(@"SpendCoins_UpgradeLift \{Lift=Rookie, SpeedChange=1, CapacityChange=0, NewSpeedUpgrades=1, NewCapacityUpgrades=0, CoinsAmount=(\d+)", run);
+                var cost = Regex.Match(run, @"SpendCoins_UpgradeLift \{[^}]*CoinsAmount=(\d+)").Groups[1].Value;
+                Assert.Contains($"[GameAnalytics stand-in] Resource Sink {cost} Coin LiftSpeedUpgrade:Rookie", run);
+                Assert.Contains("Progress {Stage=Gold Mine, Objective=1, WasSkipped=False, SkipCost=0, SessionCount=1}", run);
+                Assert.Contains("[GameAnalytics stand-in] Progression Complete Gold Mine:1", run);
+                Assert.Contains("Quit {Stage=Gold Mine, Objective=2, FromGameOver=False, SessionCount=1}", run);
+                Assert.Contains("[GameAnalytics stand-in] Design Quit:Pause:Gold Mine:2", run);
+                Assert.Contains($"\"Balance\": {200 - int.Parse(cost)}", host.ReadSave("ucs.ld"));
+            }
+        }
+
+        [Fact]
+        public void BotPlaysTheStageByItselfAndTheTestLoopRunsItsScenario()
+        {
+            using (var host = Seeded())
+            {
+                var settings = new Dictionary<string, string> { ["VALDARO_BOT"] = "1", ["VALDARO_TEST_LAB_SCENARIO"] = "1" };
+                var run = host.Run("wait 5; tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap Gold Mine; wait 1; tap PlayButton; " +
+                                   string.Concat(Enumerable.Repeat("wait 2; tap PopupBackButton; tap HideObjectiveWindowButton; ", 40)), settings);
+
+                Assert.Contains("[Test Lab stand-in] Successfully ran the game play test", run);
+                Assert.Contains("[Test Lab stand-in] Scenario 1 complete", run);
+                // No key was held and no control pressed: the bot delivered the objective's passengers.
+                Assert.DoesNotContain("> press", run);
+                Assert.DoesNotContain("> key", run);
+                Assert.Contains("Progress {Stage=Gold Mine, Objective=1, WasSkipped=False", run);
+                Assert.Matches(@"Progression changed to [1-9]", run);
+                Assert.DoesNotContain("\"HighestFloor\": 0,", host.ReadSave("stats.ld"));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The rules the service jobs rest on, through the game's own classes.
+    /// </summary>
+    public class ServiceRulesTests : IClassFixture<DataFolder>
+    {
+        private static readonly Regex Placeholder = new Regex(@"\{\d+(:[^}]*)?\}");
+
+        private static string SourceRoot => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+
+        public ServiceRulesTests(DataFolder folder)
+        {
+        }
+
+        private static T Build<T>(Func<T> build)
+        {
+            T built = default(T);
+            SceneManager.RegisterScene("Services", () => built = build());
+            SceneManager.LoadScene("Services");
+            return built;
+        }
+
+        [Fact]
+        public void EveryTermTheCodeReadsIsTranslatedInEachLanguageWithItsPlaceholdersAndSwitchingChangesTheTexts()
+        {
+            // The terms the code reads through ScriptLocalization, from its generated accessors.
+            var accessors = new Dictionary<string, string>();
+            string section = null, property = null;
+            foreach (var line in File.ReadLines(Path.Combine(SourceRoot, "001_Fox/src/I2/Loc/ScriptLocalization.cs")))
+            {
+                var match = Regex.Match(line, @"public static (class|string) (\w+)|GetTranslation\s*\(""([^""]+)""");
+                if (match.Groups[1].Value == "class")
+                    section = match.Groups[2].Value;
+                else if (match.Groups[1].Value == "string")
+                    property = match.Groups[2].Value;
+                else if (match.Groups[3].Success)
+                    accessors[section + "." + property] = match.Groups[3].Value;
+            }
+            var read = Directory.GetFiles(Path.Combine(SourceRoot, "002_Valdaro/src"), "*.cs", SearchOption.AllDirectories)
+                .Concat(Directory.GetFiles(Path.Combine(SourceRoot, "001_Fox/src/Services"), "*.cs"))
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"ScriptLocalization\.(\w+\.\w+)").Select(m => accessors[m.Groups[1].Value]))
+                .Distinct().ToList();
+            Assert.True(read.Count > 60);
+
+            var languages = LocalizationManager.GetAllLanguages();
+            Assert.Equal(new[] { "English", "Swedish" }, languages);
+            var terms = LocalizationManager.GetTermsList();
+            Assert.Empty(read.Except(terms));
+            foreach (var term in terms)
+            {
+                var texts = languages.Select(l => LocalizationManager.GetTranslation(term, overrideLanguage: l)).ToList();
+                Assert.All(texts, t => Assert.False(string.IsNullOrEmpty(t) || t == term, term));
+                var placeholders = texts.Select(t => string.Join(" ", Placeholder.Matches(t).Select(m => m.Value).OrderBy(p => p))).Distinct();
+                Assert.Single(placeholders);
+            }
+
+            // The language popup's toggle sets the current language; it is kept for the next start.
+            LocalizationManager.CurrentLanguage = "Swedish";
+            try
+            {
+                Assert.Equal("Högsta våning", I2.Loc.ScriptLocalization.MainPanel.HighestFloor);
+                Assert.Equal("Svenska", LocalizationManager.GetTranslation("Languages/Swedish"));
+                Assert.Equal("Swedish", PlayerPrefs.GetString("I2 Language"));
+            }
+            finally
+            {
+                LocalizationManager.CurrentLanguage = "English";
+            }
+            Assert.Equal("Highest floor", I2.Loc.ScriptLocalization.MainPanel.HighestFloor);
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBackAsGameManagerKeepsThem()
+        {
+            var path = Path.Combine(Application.persistentDataPath, "settings.ld");
+            var owner = Build(() => new GameObject("Settings").AddComponent<EncryptionService>());
+            var settings = new UserSettings { UseMusic = false, UseLeftHandedMode = true };
+            settings.IgnoredStages.Add("Subway");
+
+            owner.WriteData(new FileInfo(path), settings, false);
+            Fields.WaitForFile(path);
+            Assert.False(owner.ReadDataOrDefault(new FileInfo(path), out UserSettings read, false));
+
+            Assert.Equal((false, true, true, true), (read.UseMusic, read.UseSfx, read.UseVibro, read.UseLeftHandedMode));
+            Assert.False(read.HasChanges(settings));
+            read.IgnoredStages.Add("Mall");
+            Assert.True(read.HasChanges(settings));
+        }
+
+        [Fact]
+        public void LocalNotificationsAreScheduledOnlyOncePushIsAcceptedAtTheirDelayAndRepeat()
+        {
+            // The device's answer to the push permission prompt, as OneSignal reads it on start.
+            LocalNotificationsHandler Start(int permission)
+            {
+                PlayerPrefs.SetInt("OneSignalStandIn.Permission", permission);
+                var root = Build(() => new GameObject("Notifications"));
+                root.AddComponent<OneSignalService>().InitializePush();
+                return root.AddComponent<LocalNotificationsHandler>();
+            }
+            var payload = new Dictionary<string, string> { ["Id"] = "DailyBonus" };
+            var service = NPBinding.NotificationService;
+            service.CancelAllLocalNotification();
+
+            // Denied: nothing is scheduled and no id is handed back.
+            Assert.Null(Start(1).ScheduleNotification("Daily gift", "Your gift is ready", TimeSpan.FromHours(24), NotificationRepeatInterval.Day, payload));
+            Assert.Empty(service.ScheduledNotifications);
+
+            var handler = Start(2);
+            var before = DateTime.Now;
+            var id = handler.ScheduleNotification("Daily gift", "Your gift is ready", TimeSpan.FromHours(24), NotificationRepeatInterval.Day, payload);
+            var scheduled = Assert.Single(service.ScheduledNotifications);
+            Assert.Equal(id, scheduled.GetNotificationID());
+            Assert.Equal(eNotificationRepeatInterval.DAY, scheduled.RepeatInterval);
+            Assert.InRange(scheduled.FireDate, before.AddHours(24).AddSeconds(-1), DateTime.Now.AddHours(24));
+            Assert.Equal("DailyBonus", scheduled.UserInfo["Id"]);
+            Assert.Equal(("Daily gift", "Your gift is ready"), (scheduled.AndroidProperties.ContentTitle, scheduled.AlertBody));
+
+            handler.CancelAllNotifications();
+            Assert.Empty(service.ScheduledNotifications);
+        }
+
+        [Fact]
+        public void InGameBoardListsTheRankedScoresWhenTheProxyShowsIt()
+        {
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Debug"));
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Debug", "stats.ld"), "{ \"HasCompletedTutorial\": true }");
+            Host.Game.Boot();
+            Host.Game.Wait(6f);
+            var board = (ILeaderboardService)Singleton<ExternalLeaderboardHandler>.Instance;
+            board.PostScore(7300, null, false);
+            board.PostScore(5100, null, false);
+            Host.Game.Wait(1f);
+
+            // As the LeaderboardButton does in the editor, where the global board is the proxy.
+            UnityEngine.Object.FindObjectsOfType<ProxyLeaderboard>().First().ShowLeaderboard(false);
+            Host.Game.Wait(3f);
+
+            var look = Host.Game.Look();
+            Assert.Contains("[LeaderboardPanel]", look);
+            Assert.Contains("Local Player | 7,300 | 1", look);
+        }
+
+        [Fact]
+        public void QueuedPromptWaitsForItsOwnCountAndEachCollectionIsKeptApart()
+        {
+            QueuedNotificationCollection Defaults(string name, params int[] triggers) => JsonConvert.DeserializeObject<QueuedNotificationCollection>(
+                JsonConvert.SerializeObject(new { Name = name, Notifications = triggers.Select(t => new { TriggerValue = t }) }));
+            var rate = QueuedNotificationCollection.LoadOrCreate(Defaults("rateApp", 3, 6, 10));
+            var share = QueuedNotificationCollection.LoadOrCreate(Defaults("shareApp", 3, 8, 15));
+
+            // A prompt comes on its own count only: not before it and not at a later count.
+            Assert.Equal(new[] { false, true, false, true }, new[] { 2, 3, 4, 6 }.Select(v => rate.GetNotification(v) != null));
+            rate.ConsumeQueuedNotification(rate.GetNotification(3), false);
+
+            Assert.Null(QueuedNotificationCollection.LoadOrCreate(Defaults("rateApp", 3, 6, 10)).GetNotification(3));
+            Assert.NotNull(share.GetNotification(3));
+            Assert.NotNull(QueuedNotificationCollection.LoadOrCreate(Defaults("shareApp", 3, 8, 15)).GetNotification(3));
+        }
+    }
+}
