@@ -138,6 +138,22 @@ namespace Valdaro.Host
         }
 
         /// <summary>Drags the active Slider whose object has this name to the value.</summary>
+        /// <summary>A finger drag across the screen's middle, DX pixels sideways over a few frames.</summary>
+        public static void Swipe(float dx)
+        {
+            const int steps = 5;
+            var start = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Input.mousePosition = start;
+            Input.SetMouseButton(0, true);
+            Wait(FrameStep);
+            for (var i = 1; i <= steps; i++)
+            {
+                Input.mousePosition = start + new Vector3(dx * i / steps, 0f, 0f);
+                Wait(FrameStep);
+            }
+            Input.SetMouseButton(0, false);
+        }
+
         public static bool Slide(string name, float value)
         {
             var target = Active<Slider>().FirstOrDefault(s => s.name == name);

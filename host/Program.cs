@@ -7,7 +7,7 @@ namespace Valdaro.Host
 {
     public static class Program
     {
-        private const string Help = "commands: wait SECONDS | tap NAME | press NAME | release NAME | key KEY down|up | touch COUNT | tapworld X Y | slide NAME VALUE | focus off|on | link URL | look | quit";
+        private const string Help = "commands: wait SECONDS | tap NAME | press NAME | release NAME | key KEY down|up | touch COUNT | tapworld X Y | swipe DX | slide NAME VALUE | focus off|on | link URL | look | quit";
 
         public static int Main(string[] args)
         {
@@ -43,6 +43,9 @@ namespace Valdaro.Host
                     case "tapworld":
                         var point = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         Game.TapWorld(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture));
+                        break;
+                    case "swipe":
+                        Game.Swipe(float.Parse(arg, CultureInfo.InvariantCulture));
                         break;
                     case "slide":
                         var slide = arg.Split(' ');

@@ -238,18 +238,22 @@ namespace UnityEngine
             _angularVelocity += _torque / _inertia * Mathf.Rad2Deg * deltaTime;
             _torque = 0f;
             _angularVelocity *= 1f / (1f + deltaTime * _angularDrag);
-            var turn = _angularVelocity * deltaTime;
-            foreach (var own in GetComponentsInChildren<CircleCollider2D>())
+            // The step turns up to each knock, then on at the speed the knock leaves, so where the body comes
+            // to rest does not hang on where the frames fall.
+            var left = deltaTime;
+            while (left > 0f)
             {
-                foreach (var other in Object.FindObjectsOfType<CircleCollider2D>().Where(o => o.GetComponentInParent<Rigidbody2D>() != this))
+                var turn = _angularVelocity * left;
+                var struck = NextKnock(turn, out var bearing);
+                if (struck == null)
                 {
-                    if (SweepsPast(own, other, turn))
-                    {
-                        Knock(other.GetComponentInParent<Rigidbody2D>());
-                    }
+                    transform.rotation = Quaternion.Euler(0f, 0f, turn) * transform.rotation;
+                    break;
                 }
+                transform.rotation = Quaternion.Euler(0f, 0f, bearing) * transform.rotation;
+                left -= left * bearing / turn;
+                Knock(struck.GetComponentInParent<Rigidbody2D>());
             }
-            transform.rotation = Quaternion.Euler(0f, 0f, turn) * transform.rotation;
             _slowFor = Math.Abs(_angularVelocity) < SleepSpeed ? _slowFor + deltaTime : 0f;
             if (_slowFor >= TimeToSleep)
             {
@@ -258,20 +262,31 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Whether this turn (degrees about the body's position) carries the own circle across the
-        /// other's bearing at a distance where the two circles touch.</summary>
-        private bool SweepsPast(CircleCollider2D own, CircleCollider2D other, float turn)
+        /// <summary>The first other circle that this turn (degrees about the body's position) carries one of the
+        /// body's own circles across, at a distance where the two touch; bearing: the turn up to it.</summary>
+        private CircleCollider2D NextKnock(float turn, out float bearing)
         {
-            var p = own.transform.position - transform.position;
-            var q = other.transform.position - transform.position;
-            var gap = Math.Abs(Mathf.Sqrt(p.x * p.x + p.y * p.y) - Mathf.Sqrt(q.x * q.x + q.y * q.y));
-            if (gap > own.WorldRadius + other.WorldRadius)
+            CircleCollider2D struck = null;
+            bearing = turn;
+            foreach (var own in GetComponentsInChildren<CircleCollider2D>())
             {
-                return false;
+                foreach (var other in Object.FindObjectsOfType<CircleCollider2D>().Where(o => o.GetComponentInParent<Rigidbody2D>() != this))
+                {
+                    var p = own.transform.position - transform.position;
+                    var q = other.transform.position - transform.position;
+                    var gap = Math.Abs(Mathf.Sqrt(p.x * p.x + p.y * p.y) - Mathf.Sqrt(q.x * q.x + q.y * q.y));
+                    var angle = (float)((Math.Atan2(q.y, q.x) - Math.Atan2(p.y, p.x)) * Mathf.Rad2Deg);
+                    angle = (angle % 360f + 540f) % 360f - 180f;
+                    // A circle just knocked lies on the other's bearing (angle about 0): it is not knocked again.
+                    if (gap <= own.WorldRadius + other.WorldRadius && Math.Abs(angle) > 1e-3f && Math.Sign(angle) == Math.Sign(turn) &&
+                        Math.Abs(angle) <= Math.Abs(bearing))
+                    {
+                        struck = other;
+                        bearing = angle;
+                    }
+                }
             }
-            var bearing = (float)((Math.Atan2(q.y, q.x) - Math.Atan2(p.y, p.x)) * Mathf.Rad2Deg);
-            bearing = (bearing % 360f + 540f) % 360f - 180f;
-            return turn > 0f ? bearing > 0f && bearing <= turn : bearing < 0f && bearing >= turn;
+            return struck;
         }
 
         /// <summary>Inelastic knock: the angular momentum is shared with the other body's inertia (a collider

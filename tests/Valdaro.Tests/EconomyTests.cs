@@ -30,16 +30,12 @@ namespace Valdaro.Tests
 
         private static JObject Save(HostRun host, string name) => JObject.Parse(host.ReadSave(name));
 
-        /// <summary>The game writes its saves on pool threads that wait 200 ms (real time) for each other, and
-        /// the host's frames run faster than real time: 30 s of frames at the end let the writes finish.</summary>
-        private static string Run(HostRun host, string commands) => host.Run(commands + "; wait 30");
-
         [Fact]
         public void CoinsStartAtTheInitialBalanceArePaidForUpgradesAndKeptAcrossStarts()
         {
             using (var host = Seeded())
             {
-                var run = Run(host, "wait 8; look; tap UpgradeCapacityButton; wait 1; tap UpgradeSpeedButton; wait 1; tap UpgradeSpeedButton; wait 2; look");
+                var run = host.Run("wait 8; look; tap UpgradeCapacityButton; wait 1; tap UpgradeSpeedButton; wait 1; tap UpgradeSpeedButton; wait 2; look");
                 // Costs 40 and 80, then the tally; 120 for the third is more than the 80 left: the store opens.
                 Assert.Contains("| 40 | 80 | 200 |", run);
                 Assert.Contains("> look\nscreens: CoinStorePanel", run);
@@ -54,8 +50,8 @@ namespace Valdaro.Tests
         {
             using (var host = Seeded())
             {
-                var run = Run(host, "wait 8; tap CoinStoreButton; wait 2; tap BuySmallButton; wait 2; tap WatchAdButton; wait 3; " +
-                                   "tap WatchAdButton; wait 3; tap FacebookLikeButton; wait 3; tap FacebookLikeButton; wait 3");
+                var run = host.Run("wait 8; tap CoinStoreButton; wait 2; tap BuySmallButton; wait 2; tap WatchAdButton; wait 3; " +
+                                  "tap WatchAdButton; wait 3; tap FacebookLikeButton; wait 3; tap FacebookLikeButton; wait 3");
                 Assert.Contains("Purchase of com.calteren.valdaro.coins500 unpaid", run);
                 var store = Save(host, "ucs.ld");
                 Assert.Equal(200 + 40 + 50, (int)store["Balance"]);
@@ -69,14 +65,14 @@ namespace Valdaro.Tests
         {
             using (var host = Seeded())
             {
-                var menu = Run(host, "wait 8; tap UpgradeSpeedButton; wait 1; tap CoinStoreButton; wait 2; tap BackButton; wait 2; look");
+                var menu = host.Run("wait 8; tap UpgradeSpeedButton; wait 1; tap CoinStoreButton; wait 2; tap BackButton; wait 2; look");
                 Assert.DoesNotContain("[Exception]", menu);
                 Assert.Contains("screens: SelectionPanel", menu);
                 var lift = Save(host, "profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "1");
                 Assert.Equal((1, 0), ((int)lift["SpeedUpgrades"], (int)lift["CapacityUpgrades"]));
 
-                var offer = Run(host, "wait 8; tap NoAdsButton; wait 1; tap RemoveAdsIapButton; wait 2; tap PopupBackButton; wait 1; " +
-                                     "tap SettingsButton; wait 2; tap ResetIapButton; wait 2");
+                var offer = host.Run("wait 8; tap NoAdsButton; wait 1; tap RemoveAdsIapButton; wait 2; tap PopupBackButton; wait 1; " +
+                                    "tap SettingsButton; wait 2; tap ResetIapButton; wait 2");
                 Assert.Contains("[screen] SelectionPanel, SaveCheckpointInfoPopup", offer);
                 Assert.Contains("Purchase of com.calteren.valdaro.removeads unpaid", offer);
                 Assert.Contains("Restore succeeded", offer);
@@ -89,9 +85,9 @@ namespace Valdaro.Tests
         {
             using (var host = Seeded())
             {
-                var run = Run(host, "wait 8; tap CoinGiftButton; wait 2; tap DailyGiftButton; wait 2; tap DoubleCoinsButton; wait 3; " +
-                                   "tap ClaimGiftButton; wait 3; tap DailyGiftButton; wait 2; tap SpinWheelButton; wait 2; " +
-                                   "press SpinButton; wait 14; look; tap ClaimGiftButton; wait 3; look");
+                var run = host.Run("wait 8; tap CoinGiftButton; wait 2; tap DailyGiftButton; wait 2; tap DoubleCoinsButton; wait 3; " +
+                                  "tap ClaimGiftButton; wait 3; tap DailyGiftButton; wait 2; tap SpinWheelButton; wait 2; " +
+                                  "press SpinButton; wait 14; look; tap ClaimGiftButton; wait 3; look");
                 Assert.Equal(100, (int)Save(host, "ucs.ld")["LastDailyBonus"]["BalanceChange"]);
                 // The wheel stopped on a prize: coins, or the Grand lift (slot 3) if it comes up.
                 var prize = Regex.Match(run, @"\[PrizeWheelPanel\]\n  texts: (\d+) ");

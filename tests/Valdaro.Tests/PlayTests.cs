@@ -30,6 +30,10 @@ namespace Valdaro.Tests
         private const string TutorialLift = @"{ ""SelectedLiftId"": ""2"", ""Lifts"": [{""LiftId"": ""1"", ""AquiredAt"": ""2020-01-01T00:00:00Z""},
             {""LiftId"": ""2"", ""AquiredAt"": ""2020-01-01T00:00:00Z""}] }";
 
+        /// <summary>The Miner (lift 3, four places) chosen: sweeping the floors keeps up with Gold Mine's passengers.</summary>
+        private const string MinerLift = @"{ ""SelectedLiftId"": ""3"", ""Lifts"": [{""LiftId"": ""1"", ""AquiredAt"": ""2020-01-01T00:00:00Z""},
+            {""LiftId"": ""2"", ""AquiredAt"": ""2020-01-01T00:00:00Z""}, {""LiftId"": ""3"", ""AquiredAt"": ""2020-01-01T00:00:00Z""}] }";
+
         private const string ToGoldMine = "tap StartGameButton; wait 2; tap PopupBackButton; wait 2; tap TowermodeButton; wait 3; tap Gold Mine; wait 1; tap PlayButton; ";
 
         /// <summary>Settings' development switch that lets the desktop keys (arrows, S) play.</summary>
@@ -108,12 +112,13 @@ namespace Valdaro.Tests
         {
             using (var host = new HostRun())
             {
-                Seed(host, AfterTutorial.Replace(@"""HasSeenGameModesPopup"": true", @"""HasSeenGameModesPopup"": false"));
+                Seed(host, AfterTutorial.Replace(@"""HasSeenGameModesPopup"": true", @"""HasSeenGameModesPopup"": false"), MinerLift);
                 var run = host.Run("wait 8; " + DebugKeys + "tap StartGameButton; wait 2; look; tap PopupBackButton; wait 2; " +
                                    "tap TowermodeButton; wait 3; tap Gold Mine; wait 1; tap PlayButton; wait 12; " +
                                    "key UpArrow down; wait 0.7; key UpArrow up; wait 2.5; key DownArrow down; wait 0.3; key DownArrow up; wait 2.5; " +
-                                   Sweep(3, 8) + "wait 120; look");
+                                   Sweep(3, 8) + "tap BackButton; wait 150; look");
 
+                File.WriteAllText("/tmp/j3test.out", run);
                 Assert.Contains("screens: SelectionPanel, GameModesIntroPopup", Look(run, 1));
                 Assert.Contains("[screen] TowerStageSelectionPanel, HUDPanel", run);
                 // The arrow keys took the lift up a floor, where it docked.
@@ -121,8 +126,8 @@ namespace Valdaro.Tests
                 Assert.Contains("[Haptics stand-in] Impact", keys);
                 Assert.Contains("Progression Complete Gold Mine:1", run);
                 Assert.Matches(@"Progression changed to \d+", run);
-                // Passengers left waiting lose their patience and die until the lives are gone; the floor
-                // reached is a new record.
+                // Passengers left waiting lose their patience and die until the lives are gone; the floors
+                // reached are a new record (the tenth floor is announced at once).
                 Assert.Contains("HandleGameOver", run);
                 Assert.Contains("[screen] NewFloorRecordPanel", run);
                 var stats = Save(host, "stats.ld");

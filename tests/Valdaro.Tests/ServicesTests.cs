@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -32,8 +31,20 @@ namespace Valdaro.Tests
             ""UnlockedPassengerVariations"": [""Normal"", ""Heavy""],
             ""SeenPickups"": [""Coins"", ""ColorSwap"", ""GiftBox"", ""Inverted"", ""Lives"", ""Speed"", ""Time""] }";
 
+        /// <summary>A player who finished the tutorial (Gold Mine is next).</summary>
+        private const string GoldMineNext = @"{ ""HasCompletedTutorial"": true, ""HasSeenGameModesPopup"": true,
+            ""CompletedStages"": [""Tutorial""], ""UnlockedStages"": [""Tutorial"", ""Gold Mine""],
+            ""UnlockedPassengerTypes"": [{""ColorId"": ""Blue"", ""TypeId"": ""Normal""}, {""ColorId"": ""Green"", ""TypeId"": ""Normal""}],
+            ""UnlockedPassengerVariations"": [""Normal""], ""SeenPickups"": [""Coins"", ""ColorSwap"", ""GiftBox"", ""Inverted"", ""Lives"", ""Speed"", ""Time""] }";
+
         private const string ToEndless = "tap SettingsButton; wait 2; tap EnableEndlessButton; tap BackButton; wait 2; " +
                                          "tap StartGameButton; wait 1; tap EndlessmodeButton; wait 5; tap PopupBackButton";
+
+        /// <summary>Into Gold Mine with the game's debug key for completing objectives (the S key) turned on.</summary>
+        private const string ToGoldMine = "tap SettingsButton; wait 2; tap EnableObjectiveCompleteButton; tap BackButton; wait 2; " +
+                                          "tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap Gold Mine; wait 1; tap PlayButton; wait 6";
+
+        private const string CompleteObjective = "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; key S down; wait 0.2; key S up; wait 6";
 
         private static void Seed(HostRun host, string stats = SubwayNext, int sessions = 0, bool pushAccepted = false)
         {
@@ -54,7 +65,7 @@ namespace Valdaro.Tests
         private static string PlayTowerStage(string stage, int objectives) =>
             "tap SettingsButton; wait 2; tap EnableObjectiveCompleteButton; tap BackButton; wait 2; " +
             $"tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap {stage}; wait 1; tap PlayButton; wait 6; " +
-            string.Concat(Enumerable.Repeat("tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; key S down; wait 0.2; key S up; wait 6; ", objectives)) +
+            string.Concat(Enumerable.Repeat(CompleteObjective + "; ", objectives)) +
             "wait 8; press UpButton; wait 8; release UpButton; wait 2; tapworld 0 5; wait 5";
 
         [Fact]
@@ -104,33 +115,14 @@ namespace Valdaro.Tests
                 Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": false", File.ReadAllText(Path.Combine(host.DataPath, "notifications_rateApp.json")));
             }
         }
-    }
-    /// <summary>
-    /// J18-J20, J22, J24 from the start.
-    /// </summary>
-    public class ServicesStartTests
-    {
-        private static HostRun Seeded(bool pushAccepted = false)
-        {
-            var host = new HostRun();
-            Directory.CreateDirectory(Path.Combine(host.DataPath, "Debug"));
-            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "stats.ld"), @"{ ""HasCompletedTutorial"": true, ""HasSeenGameModesPopup"": true,
-                ""CompletedStages"": [""Tutorial""], ""UnlockedStages"": [""Tutorial"", ""Gold Mine""],
-                ""UnlockedPassengerTypes"": [{""ColorId"": ""Blue"", ""TypeId"": ""Normal""}, {""ColorId"": ""Green"", ""TypeId"": ""Normal""}],
-                ""UnlockedPassengerVariations"": [""Normal""], ""SeenPickups"": [""Coins"", ""ColorSwap"", ""GiftBox"", ""Inverted"", ""Lives"", ""Speed"", ""Time""] }");
-            if (pushAccepted)
-                File.WriteAllText(Path.Combine(host.DataPath, "playerprefs.json"), "{ \"OneSignalStandIn.Permission\": 2 }");
-            return host;
-        }
-
-        private static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
 
         [Fact]
         public void LocalNotificationsAreCancelledAndScheduledAgainOnReturnAndTheStatisticsKept()
         {
-            using (var host = Seeded(pushAccepted: true))
+            using (var host = new HostRun())
             {
-                var run = host.Run("wait 4; focus off; wait 1; focus on; wait 1; focus off; wait 1; focus on; wait 1");
+                Seed(host, GoldMineNext, pushAccepted: true);
+                var run = host.Run("wait 4; focus off; wait 1; focus on; wait 10; focus off; wait 1; focus on; wait 10");
 
                 // Push is accepted on this device: the progress tag goes to OneSignal once it is ready.
                 Assert.Contains("[OneSignal stand-in] Tag TutorialDone = ", run);
@@ -155,8 +147,9 @@ namespace Valdaro.Tests
         [Fact]
         public void SettingsLanguageAndToolsAreSavedAndAppliedOnTheNextStart()
         {
-            using (var host = Seeded())
+            using (var host = new HostRun())
             {
+                Seed(host, GoldMineNext);
                 var first = host.Run("wait 4; tap SettingsButton; wait 2; tap MusicToggle; tap LeftHandToggle; " +
                                      "slide SpeedFactorSlider 1.5; slide EndlessFloorsSlider 7; tap UnlockLiftsButton; tap AddCoinsButton; tap LevelToggle; wait 10; " +
                                      "tap LanguageSelectionButton; wait 1; look; tap Swedish; tap PopupBackButton; wait 1; " +
@@ -185,16 +178,13 @@ namespace Valdaro.Tests
                 Assert.Contains("\"Balance\": 200,", host.ReadSave("ucs.ld"));
             }
         }
-        private const string ToGoldMine = "tap SettingsButton; wait 2; tap EnableObjectiveCompleteButton; tap BackButton; wait 2; " +
-                                          "tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap Gold Mine; wait 1; tap PlayButton; wait 6";
-
-        private const string CompleteObjective = "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; key S down; wait 0.2; key S up; wait 6";
 
         [Fact]
         public void MenuAndStageMusicClipsAndStingersPlayUntilTheSettingsMuteThem()
         {
-            using (var host = Seeded())
+            using (var host = new HostRun())
             {
+                Seed(host, GoldMineNext);
                 var run = host.Run("wait 5; " + ToGoldMine + "; " + CompleteObjective + "; " +
                                    "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; tap PauseButton; wait 1; tap MusicToggle; tap SfxToggle; " +
                                    "tap BackButton; wait 4; key S down; wait 0.2; key S up; wait 6; " + CompleteObjective + "; wait 16; look");
@@ -215,8 +205,9 @@ namespace Valdaro.Tests
         [Fact]
         public void ProgressionResourceAndDesignEventsCarryTheGamesValues()
         {
-            using (var host = Seeded())
+            using (var host = new HostRun())
             {
+                Seed(host, GoldMineNext);
                 var run = host.Run("wait 5; tap UpgradeSpeedButton; wait 2; " + ToGoldMine + "; " + CompleteObjective + "; " +
                                    "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; tap PauseButton; wait 1; tap MenuButton; wait 1; tap PopupSubmitButton; wait 3");
 
@@ -234,8 +225,9 @@ namespace Valdaro.Tests
         [Fact]
         public void BotPlaysTheStageByItselfAndTheTestLoopRunsItsScenario()
         {
-            using (var host = Seeded())
+            using (var host = new HostRun())
             {
+                Seed(host, GoldMineNext);
                 var settings = new Dictionary<string, string> { ["VALDARO_BOT"] = "1", ["VALDARO_TEST_LAB_SCENARIO"] = "1" };
                 var run = host.Run("wait 5; tap StartGameButton; wait 1; tap TowermodeButton; wait 2; tap Gold Mine; wait 1; tap PlayButton; " +
                                    string.Concat(Enumerable.Repeat("wait 2; tap PopupBackButton; tap HideObjectiveWindowButton; ", 40)), settings);

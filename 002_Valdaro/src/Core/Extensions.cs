@@ -252,36 +252,31 @@ namespace Valdaro.Core {
             // The encrypter is fetched on the calling thread before handing work to the thread
             // pool.
             if (encrypt) encrypter = Encrypter.GetEncrypter();
-            ThreadPool.QueueUserWorkItem((o) => {
-                WriteAsync(file, data, encrypter);
-            });
+            // The data is serialized here, where the game does not change it meanwhile; the writes then
+            // run on the thread pool one after the other, in the order they were asked for.
+            var json = JsonConvert.SerializeObject(data, new JsonSerializerSettings { Formatting = Formatting.Indented });
+            lock (WriteLock) {
+                _writes = _writes.ContinueWith(t => WriteAsync(file, json, encrypter), System.Threading.Tasks.TaskScheduler.Default);
+            }
         }
 
-        private static void WriteAsync(FileInfo file, object data, Encrypter encrypter) {
-            // Busy-waits in 200 ms steps until no other write is in progress. The flag is a plain
-            // bool, so two queued writes can both pass the check before either sets it.
-            while (_isWritingAsync) { Thread.Sleep(200); }
+        private static void WriteAsync(FileInfo file, string json, Encrypter encrypter) {
             try {
-                _isWritingAsync = true;
                 if (!file.Directory.Exists) file.Directory.Create();
-                var settings = new JsonSerializerSettings { Formatting = Formatting.Indented };
-                var json = JsonConvert.SerializeObject(data, settings);
                 if (encrypter != null) {
                     var encrypted = encrypter.EncryptToString(json);
                     File.WriteAllText(file.FullName, encrypted);
                 } else {
                     File.WriteAllText(file.FullName, json);
                 }
-            } catch (System.Exception) {
-                // Clears the flag before rethrowing so later writes are not blocked forever; the
-                // exception is raised on a pool thread, not to the caller of WriteData.
-                _isWritingAsync = false;
-                throw;
+            } catch (System.Exception e) {
+                // Raised on a pool thread, not to the caller of WriteData: logged there.
+                Debug.LogError($"Failed to write file {file.Name} with the following error: {e.Message}");
             }
-            _isWritingAsync = false;
         }
 
-        private static bool _isWritingAsync = false;
+        private static readonly object WriteLock = new object();
+        private static System.Threading.Tasks.Task _writes = System.Threading.Tasks.Task.CompletedTask;
 
         /// <summary>
         /// Performs a series of tasks to deserialize or create and initialize a C# object.
