@@ -3,11 +3,8 @@ using UnityEngine;
 
 public static class AppLovin
 {
-    public static bool IsInitialized { get; private set; }
-
     public static void InitializeSdk()
     {
-        IsInitialized = true;
         Debug.Log("[AppLovin stand-in] SDK initialized");
     }
 }

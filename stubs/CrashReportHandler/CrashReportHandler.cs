@@ -12,13 +12,5 @@ namespace UnityEngine.CrashReportHandler
         {
             Metadata[key] = value;
         }
-
-        /// <summary>
-        /// For tests: the value last set for the key, or null.
-        /// </summary>
-        public static string GetUserMetadata(string key)
-        {
-            return Metadata.TryGetValue(key, out var value) ? value : null;
-        }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for DG.Tweening.Core.Easing.EaseManager (DOTween): the standard easing formulas
 // (Sine, Quad, Cubic, Quart, Quint, Expo, Circ, Back, Elastic, Bounce).
 using System;
-using DG.Tweening;
 
 namespace DG.Tweening.Core.Easing
 {

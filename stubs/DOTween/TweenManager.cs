@@ -3,7 +3,6 @@
 // tweens that ignore time scale).
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine;
 
 namespace DG.Tweening.Core

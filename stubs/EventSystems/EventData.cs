@@ -1,17 +1,12 @@
 // Stand-in for UnityEngine.EventSystems.BaseEventData and PointerEventData (Unity UI): what a pointer
 // event carries (screen position, the object under the pointer).
-using UnityEngine;
-
 namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            EventSystem = eventSystem;
         }
-
-        internal EventSystem EventSystem { get; }
     }
 
     public class PointerEventData : BaseEventData

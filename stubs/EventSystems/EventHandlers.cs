@@ -1,48 +1,9 @@
-// Stand-in for the pointer handler interfaces of UnityEngine.EventSystems (Unity UI): the host sends its
-// taps, presses and drags through them.
+// Stand-in for the pointer click handler interface of UnityEngine.EventSystems (Unity UI): the host sends
+// its taps through it.
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IPointerEnterHandler : IEventSystemHandler
-    {
-        void OnPointerEnter(PointerEventData eventData);
-    }
-
-    public interface IPointerExitHandler : IEventSystemHandler
-    {
-        void OnPointerExit(PointerEventData eventData);
-    }
-
-    public interface IPointerDownHandler : IEventSystemHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
-    public interface IPointerUpHandler : IEventSystemHandler
-    {
-        void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
-    }
-
-    public interface IBeginDragHandler : IEventSystemHandler
-    {
-        void OnBeginDrag(PointerEventData eventData);
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IEndDragHandler : IEventSystemHandler
-    {
-        void OnEndDrag(PointerEventData eventData);
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.EventSystems.EventSystem (Unity UI): the current event system, its drag
 // threshold and the selected object.
-using UnityEngine;
-
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
@@ -17,8 +16,7 @@ namespace UnityEngine.EventSystems
         PointerClick = 4
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler,
-        IPointerUpHandler, IPointerClickHandler
+    public class EventTrigger : MonoBehaviour
     {
         public class TriggerEvent : UnityEvent<BaseEventData>
         {
@@ -51,14 +49,8 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
-
-        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
-
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
 
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
     }
 }

@@ -1,8 +1,5 @@
 // Stand-in for UnityEngine.UI.Extensions.UICircle (Unity UI Extensions): a circle graphic whose fill
 // percentage (0-100) is kept as state; nothing is drawn.
-using UnityEngine;
-using UnityEngine.UI;
-
 namespace UnityEngine.UI.Extensions
 {
     public class UICircle : MaskableGraphic

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI.Button (Unity UI): holds state and raises onClick when clicked while
 // active and interactable; no drawing.
-using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 

@@ -1,14 +1,11 @@
 // Stand-in for UnityEngine.Canvas and RenderMode (Unity UI module): render mode, camera and scale
 // factor as state; nothing is drawn.
-using UnityEngine;
-
 namespace UnityEngine
 {
     public enum RenderMode
     {
         ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
+        ScreenSpaceCamera = 1
     }
 
     public class Canvas : Behaviour

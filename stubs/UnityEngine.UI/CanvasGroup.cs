@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.CanvasGroup (Unity UI module): alpha, interactable and blocksRaycasts as
 // state; a group that is not interactable blocks the Selectables under it.
-using UnityEngine;
-
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.UI.CanvasScaler (Unity UI): scales with the screen size against its reference
 // resolution and writes the result into its Canvas's scaleFactor each frame.
 using Newtonsoft.Json;
-using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

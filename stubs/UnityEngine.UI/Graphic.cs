@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI): colour, raycast target and the
 // dirty-layout callbacks as state; nothing is drawn.
 using System;
-using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 

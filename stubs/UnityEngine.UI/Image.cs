@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.UI.Image (Unity UI): sprite and fill amount as state; nothing is drawn.
-using UnityEngine;
-
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic

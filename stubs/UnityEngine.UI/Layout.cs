@@ -1,7 +1,6 @@
 // Stand-in for the layout components of UnityEngine.UI (Unity UI): LayoutElement, LayoutGroup,
 // HorizontalOrVerticalLayoutGroup, HorizontalLayoutGroup and ContentSizeFitter hold their settings;
 // no layout is computed.
-using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.RectTransformUtility (Unity UI module): PixelAdjustRect gives the rect of a
 // RectTransform; canvases here are not pixel-perfect, so nothing is snapped.
-using UnityEngine;
-
 namespace UnityEngine
 {
     public static class RectTransformUtility

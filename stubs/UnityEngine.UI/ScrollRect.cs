@@ -2,12 +2,11 @@
 // moves it by the pointer's travel over the part of the content that does not fit the viewport.
 // No layout: the content is not moved on screen.
 using Newtonsoft.Json;
-using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour
     {
         // Data sets these under Unity's names.
         [SerializeField, JsonProperty("content")] private RectTransform _content;

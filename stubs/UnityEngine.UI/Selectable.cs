@@ -2,7 +2,6 @@
 // (together with the CanvasGroups above it) decides whether a tap gets through; pressing selects the
 // object in the EventSystem.
 using System;
-using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -20,7 +19,7 @@ namespace UnityEngine.UI
         public Sprite pressedSprite { get; set; }
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler
+    public class Selectable : UIBehaviour
     {
         [SerializeField] private bool _interactable = true;
         [SerializeField] private Image _image;

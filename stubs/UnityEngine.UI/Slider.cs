@@ -2,7 +2,6 @@
 // onValueChanged (its Inspector-wired calls too); nothing is drawn.
 using System;
 using Newtonsoft.Json;
-using UnityEngine;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI.Toggle (Unity UI): isOn with onValueChanged; a click flips it; in a
 // ToggleGroup, turning one on turns the others off.
-using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 

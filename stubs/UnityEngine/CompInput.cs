@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Space = 32,
         Alpha0 = 48,

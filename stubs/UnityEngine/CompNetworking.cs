@@ -18,22 +18,13 @@ namespace UnityEngine.Networking
 {
     public interface IMultipartFormSection
     {
-        string sectionName { get; }
-
-        byte[] sectionData { get; }
     }
 
     public class MultipartFormDataSection : IMultipartFormSection
     {
         public MultipartFormDataSection(string name, string data)
         {
-            sectionName = name;
-            sectionData = Encoding.UTF8.GetBytes(data ?? string.Empty);
         }
-
-        public string sectionName { get; }
-
-        public byte[] sectionData { get; }
     }
 
     public class UploadHandler : IDisposable
@@ -442,7 +433,7 @@ namespace UnityEngine
     }
 
     /// <summary>The older web request, yielded on in a coroutine until it is done; sent at once.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private readonly UnityWebRequest _request;
 
@@ -462,10 +453,5 @@ namespace UnityEngine
 
         /// <summary>The body received (also for an HTTP error); empty before the response or when none came.</summary>
         public byte[] bytes => _request.downloadHandler?.data ?? new byte[0];
-
-        public void Dispose()
-        {
-            _request.Dispose();
-        }
     }
 }

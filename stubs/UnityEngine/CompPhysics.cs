@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine physics: LayerMask (built-in layer names; the host may name the project's own
-// layers with LayerMask.SetLayerName), Ray, RaycastHit, Collider/BoxCollider and Physics.Raycast (a ray
-// against the world boxes of the active colliders), and a Rigidbody2D that turns its object about the z axis
+// Stand-in for UnityEngine physics: LayerMask (built-in layer names), Ray, RaycastHit, Collider and
+// Physics.Raycast (a ray against the world boxes of the active colliders), and a Rigidbody2D that turns its object about the z axis
 // by its angular velocity each frame, with angular drag, torque and sleeping. The one collision simulated is
 // a turning body's own CircleCollider2D sweeping past another one (a wheel's peg past a needle): an
 // inelastic knock that raises OnCollisionEnter2D on the body's object.
@@ -31,12 +30,6 @@ namespace UnityEngine
         public static int NameToLayer(string layerName)
         {
             return Array.IndexOf(LayerNames, layerName);
-        }
-
-        /// <summary>The host's hook: names one of the project's own layers (8 to 31).</summary>
-        public static void SetLayerName(int layer, string layerName)
-        {
-            LayerNames[layer] = layerName;
         }
 
         private static string[] CreateLayerNames()
@@ -99,10 +92,6 @@ namespace UnityEngine
                 return result;
             }
         }
-    }
-
-    public class BoxCollider : Collider
-    {
     }
 
     public static class Physics

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: the engine finds a MonoBehaviour's
 // messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy ...) by reflection and runs
-// its coroutines and invokes each frame.
+// its coroutines each frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,12 +22,6 @@ namespace UnityEngine
         {
             get => _gameObject?.name;
             set => _gameObject.name = value;
-        }
-
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
         }
 
         public bool CompareTag(string t) => _gameObject.CompareTag(t);
@@ -70,7 +64,6 @@ namespace UnityEngine
         [NonSerialized] internal bool Started;
         [NonSerialized] internal bool EnabledCalled;
         [NonSerialized] internal readonly List<Coroutine> Coroutines = new List<Coroutine>();
-        [NonSerialized] internal readonly List<Engine.Invocation> Invocations = new List<Engine.Invocation>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -82,12 +75,6 @@ namespace UnityEngine
             return c;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var method = Engine.FindMessage(GetType(), methodName);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null)
@@ -96,32 +83,11 @@ namespace UnityEngine
             Coroutines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Coroutines.Where(c => c.Routine == routine).ToList())
-                StopCoroutine(c);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in Coroutines.ToList())
                 c.Stop();
             Coroutines.Clear();
         }
-
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Invocations.Add(new Engine.Invocation { Method = methodName, Due = Time.time + time, Repeat = repeatRate });
-        }
-
-        public void CancelInvoke() => Invocations.Clear();
-
-        public void CancelInvoke(string methodName) => Invocations.RemoveAll(i => i.Method == methodName);
-
-        public bool IsInvoking(string methodName) => Invocations.Any(i => i.Method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

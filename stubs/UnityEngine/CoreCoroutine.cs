@@ -20,11 +20,8 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
-            Routine = routine;
             _stack.Push(routine);
         }
-
-        internal IEnumerator Routine { get; }
 
         internal bool Done { get; private set; }
 
@@ -125,28 +122,13 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> _completed;
-
         public bool isDone { get; private set; }
 
         public float progress => isDone ? 1f : 0f;
 
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                    value(this);
-                else
-                    _completed += value;
-            }
-            remove => _completed -= value;
-        }
-
         internal void Complete()
         {
             isDone = true;
-            _completed?.Invoke(this);
         }
     }
 }

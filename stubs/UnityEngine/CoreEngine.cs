@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's runtime: the registry of GameObjects, the MonoBehaviour messages found by
-// reflection (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines and invokes
-// run each frame, Instantiate's tree clone and Destroy at the end of the frame.
+// reflection (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines run
+// each frame, Instantiate's tree clone and Destroy at the end of the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,13 +12,6 @@ namespace UnityEngine
 {
     internal static class Engine
     {
-        internal sealed class Invocation
-        {
-            public string Method;
-            public float Due;
-            public float Repeat;
-        }
-
         private static readonly List<GameObject> All = new List<GameObject>();
         private static readonly List<Action> NextFrameActions = new List<Action>();
         private static readonly List<Tuple<float, Object>> DestroyQueue = new List<Tuple<float, Object>>();
@@ -252,7 +245,6 @@ namespace UnityEngine
                 if (mb.Started && mb.isActiveAndEnabled)
                     Send(mb, "Update");
 
-            RunInvocations();
             RunCoroutines(false);
 
             foreach (var mb in LiveBehaviours())
@@ -278,25 +270,6 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Debug.LogException(e);
-            }
-        }
-
-        private static void RunInvocations()
-        {
-            foreach (var go in All.Where(g => !g.IsDestroyed && g.activeInHierarchy && Live(g)).ToList())
-            {
-                foreach (var mb in go.Components.OfType<MonoBehaviour>().Where(m => m.Invocations.Count > 0).ToList())
-                {
-                    foreach (var inv in mb.Invocations.Where(i => i.Due <= Time.time).ToList())
-                    {
-                        if (inv.Repeat > 0f)
-                            inv.Due += inv.Repeat;
-                        else
-                            mb.Invocations.Remove(inv);
-                        if (!mb.IsDestroyed)
-                            Send(mb, inv.Method);
-                    }
-                }
             }
         }
 

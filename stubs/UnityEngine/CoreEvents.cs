@@ -33,8 +33,6 @@ namespace UnityEngine.Events
     {
         public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        public abstract void RemoveAllListeners();
-
         protected void InvokePersistent(params object[] args)
         {
             foreach (var call in m_PersistentCalls.Where(c => c.target != null))
@@ -66,9 +64,7 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-
-        public override void RemoveAllListeners() => _listeners.Clear();
+        public void RemoveAllListeners() => _listeners.Clear();
 
         public void Invoke()
         {
@@ -83,10 +79,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
-
-        public override void RemoveAllListeners() => _listeners.Clear();
 
         public void Invoke(T0 arg0)
         {

@@ -12,10 +12,6 @@ namespace UnityEngine
         [NonSerialized] internal int SceneHandle;
         [NonSerialized] private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, Engine.CurrentSceneHandle)
         {
         }
@@ -111,23 +107,5 @@ namespace UnityEngine
             foreach (var child in go.transform.Children.ToList())
                 Collect(child.gameObject, includeInactive, result);
         }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                var parts = name.Trim('/').Split('/');
-                foreach (var root in Engine.FindAll(typeof(GameObject), false).Cast<GameObject>().Where(g => g.transform.parent == null && g.name == parts[0]))
-                {
-                    var found = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                    if (found != null && found.gameObject.activeInHierarchy)
-                        return found.gameObject;
-                }
-                return null;
-            }
-            return Engine.FindAll(typeof(GameObject), false).Cast<GameObject>().FirstOrDefault(g => g.name == name);
-        }
-
-        public static GameObject FindWithTag(string tag) => Engine.FindAll(typeof(GameObject), false).Cast<GameObject>().FirstOrDefault(g => g.tag == tag);
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Object: names, instance ids, Instantiate (tree clone), Destroy at the end of
 // the frame, FindObjectOfType(s) over the loaded scenes; a destroyed Object compares equal to null.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -87,9 +86,5 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll(typeof(T), false).Cast<T>().ToArray();
-
-        public static Object FindObjectOfType(Type type) => Engine.FindAll(type, false).FirstOrDefault();
-
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindAll(type, false).ToArray();
     }
 }

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -58,19 +57,13 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(LogType.Log, message?.ToString());
 
-        public static void Log(object message, Object context) => Log(message);
-
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString());
 
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 
         public static void LogError(object message) => Write(LogType.Error, message?.ToString());
-
-        public static void LogError(object message, Object context) => LogError(message);
 
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
@@ -88,9 +81,8 @@ namespace UnityEngine
 
     public enum NetworkReachability
     {
-        NotReachable,
-        ReachableViaCarrierDataNetwork,
-        ReachableViaLocalAreaNetwork
+        NotReachable = 0,
+        ReachableViaLocalAreaNetwork = 2
     }
 
     public enum SystemLanguage
@@ -100,10 +92,8 @@ namespace UnityEngine
 
     public enum ThreadPriority
     {
-        Low,
-        BelowNormal,
-        Normal,
-        High
+        Low = 0,
+        Normal = 2
     }
 
     public static class Application
@@ -150,11 +140,8 @@ namespace UnityEngine
 
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
-        public static readonly List<string> OpenedUrls = new List<string>();
-
         public static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             Debug.Log("Application.OpenURL " + url);
         }
 
@@ -184,8 +171,6 @@ namespace UnityEngine
                 return _values;
             }
         }
-
-        internal static void Reload() => _values = null;
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : defaultValue;
 

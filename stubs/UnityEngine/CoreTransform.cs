@@ -40,12 +40,6 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public Vector3 right => rotation * Vector3.right;
@@ -156,12 +150,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
@@ -177,11 +165,6 @@ namespace UnityEngine
         }
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
 
         public void ForceUpdateRectTransforms()
         {

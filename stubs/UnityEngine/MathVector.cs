@@ -29,17 +29,7 @@ namespace UnityEngine
             return new Vector2(a.x - b.x, a.y - b.y);
         }
 
-        public static Vector2 operator -(Vector2 a)
-        {
-            return new Vector2(-a.x, -a.y);
-        }
-
         public static Vector2 operator *(Vector2 a, float d)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static Vector2 operator *(float d, Vector2 a)
         {
             return new Vector2(a.x * d, a.y * d);
         }
@@ -47,19 +37,6 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d)
         {
             return new Vector2(a.x / d, a.y / d);
-        }
-
-        // Equal when the difference is negligible, as Unity compares vectors.
-        public static bool operator ==(Vector2 a, Vector2 b)
-        {
-            var dx = a.x - b.x;
-            var dy = a.y - b.y;
-            return dx * dx + dy * dy < 9.99999944E-11f;
-        }
-
-        public static bool operator !=(Vector2 a, Vector2 b)
-        {
-            return !(a == b);
         }
 
         public static implicit operator Vector3(Vector2 v)

@@ -17,7 +17,6 @@ namespace UnityEngine.Purchasing
         private static readonly HashSet<string> PaidIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         private readonly IStoreListener _listener;
-        private readonly HashSet<Product> _pending = new HashSet<Product>();
 
         internal StandInStoreController(IStoreListener listener, IEnumerable<ProductDefinition> definitions)
         {
@@ -74,7 +73,6 @@ namespace UnityEngine.Purchasing
 
         public void ConfirmPendingPurchase(Product product)
         {
-            _pending.Remove(product);
             Debug.Log($"[Store stand-in] Purchase of {product.definition.id} confirmed");
         }
 
@@ -104,11 +102,7 @@ namespace UnityEngine.Purchasing
         private void Deliver(Product product)
         {
             product.receipt = CreateReceipt(product);
-            var result = _listener.ProcessPurchase(new PurchaseEventArgs(product));
-            if (result == PurchaseProcessingResult.Pending)
-            {
-                _pending.Add(product);
-            }
+            _listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 
         private static bool IsPaid(Product product)

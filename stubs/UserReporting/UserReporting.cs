@@ -18,13 +18,6 @@ namespace Unity.Cloud.UserReporting.Client
 
     public class UserReportingClient
     {
-        internal UserReportingClient(UserReportingClientConfiguration configuration)
-        {
-            Configuration = configuration;
-        }
-
-        public UserReportingClientConfiguration Configuration { get; }
-
         public void LogEvent(UserReportEventLevel level, string message)
         {
             UnityEngine.Debug.Log($"[User reporting stand-in] {level}: {message}");
@@ -47,7 +40,7 @@ namespace Unity.Cloud.UserReporting.Plugin
 
         public static void Configure(UserReportingClientConfiguration configuration)
         {
-            CurrentClient = new UserReportingClient(configuration);
+            CurrentClient = new UserReportingClient();
         }
     }
 }

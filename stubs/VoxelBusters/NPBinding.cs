@@ -19,15 +19,12 @@ public static class NPBinding
 namespace VoxelBusters.NativePlugins
 {
     /// <summary>
-    /// Native popover placement; there is no screen here, so it only remembers that it was asked.
+    /// Native popover placement; there is no screen here, so there is nothing to place.
     /// </summary>
     public class NativeUI
     {
-        public bool PopoverAtLastTouch { get; private set; }
-
         public void SetPopoverPointAtLastTouchPosition()
         {
-            PopoverAtLastTouch = true;
         }
     }
 }
