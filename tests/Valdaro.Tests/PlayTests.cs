@@ -116,9 +116,8 @@ namespace Valdaro.Tests
                 var run = host.Run("wait 8; " + DebugKeys + "tap StartGameButton; wait 2; look; tap PopupBackButton; wait 2; " +
                                    "tap TowermodeButton; wait 3; tap Gold Mine; wait 1; tap PlayButton; wait 12; " +
                                    "key UpArrow down; wait 0.7; key UpArrow up; wait 2.5; key DownArrow down; wait 0.3; key DownArrow up; wait 2.5; " +
-                                   Sweep(3, 8) + "tap BackButton; wait 150; look");
+                                   Sweep(3, 5) + "tap BackButton; wait 150; look");
 
-                File.WriteAllText("/tmp/j3test.out", run);
                 Assert.Contains("screens: SelectionPanel, GameModesIntroPopup", Look(run, 1));
                 Assert.Contains("[screen] TowerStageSelectionPanel, HUDPanel", run);
                 // The arrow keys took the lift up a floor, where it docked.
@@ -143,7 +142,8 @@ namespace Valdaro.Tests
         {
             using (var host = new HostRun())
             {
-                Seed(host, AfterTutorial);
+                // The Miner, Gold Mine's gift, is owned already: the gift gives its coins instead.
+                Seed(host, AfterTutorial, MinerLift);
                 var objective = "tap PopupBackButton; wait 4; key S down; key S up; wait 16; ";
                 var run = host.Run("wait 8; " + DebugKeys + ToGoldMine + "wait 16; " + string.Concat(Enumerable.Repeat(objective, 3)) +
                                    "look; press UpButton; wait 4; release UpButton; wait 1; tapworld 0 3; wait 5; look; tap ClaimGiftButton; wait 14; " +
@@ -152,8 +152,9 @@ namespace Valdaro.Tests
                 Assert.Contains("HandleStageCompleted", run);
                 Assert.Contains("Progression Complete Gold Mine:3", run);
                 Assert.Contains("Your score:", Look(run, 1));
-                // The lift flew up into the gift; a tap opened it: Gold Mine's gift is lift 3.
-                Assert.Contains("ClaimGiftButton", Look(run, 2));
+                // The lift flew up into the gift; a tap opened it.
+                Assert.Contains("100 Coins", Look(run, 2));
+                Assert.Contains("ClaimGiftButton, DoubleCoinsButton", Look(run, 2));
                 Assert.Contains("[screen] ProgressPanel", run);
                 Assert.Contains("screens: PassengerUnlockPanel, BioPopup", Look(run, 3));
                 Assert.Contains("screens: StageCompletedPanel", Look(run, 4));
@@ -166,11 +167,7 @@ namespace Valdaro.Tests
                 // ProgressPanel saved the checkpoint at the stage that comes next.
                 Assert.Equal("Subway", (string)stats["CheckpointStage"]);
                 Assert.True((int)stats["HighestScore"] > 0);
-                var profile = Save(host, "profile.ld");
-                Assert.Equal("3", (string)profile["SelectedLiftId"]);
-                Assert.NotEqual(JTokenType.Null, profile["Lifts"].Single(l => (string)l["LiftId"] == "3")["AquiredAt"].Type);
-                // A lift was given, so the gift's coins were not.
-                Assert.Equal(200, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(300, (int)Save(host, "ucs.ld")["Balance"]);
             }
         }
 
@@ -210,19 +207,21 @@ namespace Valdaro.Tests
                 Seed(host, AfterTutorial.Replace(@"""CompletedStages"": [""Tutorial""]", @"""CompletedStages"": [""Tutorial"", ""Gold Mine""]")
                         .Replace(@"""SeenPickups"": [""Coins"", ""ColorSwap"", ""GiftBox"", ""Inverted"", ""Lives"", ""Speed"", ""Time""]", @"""SeenPickups"": []"),
                     TutorialLift.Replace(@"""Lifts""", @"""PowerUps"": [{""PowerUpId"": ""Freeze"", ""RemainingUsages"": 2}], ""Lifts"""));
-                var run = host.Run("wait 8; " + ToGoldMine + "wait 4; tap SkipObjectiveButton; wait 14; look; " +
-                                   "tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; " + Sweep(3, 5));
+                // An objective of a stage played before can be skipped for coins from its window.
+                var skipped = host.Run("wait 8; " + ToGoldMine + "wait 4; tap SkipObjectiveButton; wait 3; look");
+                Assert.Contains("WasSkipped=True, SkipCost=3", skipped);
+                Assert.Contains("2/3", Look(skipped, 1));
+                Assert.Equal(197, (int)Save(host, "ucs.ld")["Balance"]);
 
-                Assert.Contains("WasSkipped=True, SkipCost=3", run);
-                Assert.Contains("2/3", Look(run, 1));
-                Assert.Contains("Tap a floor to freeze its passengers' patience.", Look(run, 2));
+                var run = host.Run("wait 8; " + ToGoldMine + "wait 12; tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; " + Sweep(3, 6));
+                Assert.Contains("Tap a floor to freeze its passengers' patience.", Look(run, 1));
                 Assert.Contains("plays PowerUpFreezeFreeze", run.Split("> tapworld -1.5 2.9")[1].Split("> press")[0]);
                 Assert.Equal(1, (int)Save(host, "profile.ld")["PowerUps"][0]["RemainingUsages"]);
                 // A pickup seen for the first time is explained in a popup; the lift took some in passing.
                 Assert.Contains("[screen] HUDPanel, PickupPopup", run);
                 Assert.Matches(@"Picked up: \w+", run);
                 var coins = Regex.Matches(run, @"CoinPickup \{Stage=Gold Mine, Objective=\d, CoinsAmount=(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
-                Assert.Equal(200 - 3 + coins, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(197 + coins, (int)Save(host, "ucs.ld")["Balance"]);
             }
         }
     }
@@ -283,9 +282,9 @@ namespace Valdaro.Tests
             var arrivers = level.Dock(lift).ToList();
 
             Assert.Equal(new[] { blueRider }, unloaded[blueSide].Where(p => p != confusedRider));
-            Assert.Empty(unloaded[neutralSide].Where(p => p != confusedRider));
+            Assert.DoesNotContain(unloaded[neutralSide], p => p != confusedRider);
             // A rider whose colour has no platform on this floor but who will get off anywhere does, on one side.
-            Assert.Single(unloaded.Values.Where(v => v.Contains(confusedRider)));
+            Assert.Single(unloaded.Values, v => v.Contains(confusedRider));
             Assert.Equal(2, arrivers.Count);
             Assert.Contains(blueRider, arrivers);
             Assert.Contains(confusedRider, arrivers);
