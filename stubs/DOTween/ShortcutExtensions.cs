@@ -52,68 +52,40 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Shortcuts.Float(target, () => target.position.x, x =>
-            {
-                Vector3 p = target.position;
-                p.x = x;
-                target.position = p;
-            }, endValue, duration, snapping);
-        }
+        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) => Axis(target, false, 0, endValue, duration, snapping);
 
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Shortcuts.Float(target, () => target.position.y, y =>
-            {
-                Vector3 p = target.position;
-                p.y = y;
-                target.position = p;
-            }, endValue, duration, snapping);
-        }
+        public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) => Axis(target, false, 1, endValue, duration, snapping);
 
-        public static Tweener DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Shortcuts.Float(target, () => target.position.z, z =>
-            {
-                Vector3 p = target.position;
-                p.z = z;
-                target.position = p;
-            }, endValue, duration, snapping);
-        }
+        public static Tweener DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false) => Axis(target, false, 2, endValue, duration, snapping);
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return Shortcuts.Vector3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, snapping);
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Shortcuts.Float(target, () => target.localPosition.x, x =>
-            {
-                Vector3 p = target.localPosition;
-                p.x = x;
-                target.localPosition = p;
-            }, endValue, duration, snapping);
-        }
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) => Axis(target, true, 0, endValue, duration, snapping);
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Shortcuts.Float(target, () => target.localPosition.y, y =>
-            {
-                Vector3 p = target.localPosition;
-                p.y = y;
-                target.localPosition = p;
-            }, endValue, duration, snapping);
-        }
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) => Axis(target, true, 1, endValue, duration, snapping);
 
-        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false) => Axis(target, true, 2, endValue, duration, snapping);
+
+        // Tweens one axis (0 x, 1 y, 2 z) of the world or local position, leaving the other two as they are.
+        private static Tweener Axis(Transform target, bool local, int axis, float endValue, float duration, bool snapping)
         {
-            return Shortcuts.Float(target, () => target.localPosition.z, z =>
+            Vector3 Get() => local ? target.localPosition : target.position;
+            return Shortcuts.Float(target, () => axis == 0 ? Get().x : axis == 1 ? Get().y : Get().z, value =>
             {
-                Vector3 p = target.localPosition;
-                p.z = z;
-                target.localPosition = p;
+                Vector3 p = Get();
+                if (axis == 0)
+                    p.x = value;
+                else if (axis == 1)
+                    p.y = value;
+                else
+                    p.z = value;
+                if (local)
+                    target.localPosition = p;
+                else
+                    target.position = p;
             }, endValue, duration, snapping);
         }
 
