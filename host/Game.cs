@@ -32,6 +32,8 @@ namespace Valdaro.Host
                 };
             Scenes.Register();
             SceneManager.LoadScene("MFLogo");
+            // The player has focus from its first frame on, and the engine tells the scripts so.
+            Focus(true);
         }
 
         public static void Wait(float seconds)
@@ -115,9 +117,11 @@ namespace Valdaro.Host
             return true;
         }
 
-        /// <summary>Lets the saves the game hands to the thread pool finish before the program ends.</summary>
+        /// <summary>The player leaves the app as it ends (on a phone an app loses focus before it is closed), and
+        /// the saves the game hands to the thread pool finish before the program ends.</summary>
         public static int Settle()
         {
+            Focus(false);
             do
                 System.Threading.Thread.Sleep(300);
             while (System.Threading.ThreadPool.PendingWorkItemCount > 0);
@@ -137,7 +141,6 @@ namespace Valdaro.Host
             Input.SetMouseButton(0, false);
         }
 
-        /// <summary>Drags the active Slider whose object has this name to the value.</summary>
         /// <summary>A finger drag across the screen's middle, DX pixels sideways over a few frames.</summary>
         public static void Swipe(float dx)
         {
@@ -154,6 +157,7 @@ namespace Valdaro.Host
             Input.SetMouseButton(0, false);
         }
 
+        /// <summary>Drags the active Slider whose object has this name to the value.</summary>
         public static bool Slide(string name, float value)
         {
             var target = Active<Slider>().FirstOrDefault(s => s.name == name);

@@ -1,18 +1,14 @@
 // Stand-in for the OneSignal push SDK (global OneSignal class and its OS* types): no push service here.
-// The SDK's calls are logged; the permission prompt is answered on a later frame with
-// OneSignal.PermissionAccepted (a static a test may set; default false) and the answer is kept in
-// PlayerPrefs as the device would keep it; the player id (also kept) is handed out on a later frame.
+// The SDK's calls are logged. The permission status is handed as the number of the project's own
+// OSNotificationPermission (0 not determined, 1 denied, 2 authorized); until a prompt is answered it is
+// authorized, as Android (the platform the engine stand-in reports) reports for an app that never asks.
+// The permission prompt is answered on a later frame with OneSignal.PermissionAccepted (a static a test
+// may set; default false) and the answer is kept in PlayerPrefs as the device would keep it; the player
+// id (also kept) is handed out on a later frame.
 // No push ever arrives, so the notification handlers are kept but never called.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-
-public enum OSNotificationPermission
-{
-    NotDetermined,
-    Denied,
-    Authorized
-}
 
 public class OSNotificationPayload
 {
@@ -39,7 +35,7 @@ public class OSNotificationOpenedResult
 
 public class OSPermissionState
 {
-    public OSNotificationPermission status;
+    public int status;
 }
 
 public class OSPermissionSubscriptionState
@@ -64,11 +60,13 @@ public static class OneSignal
 
     private const string PermissionKey = "OneSignalStandIn.Permission";
     private const string PlayerIdKey = "OneSignalStandIn.PlayerId";
+    private const int Denied = 1;
+    private const int Authorized = 2;
 
-    private static OSNotificationPermission Permission
+    private static int Permission
     {
-        get => (OSNotificationPermission)PlayerPrefs.GetInt(PermissionKey, (int)OSNotificationPermission.NotDetermined);
-        set => PlayerPrefs.SetInt(PermissionKey, (int)value);
+        get => PlayerPrefs.GetInt(PermissionKey, Authorized);
+        set => PlayerPrefs.SetInt(PermissionKey, value);
     }
 
     public static UnityBuilder StartInit(string appId)
@@ -95,7 +93,7 @@ public static class OneSignal
 
         StandIns.LaterFrame.Run(() =>
         {
-            var pushToken = Permission == OSNotificationPermission.Authorized ? "stand-in-token-" + playerId : null;
+            var pushToken = Permission == Authorized ? "stand-in-token-" + playerId : null;
             callback?.Invoke(playerId, pushToken);
         });
     }
@@ -110,7 +108,7 @@ public static class OneSignal
         StandIns.LaterFrame.Run(() =>
         {
             var accepted = PermissionAccepted;
-            Permission = accepted ? OSNotificationPermission.Authorized : OSNotificationPermission.Denied;
+            Permission = accepted ? Authorized : Denied;
             Debug.Log($"[OneSignal stand-in] Push permission prompt answered: {(accepted ? "accepted" : "declined")}");
             callback?.Invoke(accepted);
         });

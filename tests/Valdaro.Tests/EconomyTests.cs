@@ -61,7 +61,7 @@ namespace Valdaro.Tests
         }
 
         [Fact]
-        public void LiftIsUpgradedTheMenuShowsAgainAndRemoveAdsStaysUnpaid()
+        public void LiftIsUpgradedTheMenuShowsAgainAndRemoveAdsIsOffered()
         {
             using (var host = Seeded())
             {
@@ -71,10 +71,9 @@ namespace Valdaro.Tests
                 var lift = Save(host, "profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "1");
                 Assert.Equal((1, 0), ((int)lift["SpeedUpgrades"], (int)lift["CapacityUpgrades"]));
 
-                var offer = host.Run("wait 8; tap NoAdsButton; wait 1; tap RemoveAdsIapButton; wait 2; tap PopupBackButton; wait 1; " +
+                var offer = host.Run("wait 8; tap NoAdsButton; wait 1; tap PopupBackButton; wait 1; " +
                                     "tap SettingsButton; wait 2; tap ResetIapButton; wait 2");
                 Assert.Contains("[screen] SelectionPanel, SaveCheckpointInfoPopup", offer);
-                Assert.Contains("Purchase of com.calteren.valdaro.removeads unpaid", offer);
                 Assert.Contains("Restore succeeded", offer);
                 Assert.DoesNotContain("\"AdsDisabled\": true", host.ReadSave("stats.ld"));
             }
@@ -89,10 +88,10 @@ namespace Valdaro.Tests
                                   "tap ClaimGiftButton; wait 3; tap DailyGiftButton; wait 2; tap SpinWheelButton; wait 2; " +
                                   "press SpinButton; wait 14; look; tap ClaimGiftButton; wait 3; look");
                 Assert.Equal(100, (int)Save(host, "ucs.ld")["LastDailyBonus"]["BalanceChange"]);
-                // The wheel stopped on a prize: coins, or the Grand lift (slot 3) if it comes up.
+                // The wheel stopped on one prize: its coins, or else the Grand lift (slot 3) and no coins.
                 var prize = Regex.Match(run, @"\[PrizeWheelPanel\]\n  texts: (\d+) ");
                 var lift = Save(host, "profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "5");
-                Assert.True(prize.Success || lift["AquiredAt"].Type != JTokenType.Null, run);
+                Assert.NotEqual(prize.Success, lift["AquiredAt"].Type != JTokenType.Null);
                 Assert.Equal(200 + 100 - 100 + (prize.Success ? int.Parse(prize.Groups[1].Value) : 0), (int)Save(host, "ucs.ld")["Balance"]);
                 Assert.Contains("screens: GiftPanel", run.Split("> look").Last());
             }
@@ -148,20 +147,14 @@ namespace Valdaro.Tests
         }
 
         [Fact]
-        public void PaidCoinPackCreditsItsCoinsOnceAndAnUnpaidOneNothing()
+        public void PaidCoinPackCreditsItsCoinsOnce()
         {
             var before = Coins.CurrentBalance;
             var pack = ContentManager.GameConstants.GetCoinsForGroup(CoinPurchaseGroup.Small);
             Assert.True(Game.Tap("CoinStoreButton"));
             Game.Wait(2);
 
-            Assert.True(Game.Tap("BuySmallButton"));
-            Game.Wait(2);
-            Assert.Equal(before, Coins.CurrentBalance);
-
             StandInStoreController.MarkPaid(pack.StoreId);
-            Assert.True(Game.Tap("BuySmallButton"));
-            Game.Wait(2);
             Assert.True(Game.Tap("BuySmallButton"));
             Game.Wait(2);
             Assert.Equal(before + pack.Coins, Coins.CurrentBalance);

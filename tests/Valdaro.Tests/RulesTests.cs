@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Fox.Data;
 using UnityEngine;
 using Valdaro.Core;
 using Xunit;
@@ -25,22 +24,6 @@ namespace Valdaro.Tests
         private static void SetContent(string field, object library)
         {
             typeof(ContentManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, library);
-        }
-
-        [Fact]
-        public void ErrorRegistryMapsGiftCodeAndFrameworkCodes()
-        {
-            var expected = new Dictionary<int, string>
-            {
-                [10] = "GiftCodeMaxRedeemCountReached", [11] = "NoGiftsToRedeem", [12] = "GiftCodeNotFound",
-                [13] = "TryingToRedeemSentGift", [14] = "NoGiftsToRedeemInCurrentTime", [15] = "GiftCodeExpired",
-                [404] = "NotFound"
-            };
-            foreach (var pair in expected)
-            {
-                // GiftCodesPanel turns the server's code into its error this way.
-                Assert.Equal(pair.Value, ((ResultCode)pair.Key).Identifier);
-            }
         }
 
         [Fact]

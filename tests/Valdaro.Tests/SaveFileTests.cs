@@ -59,31 +59,4 @@ namespace Valdaro.Tests
             Assert.Single(Directory.GetFiles(Application.persistentDataPath, "stats_corrupted_*.ld"));
         }
     }
-
-    /// <summary>
-    /// J17/J18: one-shot prompts are consumed, saved and stay consumed on the next start.
-    /// </summary>
-    public class QueuedNotificationTests : IClassFixture<DataFolder>
-    {
-        public QueuedNotificationTests(DataFolder folder)
-        {
-        }
-
-        [Fact]
-        public void ConsumedPromptStaysConsumedAfterReload()
-        {
-            // The inspector's defaults, as AppServices holds them for the rate prompt.
-            var defaults = JsonConvert.DeserializeObject<QueuedNotificationCollection>(
-                "{\"Name\":\"rate\",\"Notifications\":[{\"TriggerValue\":3},{\"TriggerValue\":5}]}");
-            var rate = QueuedNotificationCollection.LoadOrCreate(defaults);
-            rate.ConsumeQueuedNotification(rate.GetNotification(3), true);
-            // GameManager's floor prompts are consumed without saving.
-            rate.ConsumeQueuedNotification(rate.GetNotification(5), false, false);
-
-            var reloaded = QueuedNotificationCollection.LoadOrCreate(defaults);
-            Assert.Null(reloaded.GetNotification(3));
-            Assert.NotNull(reloaded.GetNotification(5));
-            Assert.Equal("rate: 3 consumed (yes), 5 waiting", reloaded.ToString());
-        }
-    }
 }

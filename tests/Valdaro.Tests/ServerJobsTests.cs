@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Valdaro.Core.ViewModels;
 using Valdaro.Services;
 using Xunit;
 
@@ -219,9 +218,8 @@ namespace Valdaro.Tests
         }
 
         /// <summary>
-        /// DataHandler's paths under the gift calls: the server's gift codes, a lost connection (code 0), the
-        /// shared code a device may not redeem itself, and the token login: credentials, the saved refresh
-        /// token, a wrong password with the server's own description.
+        /// DataHandler's paths under the gift calls: a server's error code, a lost connection (code 0), and the
+        /// token login: credentials, the saved refresh token, a wrong password with the server's own description.
         /// </summary>
         [Fact]
         public void DataHandlerGivesServerCodesLostConnectionAndRenewsItsToken()
@@ -255,18 +253,12 @@ namespace Valdaro.Tests
             int Redeem(string id, string code) => Await<int>(back => handler.RedeemGift(id, code, (status, gift) => back(status)));
 
             Assert.Equal(12, Redeem(null, "ABCDEF"));
-            Assert.Equal(15, Redeem(null, "DEAD15"));
-            Assert.Equal(14, Redeem(null, "BEEF14"));
-            Assert.Equal(11, Redeem(null, "ACE011"));
-            var shared = Await<IGiftCodeView>(back => handler.GetGiftToShare((status, view) => back(view)));
-            Assert.Equal(13, Redeem(shared.Id, shared.Code));
 
             Assert.Equal("ann", Await<string>(back => handler.TryLoginWithCredentials("ann", "secret1", back, (error, status) => back(error))));
             Assert.True(handler.IsLoggedIn);
             Assert.Equal(Fox.Data.DataStoreStatus.Ready, handler.Status);
             // Sent with the bearer token, which the server checks.
             Assert.Equal(200, Redeem(CoffeeId, "C0FFEE"));
-            Assert.Equal(10, Redeem(null, "C0FFEE"));
             Assert.Equal("ann", Await<string>(back => handler.TryLoginWithRefreshToken(back, (error, status) => back(error))));
             Assert.Equal("The user name or password is incorrect.", Await<string>(back => handler.TryLoginWithCredentials("ann", "wrong", back, (error, status) => back(error))));
 

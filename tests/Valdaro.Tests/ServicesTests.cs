@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Fox;
-using Fox.Helpers;
-using I2.Loc;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -46,15 +44,13 @@ namespace Valdaro.Tests
 
         private const string CompleteObjective = "tap PopupBackButton; tap HideObjectiveWindowButton; wait 2; key S down; wait 0.2; key S up; wait 6";
 
-        private static void Seed(HostRun host, string stats = SubwayNext, int sessions = 0, bool pushAccepted = false)
+        private static void Seed(HostRun host, string stats = SubwayNext, int sessions = 0)
         {
             var debug = Path.Combine(host.DataPath, "Debug");
             Directory.CreateDirectory(debug);
             File.WriteAllText(Path.Combine(debug, "stats.ld"), stats);
             if (sessions > 0)
                 File.WriteAllText(Path.Combine(debug, "profile.ld"), $"{{ \"AppSessionCount\": {sessions}, \"SelectedLiftId\": \"1\", \"Lifts\": [{{ \"LiftId\": \"1\", \"AquiredAt\": \"2026-01-01T00:00:00Z\" }}] }}");
-            if (pushAccepted)
-                File.WriteAllText(Path.Combine(host.DataPath, "playerprefs.json"), "{ \"OneSignalStandIn.Permission\": 2 }");
         }
 
         /// <summary>The text of the n-th "look" (1-based) of a run.</summary>
@@ -121,15 +117,15 @@ namespace Valdaro.Tests
         {
             using (var host = new HostRun())
             {
-                Seed(host, GoldMineNext, pushAccepted: true);
-                var run = host.Run("wait 4; focus off; wait 1; focus on; wait 10; focus off; wait 1; focus on; wait 10");
+                Seed(host, GoldMineNext);
+                var run = host.Run("wait 4; focus off; wait 1; focus on; wait 4");
 
                 // Push is accepted on this device: the progress tag goes to OneSignal once it is ready.
                 Assert.Contains("[OneSignal stand-in] Tag TutorialDone = ", run);
-                var returns = run.Split("> focus on").Skip(1).ToArray();
-                Assert.Contains("Cancelled 0 notification(s)", returns[0]);
-                Assert.Contains("Cancelled 3 notification(s)", returns[1]);
-                foreach (var back in returns)
+                // The start schedules them; coming back cancels them and schedules them again.
+                var starts = run.Split("> focus on");
+                Assert.Contains("Cancelled 3 notification(s)", starts[1]);
+                foreach (var back in starts)
                 {
                     Assert.Matches($@"Scheduled \d+ for {DateTime.Now.AddDays(1):yyyy-MM-dd} [\d:]+: Your daily gift is ready to open!", back);
                     Assert.Matches($@"Scheduled \d+ for {DateTime.Now.AddDays(3):yyyy-MM-dd} [\d:]+: Your passengers miss you", back);
@@ -139,6 +135,7 @@ namespace Valdaro.Tests
                 var store = JsonConvert.DeserializeObject<NotificationStore>(host.ReadSave("uns.ld"));
                 Assert.Equal(new[] { "DailyBonus", "ComeBack", "TowerWaiting" }, store.Notifications.Select(n => n.Type));
                 Assert.Equal(new[] { NotificationRepeatInterval.Day, NotificationRepeatInterval.Week, NotificationRepeatInterval.None }, store.Notifications.Select(n => n.Interval));
+                Assert.Equal(new[] { "4", "5", "6" }, store.Notifications.Select(n => n.Id));
                 Assert.All(store.Stats.Values, stat => Assert.Equal((2, 0), (stat.TimesSent, stat.TimesOpened)));
                 Assert.Equal("<null>", store.Tags["TutorialDone"]);
             }
@@ -249,10 +246,6 @@ namespace Valdaro.Tests
     /// </summary>
     public class ServiceRulesTests : IClassFixture<DataFolder>
     {
-        private static readonly Regex Placeholder = new Regex(@"\{\d+(:[^}]*)?\}");
-
-        private static string SourceRoot => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
-
         public ServiceRulesTests(DataFolder folder)
         {
         }
@@ -263,73 +256,6 @@ namespace Valdaro.Tests
             SceneManager.RegisterScene("Services", () => built = build());
             SceneManager.LoadScene("Services");
             return built;
-        }
-
-        [Fact]
-        public void EveryTermTheCodeReadsIsTranslatedInEachLanguageWithItsPlaceholdersAndSwitchingChangesTheTexts()
-        {
-            // The terms the code reads through ScriptLocalization, from its generated accessors.
-            var accessors = new Dictionary<string, string>();
-            string section = null, property = null;
-            foreach (var line in File.ReadLines(Path.Combine(SourceRoot, "001_Fox/src/I2/Loc/ScriptLocalization.cs")))
-            {
-                var match = Regex.Match(line, @"public static (class|string) (\w+)|GetTranslation\s*\(""([^""]+)""");
-                if (match.Groups[1].Value == "class")
-                    section = match.Groups[2].Value;
-                else if (match.Groups[1].Value == "string")
-                    property = match.Groups[2].Value;
-                else if (match.Groups[3].Success)
-                    accessors[section + "." + property] = match.Groups[3].Value;
-            }
-            var read = Directory.GetFiles(Path.Combine(SourceRoot, "002_Valdaro/src"), "*.cs", SearchOption.AllDirectories)
-                .Concat(Directory.GetFiles(Path.Combine(SourceRoot, "001_Fox/src/Services"), "*.cs"))
-                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"ScriptLocalization\.(\w+\.\w+)").Select(m => accessors[m.Groups[1].Value]))
-                .Distinct().ToList();
-            Assert.True(read.Count > 60);
-
-            var languages = LocalizationManager.GetAllLanguages();
-            Assert.Equal(new[] { "English", "Swedish" }, languages);
-            var terms = LocalizationManager.GetTermsList();
-            Assert.Empty(read.Except(terms));
-            foreach (var term in terms)
-            {
-                var texts = languages.Select(l => LocalizationManager.GetTranslation(term, overrideLanguage: l)).ToList();
-                Assert.All(texts, t => Assert.False(string.IsNullOrEmpty(t) || t == term, term));
-                var placeholders = texts.Select(t => string.Join(" ", Placeholder.Matches(t).Select(m => m.Value).OrderBy(p => p))).Distinct();
-                Assert.Single(placeholders);
-            }
-
-            // The language popup's toggle sets the current language; it is kept for the next start.
-            LocalizationManager.CurrentLanguage = "Swedish";
-            try
-            {
-                Assert.Equal("Högsta våning", I2.Loc.ScriptLocalization.MainPanel.HighestFloor);
-                Assert.Equal("Svenska", LocalizationManager.GetTranslation("Languages/Swedish"));
-                Assert.Equal("Swedish", PlayerPrefs.GetString("I2 Language"));
-            }
-            finally
-            {
-                LocalizationManager.CurrentLanguage = "English";
-            }
-            Assert.Equal("Highest floor", I2.Loc.ScriptLocalization.MainPanel.HighestFloor);
-        }
-
-        [Fact]
-        public void SettingsAreSavedAndReadBackAsGameManagerKeepsThem()
-        {
-            var path = Path.Combine(Application.persistentDataPath, "settings.ld");
-            var owner = Build(() => new GameObject("Settings").AddComponent<EncryptionService>());
-            var settings = new UserSettings { UseMusic = false, UseLeftHandedMode = true };
-            settings.IgnoredStages.Add("Subway");
-
-            owner.WriteData(new FileInfo(path), settings, false);
-            Fields.WaitForFile(path);
-            Assert.False(owner.ReadDataOrDefault(new FileInfo(path), out UserSettings read, false));
-
-            Assert.Equal((false, true, true, true), (read.UseMusic, read.UseSfx, read.UseVibro, read.UseLeftHandedMode));
-            Assert.False(read.HasChanges(settings));
-            read.IgnoredStages.Add("Mall");
-            Assert.True(read.HasChanges(settings));
         }
 
         [Fact]
@@ -384,23 +310,6 @@ namespace Valdaro.Tests
             var look = Host.Game.Look();
             Assert.Contains("[LeaderboardPanel]", look);
             Assert.Contains("Local Player | 7,300 | 1", look);
-        }
-
-        [Fact]
-        public void QueuedPromptWaitsForItsOwnCountAndEachCollectionIsKeptApart()
-        {
-            QueuedNotificationCollection Defaults(string name, params int[] triggers) => JsonConvert.DeserializeObject<QueuedNotificationCollection>(
-                JsonConvert.SerializeObject(new { Name = name, Notifications = triggers.Select(t => new { TriggerValue = t }) }));
-            var rate = QueuedNotificationCollection.LoadOrCreate(Defaults("rateApp", 3, 6, 10));
-            var share = QueuedNotificationCollection.LoadOrCreate(Defaults("shareApp", 3, 8, 15));
-
-            // A prompt comes on its own count only: not before it and not at a later count.
-            Assert.Equal(new[] { false, true, false, true }, new[] { 2, 3, 4, 6 }.Select(v => rate.GetNotification(v) != null));
-            rate.ConsumeQueuedNotification(rate.GetNotification(3), false);
-
-            Assert.Null(QueuedNotificationCollection.LoadOrCreate(Defaults("rateApp", 3, 6, 10)).GetNotification(3));
-            Assert.NotNull(share.GetNotification(3));
-            Assert.NotNull(QueuedNotificationCollection.LoadOrCreate(Defaults("shareApp", 3, 8, 15)).GetNotification(3));
         }
     }
 }

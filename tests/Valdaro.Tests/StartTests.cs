@@ -21,7 +21,9 @@ namespace Valdaro.Tests
                 File.WriteAllText(stats, File.ReadAllText(stats).Replace("\"HasCompletedTutorial\": false", "\"HasCompletedTutorial\": true"));
                 var second = host.Run("wait 8; look");
                 Assert.Contains("screens: SelectionPanel", second);
-                Assert.Contains("\"AppSessionCount\": 2", host.ReadSave("profile.ld"));
+                // Each start counts, one that only shows the menu too.
+                host.Run("wait 4");
+                Assert.Contains("\"AppSessionCount\": 3", host.ReadSave("profile.ld"));
             }
         }
     }

@@ -366,10 +366,10 @@ namespace Valdaro.Core
                 //If there is no possible passenger to fit randomized weight units, just endup with spawning a bunch of small types.
                 if (!activeTypes.Any(p => p.Type.Weight <= units))
                 {
-                    // The single-unit item is looked up here, not created, so a passenger of the
-                    // default single-unit type must already have been picked earlier in this loop.
-                    // All leftover weight is then added as single units, which keeps the sum equal
-                    // to UnitsToDeliver.
+                    // The single-unit item is looked up here, not created. The single-unit type kept
+                    // in the pool above fits every roll, so this is reached only when the must-use
+                    // types took every slot and left the pool empty. All leftover weight is then
+                    // added as single units, which keeps the sum equal to UnitsToDeliver.
                     generatedRequirements.First(i => i.PassengerTypeId == defaultSingleUnitType.TypeId).Count += remainingWeight;
                     break;
                 }

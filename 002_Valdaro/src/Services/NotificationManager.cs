@@ -206,19 +206,13 @@ namespace Valdaro.Services
             ProcessNotifications();
         }
         /// <summary>
-        /// The player is here: what was scheduled for the absence is cancelled, and, once push is
-        /// accepted, each library notification is scheduled again from now, after its delay.
+        /// The player is here: what was scheduled for the absence is cancelled, and each library
+        /// notification is scheduled again from now, after its delay.
         /// </summary>
         private void ProcessNotifications()
         {
             _localPushService.CancelAllNotifications();
             _notificationStore.Notifications.Clear();
-            if (!_remotePushService.HasAcceptedNotifications)
-            {
-                SaveStore();
-                return;
-            }
-
             foreach (var notification in ContentManager.Notifications)
             {
                 ScheduleNotification(notification, TimeSpan.FromHours(notification.DelayInHours), notification.Interval);

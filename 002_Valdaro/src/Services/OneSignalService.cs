@@ -22,7 +22,6 @@ namespace Valdaro.Services
         private LogHelper _logger = LogHelper.CreateDefaults("Push");
 
         private bool _initialized;
-        private OSNotificationPermission _permission;
 
         public event PushOpenedHandler PushOpened;
         public event PushReceivedHandler PushReceived;
@@ -54,7 +53,14 @@ namespace Valdaro.Services
             }
         }
 
-        public bool HasAcceptedNotifications => _permission == OSNotificationPermission.Authorized;
+        /// <summary>
+        /// Read from the SDK on each call, so the services that ask in their Awake, before Start, get the
+        /// device's answer too.
+        /// </summary>
+        public bool HasAcceptedNotifications => Permission == OSNotificationPermission.Authorized;
+
+        // Cast: the SDK hands the status as the number of the project's OSNotificationPermission.
+        private OSNotificationPermission Permission => (OSNotificationPermission)OneSignal.GetPermissionSubscriptionState().permissionStatus.status;
 
         /// <summary>
         /// Started in Start so that the services subscribing in Awake get PushIsReady.
@@ -78,8 +84,6 @@ namespace Valdaro.Services
                 .HandleNotificationOpened(OnNotificationOpened)
                 .EndInit();
 
-            // Cast: the project keeps its own copy of the SDK's OSNotificationPermission (same values).
-            _permission = (OSNotificationPermission)OneSignal.GetPermissionSubscriptionState().permissionStatus.status;
             OneSignal.IdsAvailable(OnIdsAvailable);
         }
 
@@ -133,8 +137,7 @@ namespace Valdaro.Services
 
         private void OnPermissionResponse(bool accepted)
         {
-            _permission = accepted ? OSNotificationPermission.Authorized : OSNotificationPermission.Denied;
-            _logger.LogDebug($"Push permission answered: {_permission}");
+            _logger.LogDebug($"Push permission answered: {Permission}");
         }
 
         private void OnIdsAvailable(string playerId, string pushToken)
