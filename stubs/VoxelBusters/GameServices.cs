@@ -1,6 +1,6 @@
 // Stand-in for VoxelBusters Native Plugins' game services (VoxelBusters.NativePlugins): one local
 // player, signed in once Authenticate is called; leaderboards kept in memory and ranked from the
-// scores reported to them.
+// scores reported to them; the board view prints the board ranked, then is dismissed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -157,11 +157,18 @@ namespace VoxelBusters.NativePlugins
         }
 
         /// <summary>
-        /// There is no native leaderboard view; it is reported dismissed (no error) on a later frame.
+        /// In place of the native leaderboard view, prints the board ranked (rank, player, score, one line
+        /// each); it is reported dismissed (no error) on a later frame.
         /// </summary>
         public void ShowLeaderboardUIWithGlobalID(string globalId, eLeaderboardTimeScope timeScope, Action<string> onDismiss)
         {
-            UnityEngine.Debug.Log($"[Game services stand-in] Leaderboard {globalId} ({timeScope}) shown and closed");
+            UnityEngine.Debug.Log($"[Game services stand-in] Leaderboard {globalId} ({timeScope}) shown");
+            foreach (var score in Rank(globalId, timeScope))
+            {
+                UnityEngine.Debug.Log($"[Game services stand-in]   {score.Rank}  {score.User.Name}  {score.Value}");
+            }
+
+            UnityEngine.Debug.Log($"[Game services stand-in] Leaderboard {globalId} closed");
             StandIns.LaterFrame.Run(() => onDismiss?.Invoke(null));
         }
 

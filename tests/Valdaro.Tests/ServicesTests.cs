@@ -69,14 +69,13 @@ namespace Valdaro.Tests
             "wait 8; press UpButton; wait 8; release UpButton; wait 2; tapworld 0 5; wait 5";
 
         [Fact]
-        public void LeaderboardButtonShowsTheBoardAndTheEndlessScoreIsPosted()
+        public void EndlessScoreIsPostedToItsBoardAndShared()
         {
             using (var host = new HostRun())
             {
                 Seed(host);
-                var run = host.Run("wait 4; tap LeaderboardButton; wait 2; " + ToEndless + "; wait 90; look; tap ShareButton; wait 1");
+                var run = host.Run("wait 4; " + ToEndless + "; wait 90; look; tap ShareButton; wait 1");
 
-                Assert.Contains("[Game services stand-in] Leaderboard TOP_PLAYERS (ALL_TIME) shown and closed", run);
                 Assert.Contains("screens: GameOverPanel", Look(run, 1));
                 // The endless score is the survived time in milliseconds.
                 var posted = int.Parse(Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard EndlessMode").Groups[1].Value);
@@ -95,18 +94,20 @@ namespace Valdaro.Tests
                 Seed(host, sessions: 2);
                 var run = host.Run("wait 4; look; tap PopupSubmitButton; wait 3; " + PlayTowerStage("Subway", 2) + "; " +
                                    "tap ClaimGiftButton; wait 1; look; tap PopupBackButton; wait 1; tap ClaimGiftButton; wait 16; " +
-                                   "tap PopupBackButton; wait 2; tap ShareButton; wait 3");
+                                   "tap PopupBackButton; wait 2; tap ShareButton; wait 3; " +
+                                   "tap MenuButton; wait 4; tap MenuButton; wait 1; tap PopupSubmitButton; wait 4; tap LeaderboardButton; wait 1");
 
                 // Third session: the share prompt; sharing gives the share coins.
                 Assert.Contains("Share Valdaro | Tell your friends about Valdaro and get 25 coins!", Look(run, 1));
                 Assert.Contains("[Share stand-in] Share sheet: text \"\", url \"https://play.google.com/store/apps/details?id=com.calteren.valdaro\"", run);
                 // Subway is stage order 3: the rate prompt comes before the gift is claimed, once (the
-                // other popup shown is the share prompt).
+                // other popup shown before the quit confirmation is the share prompt).
                 Assert.Contains("Enjoying Valdaro? | Tell us what you think in the store. | Rate | Later", Look(run, 2));
-                Assert.Equal(2, Regex.Matches(run, @"\[screen\] [^\n]*GenericPopup").Count);
+                Assert.Equal(2, Regex.Matches(run.Split("> tap MenuButton")[0], @"\[screen\] [^\n]*GenericPopup").Count);
                 Assert.Contains("CoinGift {Stage=Subway", run);
-                // J16: the completed stage's score goes to the tower board.
-                Assert.Matches(@"Successfully posted the score \d+ to the leaderboard TOP_PLAYERS", run);
+                // J16: the completed stage's score goes to the tower board, which LeaderboardButton shows ranked.
+                var score = Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard TOP_PLAYERS").Groups[1].Value;
+                Assert.Contains($"[Game services stand-in]   1  Local Player  {score}", run);
                 // The unlocked passenger's card is shared as an image.
                 Assert.Contains("Share sheet: text \"\", url \"\", image attached", run);
                 Assert.Contains("Share_PassengerUnlock {PassengerNames=Commuter", run);
