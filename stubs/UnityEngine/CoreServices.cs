@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Time, Debug, Application and PlayerPrefs. Time is advanced by the host's frame
 // step; Debug writes to standard output and raises Application.logMessageReceived; persistentDataPath comes
 // from the VALDARO_DATA_PATH setting and PlayerPrefs are kept in a file there; VALDARO_RELEASE=1 makes
-// Debug.isDebugBuild false.
+// Debug.isDebugBuild false; VALDARO_EDITOR=1 makes Application.isEditor true (the editor's play mode).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -104,7 +104,7 @@ namespace UnityEngine
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
-        public static bool isEditor => false;
+        public static bool isEditor => Environment.GetEnvironmentVariable("VALDARO_EDITOR") == "1";
 
         public static bool isPlaying => true;
 

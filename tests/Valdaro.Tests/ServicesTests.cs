@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Fox;
 using Fox.Helpers;
 using I2.Loc;
 using Newtonsoft.Json;
@@ -83,6 +82,21 @@ namespace Valdaro.Tests
                 Assert.InRange(posted, (int)(record * 1000) - 1, (int)(record * 1000) + 1);
                 // J17: the endless score's share sheet.
                 Assert.Matches($@"Share sheet: text ""I kept the lift running for {record:F} seconds in Valdaro's endless mode. Can you beat it\?\nhttps://play.google.com/", run);
+            }
+        }
+
+        [Fact]
+        public void LeaderboardButtonInTheEditorOpensThePanelWithTheProxyBoard()
+        {
+            using (var host = new HostRun())
+            {
+                Seed(host);
+                var look = Look(host.Run("wait 4; tap LeaderboardButton; wait 4; look", new Dictionary<string, string> { ["VALDARO_EDITOR"] = "1" }), 1);
+
+                // The proxy board's places 2-10 in the list, its first place and the local player below.
+                Assert.Contains("screens: LeaderboardPanel", look);
+                Assert.Contains("Noah | 91,000 | 2 | Mia | 84,000 | 3 |", look);
+                Assert.Contains("Finn | 35,000 | 10 | Ava | 98,000 | 1 | You | 0 | 0 |", look);
             }
         }
 
@@ -364,27 +378,6 @@ namespace Valdaro.Tests
 
             handler.CancelAllNotifications();
             Assert.Empty(service.ScheduledNotifications);
-        }
-
-        [Fact]
-        public void InGameBoardListsTheRankedScoresWhenTheProxyShowsIt()
-        {
-            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Debug"));
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Debug", "stats.ld"), "{ \"HasCompletedTutorial\": true }");
-            Host.Game.Boot();
-            Host.Game.Wait(6f);
-            var board = (ILeaderboardService)Singleton<ExternalLeaderboardHandler>.Instance;
-            board.PostScore(7300, null, false);
-            board.PostScore(5100, null, false);
-            Host.Game.Wait(1f);
-
-            // As the LeaderboardButton does in the editor, where the global board is the proxy.
-            UnityEngine.Object.FindObjectsOfType<ProxyLeaderboard>().First().ShowLeaderboard(false);
-            Host.Game.Wait(3f);
-
-            var look = Host.Game.Look();
-            Assert.Contains("[LeaderboardPanel]", look);
-            Assert.Contains("Local Player | 7,300 | 1", look);
         }
 
         [Fact]
