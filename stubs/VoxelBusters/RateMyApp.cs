@@ -1,6 +1,7 @@
 // Stand-in for VoxelBusters Native Plugins' rate-my-app and store utilities (VoxelBusters.NativePlugins,
-// .Internal): the rate dialog asks its delegate, fills its texts, and, with no player to tap it, is
-// answered "remind me later" on a later frame; store links go through Application.OpenURL.
+// .Internal): the rate dialog asks its delegate, fills its texts, and is answered on a later frame with the
+// VALDARO_RATE_ANSWER setting (rate: the store link opens; never; later, the default); store links go
+// through Application.OpenURL.
 using System;
 using UnityEngine;
 
@@ -37,9 +38,25 @@ namespace VoxelBusters.NativePlugins
 
             Delegate?.OnBeforeShowingRateMyAppDialog();
             var settings = NPSettings.Utility.RateMyApp;
+            var answer = Environment.GetEnvironmentVariable("VALDARO_RATE_ANSWER") ?? "later";
             Debug.Log($"[Rate stand-in] Rate dialog: \"{settings.Message}\" [{settings.RateItButtonText}] " +
-                      $"[{settings.RemindMeLaterButtonText}] [{settings.DontAskButtonText}]; answered: remind me later");
-            StandIns.LaterFrame.Run(() => CustomEventResponder?.OnRemindMeLater());
+                      $"[{settings.RemindMeLaterButtonText}] [{settings.DontAskButtonText}]; answered: {answer}");
+            StandIns.LaterFrame.Run(() =>
+            {
+                if (answer == "rate")
+                {
+                    NPBinding.Utility.OpenStoreLink(Application.identifier);
+                    CustomEventResponder?.OnRate();
+                }
+                else if (answer == "never")
+                {
+                    CustomEventResponder?.OnDontShow();
+                }
+                else
+                {
+                    CustomEventResponder?.OnRemindMeLater();
+                }
+            });
         }
     }
 

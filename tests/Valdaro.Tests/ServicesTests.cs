@@ -107,9 +107,10 @@ namespace Valdaro.Tests
             {
                 Seed(host, sessions: 2);
                 var run = host.Run("wait 4; look; tap PopupSubmitButton; wait 3; " + PlayTowerStage("Subway", 2) + "; " +
-                                   "tap ClaimGiftButton; wait 1; look; tap PopupBackButton; wait 1; tap ClaimGiftButton; wait 16; " +
+                                   "tap ClaimGiftButton; wait 1; look; tap PopupSubmitButton; wait 1; tap ClaimGiftButton; wait 16; " +
                                    "tap PopupBackButton; wait 2; tap ShareButton; wait 3; " +
-                                   "tap MenuButton; wait 4; tap MenuButton; wait 1; tap PopupSubmitButton; wait 4; tap LeaderboardButton; wait 1");
+                                   "tap MenuButton; wait 4; tap MenuButton; wait 1; tap PopupSubmitButton; wait 4; tap LeaderboardButton; wait 1",
+                                   new Dictionary<string, string> { ["VALDARO_RATE_ANSWER"] = "rate" });
 
                 // Third session: the share prompt; sharing gives the share coins.
                 Assert.Contains("Share Valdaro | Tell your friends about Valdaro and get 25 coins!", Look(run, 1));
@@ -118,6 +119,9 @@ namespace Valdaro.Tests
                 // other popup shown before the quit confirmation is the share prompt).
                 Assert.Contains("Enjoying Valdaro? | Tell us what you think in the store. | Rate | Later", Look(run, 2));
                 Assert.Equal(2, Regex.Matches(run.Split("> tap MenuButton")[0], @"\[screen\] [^\n]*GenericPopup").Count);
+                // Rated: the store page opens and the rating is reported.
+                Assert.Contains("Application.OpenURL market://details?id=com.valdaro.game", run);
+                Assert.Contains("Social_AppRate {Accepted=True", run);
                 Assert.Contains("CoinGift {Stage=Subway", run);
                 // J16: the completed stage's score goes to the tower board, which LeaderboardButton shows ranked.
                 var score = Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard TOP_PLAYERS").Groups[1].Value;
@@ -127,7 +131,7 @@ namespace Valdaro.Tests
                 Assert.Contains("Share_PassengerUnlock {PassengerNames=Commuter", run);
 
                 Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": true", File.ReadAllText(Path.Combine(host.DataPath, "notifications_shareApp.json")));
-                Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": false", File.ReadAllText(Path.Combine(host.DataPath, "notifications_rateApp.json")));
+                Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": true", File.ReadAllText(Path.Combine(host.DataPath, "notifications_rateApp.json")));
             }
         }
 
