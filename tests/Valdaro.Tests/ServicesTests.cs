@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Fox;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -65,14 +64,13 @@ namespace Valdaro.Tests
             "wait 8; press UpButton; wait 8; release UpButton; wait 2; tapworld 0 5; wait 5";
 
         [Fact]
-        public void LeaderboardButtonShowsTheBoardAndTheEndlessScoreIsPosted()
+        public void EndlessScoreIsPostedToItsBoardAndShared()
         {
             using (var host = new HostRun())
             {
                 Seed(host);
-                var run = host.Run("wait 4; tap LeaderboardButton; wait 2; " + ToEndless + "; wait 90; look; tap ShareButton; wait 1");
+                var run = host.Run("wait 4; " + ToEndless + "; wait 90; look; tap ShareButton; wait 1");
 
-                Assert.Contains("[Game services stand-in] Leaderboard TOP_PLAYERS (ALL_TIME) shown and closed", run);
                 Assert.Contains("screens: GameOverPanel", Look(run, 1));
                 // The endless score is the survived time in milliseconds.
                 var posted = int.Parse(Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard EndlessMode").Groups[1].Value);
@@ -84,31 +82,52 @@ namespace Valdaro.Tests
         }
 
         [Fact]
+        public void LeaderboardButtonInTheEditorOpensThePanelWithTheProxyBoard()
+        {
+            using (var host = new HostRun())
+            {
+                Seed(host);
+                var look = Look(host.Run("wait 4; tap LeaderboardButton; wait 4; look", new Dictionary<string, string> { ["VALDARO_EDITOR"] = "1" }), 1);
+
+                // The proxy board's places 2-10 in the list, its first place and the local player below.
+                Assert.Contains("screens: LeaderboardPanel", look);
+                Assert.Contains("Noah | 91,000 | 2 | Mia | 84,000 | 3 |", look);
+                Assert.Contains("Finn | 35,000 | 10 | Ava | 98,000 | 1 | You | 0 | 0 |", look);
+            }
+        }
+
+        [Fact]
         public void ShareAppRateAndNewPassengerSheetsComeOnTheirCountsOnce()
         {
             using (var host = new HostRun())
             {
                 Seed(host, sessions: 2);
                 var run = host.Run("wait 4; look; tap PopupSubmitButton; wait 3; " + PlayTowerStage("Subway", 2) + "; " +
-                                   "tap ClaimGiftButton; wait 1; look; tap PopupBackButton; wait 1; tap ClaimGiftButton; wait 16; " +
-                                   "tap PopupBackButton; wait 2; tap ShareButton; wait 3");
+                                   "tap ClaimGiftButton; wait 1; look; tap PopupSubmitButton; wait 1; tap ClaimGiftButton; wait 16; " +
+                                   "tap PopupBackButton; wait 2; tap ShareButton; wait 3; " +
+                                   "tap MenuButton; wait 4; tap MenuButton; wait 1; tap PopupSubmitButton; wait 4; tap LeaderboardButton; wait 1",
+                                   new Dictionary<string, string> { ["VALDARO_RATE_ANSWER"] = "rate" });
 
                 // Third session: the share prompt; sharing gives the share coins.
                 Assert.Contains("Share Valdaro | Tell your friends about Valdaro and get 25 coins!", Look(run, 1));
                 Assert.Contains("[Share stand-in] Share sheet: text \"\", url \"https://play.google.com/store/apps/details?id=com.calteren.valdaro\"", run);
                 // Subway is stage order 3: the rate prompt comes before the gift is claimed, once (the
-                // other popup shown is the share prompt).
+                // other popup shown before the quit confirmation is the share prompt).
                 Assert.Contains("Enjoying Valdaro? | Tell us what you think in the store. | Rate | Later", Look(run, 2));
-                Assert.Equal(2, Regex.Matches(run, @"\[screen\] [^\n]*GenericPopup").Count);
+                Assert.Equal(2, Regex.Matches(run.Split("> tap MenuButton")[0], @"\[screen\] [^\n]*GenericPopup").Count);
+                // Rated: the store page opens and the rating is reported.
+                Assert.Contains("Application.OpenURL market://details?id=com.calteren.valdaro", run);
+                Assert.Contains("Social_AppRate {Accepted=True", run);
                 Assert.Contains("CoinGift {Stage=Subway", run);
-                // J16: the completed stage's score goes to the tower board.
-                Assert.Matches(@"Successfully posted the score \d+ to the leaderboard TOP_PLAYERS", run);
+                // J16: the completed stage's score goes to the tower board, which LeaderboardButton shows ranked.
+                var score = Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard TOP_PLAYERS").Groups[1].Value;
+                Assert.Contains($"[Game services stand-in]   1  Local Player  {score}", run);
                 // The unlocked passenger's card is shared as an image.
                 Assert.Contains("Share sheet: text \"\", url \"\", image attached", run);
                 Assert.Contains("Share_PassengerUnlock {PassengerNames=Commuter", run);
 
                 Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": true", File.ReadAllText(Path.Combine(host.DataPath, "notifications_shareApp.json")));
-                Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": false", File.ReadAllText(Path.Combine(host.DataPath, "notifications_rateApp.json")));
+                Assert.Contains("\"TriggerValue\": 3,\n      \"HasBeenConsumed\": true,\n      \"Response\": true", File.ReadAllText(Path.Combine(host.DataPath, "notifications_rateApp.json")));
             }
         }
 
@@ -289,27 +308,6 @@ namespace Valdaro.Tests
 
             handler.CancelAllNotifications();
             Assert.Empty(service.ScheduledNotifications);
-        }
-
-        [Fact]
-        public void InGameBoardListsTheRankedScoresWhenTheProxyShowsIt()
-        {
-            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Debug"));
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Debug", "stats.ld"), "{ \"HasCompletedTutorial\": true }");
-            Host.Game.Boot();
-            Host.Game.Wait(6f);
-            var board = (ILeaderboardService)Singleton<ExternalLeaderboardHandler>.Instance;
-            board.PostScore(7300, null, false);
-            board.PostScore(5100, null, false);
-            Host.Game.Wait(1f);
-
-            // As the LeaderboardButton does in the editor, where the global board is the proxy.
-            UnityEngine.Object.FindObjectsOfType<ProxyLeaderboard>().First().ShowLeaderboard(false);
-            Host.Game.Wait(3f);
-
-            var look = Host.Game.Look();
-            Assert.Contains("[LeaderboardPanel]", look);
-            Assert.Contains("Local Player | 7,300 | 1", look);
         }
     }
 }
