@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Fox.UI;
 using TMPro;
 using UnityEngine;
@@ -33,7 +32,7 @@ namespace Valdaro.Host
             Scenes.Register();
             SceneManager.LoadScene("MFLogo");
             // The player has focus from its first frame on, and the engine tells the scripts so.
-            Focus(true);
+            PlayerLoop.Focus(true);
         }
 
         public static void Wait(float seconds)
@@ -121,7 +120,7 @@ namespace Valdaro.Host
         /// the saves the game hands to the thread pool finish before the program ends.</summary>
         public static int Settle()
         {
-            Focus(false);
+            PlayerLoop.Focus(false);
             do
                 System.Threading.Thread.Sleep(300);
             while (System.Threading.ThreadPool.PendingWorkItemCount > 0);
@@ -165,30 +164,6 @@ namespace Valdaro.Host
                 return false;
             target.value = value;
             return true;
-        }
-
-        /// <summary>The player leaves the app (false) or comes back to it (true): OnApplicationFocus goes to every
-        /// active script, as Unity sends it.</summary>
-        public static void Focus(bool focus)
-        {
-            foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.isActiveAndEnabled))
-            {
-                for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    var method = t.GetMethod("OnApplicationFocus", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(bool) }, null);
-                    if (method == null)
-                        continue;
-                    try
-                    {
-                        method.Invoke(mb, new object[] { focus });
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        Debug.LogException(e.InnerException ?? e);
-                    }
-                    break;
-                }
-            }
         }
 
         /// <summary>The shown screens with their active texts and the buttons that can be tapped.</summary>

@@ -52,7 +52,7 @@ namespace Valdaro.Host
                         Report(Game.Slide(string.Join(" ", slide[..^1]), float.Parse(slide[^1], CultureInfo.InvariantCulture)), "no active slider named " + arg);
                         break;
                     case "focus":
-                        Game.Focus(arg != "off");
+                        PlayerLoop.Focus(arg != "off");
                         break;
                     case "link":
                         Branch.OpenLink(arg);

@@ -7,12 +7,7 @@ namespace DG.Tweening
     {
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return Shortcuts.Float(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration);
+            return Shortcuts.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
         }
     }
 }

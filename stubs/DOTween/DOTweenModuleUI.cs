@@ -15,12 +15,7 @@ namespace DG.Tweening
         /// <summary>Tweens the alpha of the graphic's color, leaving its other channels as they are.</summary>
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return Shortcuts.Float(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration);
+            return Shortcuts.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)

@@ -34,6 +34,17 @@ namespace DG.Tweening
             return new ValueTweener<Color>(getter, setter, endValue, duration, ValuePlugins.Color).SetTarget(target);
         }
 
+        /// <summary>Tweens the alpha of the colour, leaving its other channels as they are.</summary>
+        internal static Tweener Alpha(object target, DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
+        {
+            return Float(target, () => getter().a, a =>
+            {
+                var c = getter();
+                c.a = a;
+                setter(c);
+            }, endValue, duration);
+        }
+
         internal static Tweener Punch(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 punch, float duration, int vibrato, float elasticity)
         {
             return new PunchTweener(getter, setter, punch, duration, vibrato, elasticity).SetTarget(target);
@@ -137,12 +148,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Material target, float endValue, float duration)
         {
-            return Shortcuts.Float(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration);
+            return Shortcuts.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         /// <summary>Kills the running tweens whose target is target; returns how many.</summary>

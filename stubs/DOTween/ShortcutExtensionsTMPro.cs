@@ -9,12 +9,7 @@ namespace DG.Tweening
         /// <summary>Tweens the alpha of the text's color, leaving its other channels as they are.</summary>
         public static Tweener DOFade(this TMP_Text target, float endValue, float duration)
         {
-            return Shortcuts.Float(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration);
+            return Shortcuts.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         public static Tweener DOColor(this TMP_Text target, Color endValue, float duration)

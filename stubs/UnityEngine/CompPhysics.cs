@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -285,24 +284,7 @@ namespace UnityEngine
             _angularVelocity *= other == null ? 0f : _inertia / (_inertia + other._inertia);
             var collision = new Collision2D();
             foreach (var behaviour in GetComponents<MonoBehaviour>())
-            {
-                for (var type = behaviour.GetType(); type != null; type = type.BaseType)
-                {
-                    var method = type.GetMethod("OnCollisionEnter2D", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(Collision2D) }, null);
-                    if (method != null)
-                    {
-                        try
-                        {
-                            method.Invoke(behaviour, new object[] { collision });
-                        }
-                        catch (TargetInvocationException e)
-                        {
-                            Debug.LogException(e.InnerException ?? e);
-                        }
-                        break;
-                    }
-                }
-            }
+                Engine.Send(behaviour, "OnCollisionEnter2D", collision);
         }
 
         private static void StepAll()

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's runtime: the registry of GameObjects, the MonoBehaviour messages found by
-// reflection (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy), coroutines run
-// each frame, Instantiate's tree clone and Destroy at the end of the frame.
+// reflection (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, and the ones
+// with an argument the physics and the host send), coroutines run each frame, Instantiate's tree clone and
+// Destroy at the end of the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,25 +71,22 @@ namespace UnityEngine
                 ActiveChanged(root, root.activeInHierarchy);
         }
 
-        internal static MethodInfo FindMessage(Type type, string name)
+        /// <summary>Calls the script's method of that name (its own or a base class's, of any access) that takes
+        /// these arguments, as Unity sends a message; an exception in it is logged.</summary>
+        internal static object Send(MonoBehaviour mb, string message, params object[] args)
         {
-            var key = Tuple.Create(type, name);
-            if (Messages.TryGetValue(key, out var method))
-                return method;
-            for (var t = type; t != null && method == null; t = t.BaseType)
-                method = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            Messages[key] = method;
-            return method;
-        }
-
-        private static object Send(MonoBehaviour mb, string message)
-        {
-            var method = FindMessage(mb.GetType(), message);
+            var key = Tuple.Create(mb.GetType(), message);
+            if (!Messages.TryGetValue(key, out var method))
+            {
+                for (var t = mb.GetType(); t != null && method == null; t = t.BaseType)
+                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.GetTypeArray(args), null);
+                Messages[key] = method;
+            }
             if (method == null)
                 return null;
             try
             {
-                return method.Invoke(mb, null);
+                return method.Invoke(mb, args);
             }
             catch (TargetInvocationException e)
             {

@@ -1,6 +1,7 @@
-// Stand-in for Unity's player loop: the host calls Step once a frame; stand-ins that need a
-// per-frame tick (tweens, ads) subscribe to LateTick.
+// Stand-in for Unity's player loop: the host calls Step once a frame and Focus when the app gains or loses
+// focus; stand-ins that need a per-frame tick (tweens, ads) subscribe to LateTick.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -13,6 +14,14 @@ namespace UnityEngine
         {
             Networking.HttpExchange.AwaitPending();
             Engine.Step(deltaTime);
+        }
+
+        /// <summary>Host side: the player gives the app focus (true) or leaves it (false): OnApplicationFocus goes to
+        /// every active and enabled script.</summary>
+        public static void Focus(bool focus)
+        {
+            foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.isActiveAndEnabled))
+                Engine.Send(mb, "OnApplicationFocus", focus);
         }
 
         internal static void RaiseLateTick()
