@@ -30,7 +30,7 @@ namespace Fox.Data
             try
             {
                 errorData = JsonConvert.DeserializeObject<ApiErrorData>(errorRaw);
-                return true;
+                return errorData != null;
             }
             catch (Exception)
             {

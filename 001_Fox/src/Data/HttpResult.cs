@@ -68,7 +68,6 @@ namespace Fox.Data
             HandleError(responseCode, baseCode);
 
             // Any text that parses as JSON becomes ErrorData, including text without a message.
-            // The literal "null" yields true with a null result.
             if (ApiErrorData.TryReadError(error, out var errorData))
             {
                 ErrorData = errorData;
