@@ -1390,6 +1390,12 @@ namespace Fox.Data
         public virtual void TryLoginWithRefreshToken(Action<string> succeeded, Action<string, int> failed)
         {
             var refreshToken = LoadRefreshToken();
+            if (refreshToken == null)
+            {
+                _refreshTokenLoginFailed = true;
+                failed.SafeInvoke("No refresh token available.", 0);
+                return;
+            }
             var data = new Dictionary<string, string>(_defaultAuthData)
             {
                 {OAuthKeys.GrantType, "refresh_token"},
