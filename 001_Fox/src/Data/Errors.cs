@@ -150,10 +150,10 @@ namespace Fox.Data
 		public bool HandleSilently { get; }
 		
 		[JsonIgnore]
-		public bool IsNoContentResponse => (ResultCode)Code == Errors.NoContent;
+		public bool IsNoContentResponse => Code == Errors.NoContent.Code;
 
 		[JsonIgnore]
-		public bool IsSuccessCode => (ResultCode)Code == Errors.OK;
+		public bool IsSuccessCode => Code == Errors.OK.Code;
 		
 		[JsonIgnore]
 		public bool IsServerControlledError => Code >= 10 && Code < 100;
