@@ -6,7 +6,7 @@ namespace ExifLibrary {
         /// <summary>sRGB.</summary>
         sRGB = 0x0001,
         /// <summary>Uncalibrated.</summary>
-        Uncalibrated= 0x0FFF
+        Uncalibrated= 0xFFFF
     }
 
 
