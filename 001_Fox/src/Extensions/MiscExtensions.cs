@@ -137,11 +137,11 @@ namespace Fox.Extensions
             {
                 date = "Yesterday";
             }
-            else if (now.Date.DayOfWeek > time.DayOfWeek && timeDifference.TotalDays <= 7)
+            else if (time < now && now.Date.DayOfWeek > time.DayOfWeek && timeDifference.TotalDays <= 7)
             {
                 date = time.DayOfWeek.ToString();
             }
-            else if (now.Date.DayOfWeek <= time.DayOfWeek && timeDifference.TotalDays <= 7)
+            else if (time < now && now.Date.DayOfWeek <= time.DayOfWeek && timeDifference.TotalDays <= 7)
             {
                 date = "Last " + time.DayOfWeek;
             }
@@ -176,16 +176,16 @@ namespace Fox.Extensions
             {
                 date = "Imorgon";
             }
-            else if (time > now && now.Date.DayOfWeek < time.DayOfWeek && timeDifference.TotalDays <= 7)
+            else if (time > now && now.Date.DayOfWeek < time.DayOfWeek && -timeDifference.TotalDays <= 7)
             //Event being in the future
             {
                 date = culture.TextInfo.ToTitleCase(dayOfWeek);
             }
-            else if (now.Date.DayOfWeek > time.DayOfWeek && timeDifference.TotalDays <= 7) //Event in the past
+            else if (time < now && now.Date.DayOfWeek > time.DayOfWeek && timeDifference.TotalDays <= 7) //Event in the past
             {
                 date = dayOfWeek;
             }
-            else if (now.Date.DayOfWeek <= time.DayOfWeek && timeDifference.TotalDays <= 7) //Event in the past
+            else if (time < now && now.Date.DayOfWeek <= time.DayOfWeek && timeDifference.TotalDays <= 7) //Event in the past
             {
                 // Adding "en" gives the definite form, e.g. "tisdag" becomes "Förra tisdagen".
                 date = "Förra " + dayOfWeek + "en";
