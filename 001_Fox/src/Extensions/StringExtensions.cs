@@ -80,13 +80,16 @@ namespace Fox.Extensions
             for (var index = 1; index < strArray.Length; ++index)
             {
                 var str2 = strArray[index];
+                if (str2.Length == 0)
+                    continue;
                 str = str + str2.Substring(0, 1).ToUpper() + str2.Substring(1, str2.Length - 1);
             }
 
-            // The first letter is lowered only when the second is lower case, so a leading acronym
+            // The first letter is lowered only when the second is lower case or absent, so a leading acronym
             // keeps its case: "HTML page" gives "HTMLPage", and "Hello world" gives "helloWorld".
-            str = (char.IsLower(str[1]) ? str.Substring(0, 1).ToLower() : str.Substring(0, 1).ToUpper()) +
-                  str.Substring(1);
+            if (str.Length > 0)
+                str = (str.Length < 2 || char.IsLower(str[1]) ? str.Substring(0, 1).ToLower() : str.Substring(0, 1).ToUpper()) +
+                      str.Substring(1);
             return str;
         }
 
