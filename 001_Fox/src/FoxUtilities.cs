@@ -46,9 +46,10 @@ namespace Fox
 
             if (clampInput)
             {
-                // Mathf.Clamp assumes min <= max; with an inverted source range this clamp pins
-                // every input to the bounds.
-                currentValue = Mathf.Clamp(currentValue, currentMin, currentMax);
+                // Mathf.Clamp assumes min <= max, so the bounds are ordered first to support an
+                // inverted source range.
+                currentValue = Mathf.Clamp(currentValue, Mathf.Min(currentMin, currentMax),
+                    Mathf.Max(currentMin, currentMax));
             }
 
             var value = (currentValue - currentMin) / currentRange;
@@ -198,12 +199,17 @@ namespace Fox
             {
                 var assemblyName = typeName.Substring(0, typeName.IndexOf('.'));
                 // Assembly.Load throws rather than returning null when the assembly cannot be
-                // found, so a namespace-qualified name whose first segment is not an assembly
-                // throws here before the full scan.
-                var assembly = Assembly.Load(assemblyName);
-                if (assembly == null)
-                    return null;
-                type = assembly.GetType(typeName);
+                // found, so that case falls through to the full scan.
+                Assembly assembly = null;
+                try
+                {
+                    assembly = Assembly.Load(assemblyName);
+                }
+                catch (Exception)
+                {
+                }
+                if (assembly != null)
+                    type = assembly.GetType(typeName);
                 if (type != null)
                     return type;
             }
