@@ -34,6 +34,19 @@ namespace Fox.Helpers
 			}
 			set
 			{
+				if(!Application.isPlaying)
+				{
+					var existingItem = GetInternalItem(key);
+					if( existingItem != null)
+					{
+						_items[_items.IndexOf(existingItem)] = value;
+					}
+					else
+					{
+						_items.Add(value);
+					}
+					return;
+				}
 				InternalDictionary[ key ] = value;
 			}
 		}
@@ -85,6 +98,11 @@ namespace Fox.Helpers
 		
 		public void Add( KeyValuePair<TKey, TValue> item )
 		{
+			if(!Application.isPlaying)
+			{
+				Add(item.Key, item.Value);
+				return;
+			}
 			InternalDictionary.Add(item);
 		}
 
@@ -112,6 +130,10 @@ namespace Fox.Helpers
 
 		public bool Remove( KeyValuePair<TKey, TValue> item )
 		{
+			if(!Application.isPlaying)
+			{
+				return Contains(item) && Remove(item.Key);
+			}
 			return InternalDictionary.Remove(item);
 		}
 
@@ -129,8 +151,8 @@ namespace Fox.Helpers
 		}
 		
 		/// <summary>
-		/// During play only the map changes. In the editor the item goes into the list, before any
-		/// existing item with the same key.
+		/// During play only the map changes. In the editor the item goes into the list; a key already
+		/// in the list throws.
 		/// </summary>
 		public void Add( TKey key, TValue value )
 		{
@@ -144,8 +166,7 @@ namespace Fox.Helpers
 				
 				if( existingItem != null)
 				{
-					var index = _items.IndexOf(existingItem);
-					_items.Insert(index, value);
+					throw new ArgumentException("An item with the same key has already been added.");
 				}
 				else
 				{
@@ -160,8 +181,7 @@ namespace Fox.Helpers
 		}
 
 		/// <summary>
-		/// In the editor the item is removed from the list, then the result comes from the freshly
-		/// rebuilt map. That map no longer holds the key unless another item shares it.
+		/// In the editor the item is removed from the list, and the result tells whether it was there.
 		/// </summary>
 		public bool Remove( TKey key )
 		{
@@ -177,7 +197,7 @@ namespace Fox.Helpers
 				_items.Remove(item);
 			}
 			
-			return InternalDictionary.Remove(key);
+			return item != null;
 		}
 
 		public bool TryGetValue( TKey key, out TValue value )
