@@ -89,12 +89,13 @@ namespace Fox
 
         private LogSettings _settings;
         /// <summary>
-        /// First() throws if validity passed through the release fallback but no entry matches the
-        /// current environment, for example a debug player with only release settings.
+        /// A debug player without debug settings uses the release settings, matching the release
+        /// fallback used for validity.
         /// </summary>
         private LogSettings Settings => !IsValidEnvironment
             ? null
-            : _settings ?? (_settings = _environmentSettings.First(s => s.Environment == Environment));
+            : _settings ?? (_settings = _environmentSettings.FirstOrDefault(s => s.Environment == Environment)
+                                        ?? _environmentSettings.First(s => s.Environment == LoggingEnvironment.ReleasePlayer));
 
         private InternalLogType TypeFilter => Settings.TypeFilter;
 
