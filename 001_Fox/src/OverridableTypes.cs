@@ -3,15 +3,15 @@ using System;
 namespace Fox
 {
     /// <summary>
-    /// Unlike the base conversion, this checks isEditor, not isPlaying: in the editor the value
-    /// becomes an override, in a player build it becomes the default.
+    /// Like the base conversion, this checks isPlaying: while playing the value
+    /// becomes an override, otherwise it becomes the default.
     /// </summary>
     [Serializable]
     public class OverridableFloat : Overridable<float>
     {
         public static implicit operator OverridableFloat(float value)
         {
-            return UnityEngine.Application.isEditor ? new OverridableFloat { Value = value } : new OverridableFloat { DefaultValue = value };
+            return UnityEngine.Application.isPlaying ? new OverridableFloat { Value = value } : new OverridableFloat { DefaultValue = value };
         }
     }
 
@@ -20,7 +20,7 @@ namespace Fox
     {
         public static implicit operator OverridableInt(int value)
         {
-            return UnityEngine.Application.isEditor ? new OverridableInt { Value = value } : new OverridableInt { DefaultValue = value };
+            return UnityEngine.Application.isPlaying ? new OverridableInt { Value = value } : new OverridableInt { DefaultValue = value };
         }
     }
 
@@ -29,7 +29,7 @@ namespace Fox
     {
         public static implicit operator OverridableBool(bool value)
         {
-            return UnityEngine.Application.isEditor ? new OverridableBool { Value = value } : new OverridableBool { DefaultValue = value };
+            return UnityEngine.Application.isPlaying ? new OverridableBool { Value = value } : new OverridableBool { DefaultValue = value };
         }
     }
 
@@ -41,7 +41,7 @@ namespace Fox
     {
         public static implicit operator OverridableString(string value)
         {
-            return UnityEngine.Application.isEditor ? new OverridableString { Value = value } : new OverridableString { DefaultValue = value };
+            return UnityEngine.Application.isPlaying ? new OverridableString { Value = value } : new OverridableString { DefaultValue = value };
         }
     }
 }
