@@ -319,7 +319,7 @@ namespace Fox.UI
         }
 
         /// <summary>
-        /// Matches existing items by data Equals. Missing ones are created but are not added to
+        /// Matches existing items by data Equals. Missing ones are created and added to
         /// Items.
         /// </summary>
         public void UpdateItems(IEnumerable<TDataType> dataItems, GameObject prefab = null, Transform itemRoot = null)
@@ -331,6 +331,7 @@ namespace Fox.UI
                 if (listItem == null)
                 {
                     listItem = CreateItem(dataItem, index, prefab ?? ListItemPrefab, itemRoot != null ? itemRoot : ListItemRoot);
+                    Items.Add(listItem);
                 }
 
                 UpdateItem(listItem, index++);
@@ -368,6 +369,11 @@ namespace Fox.UI
                     if (RefreshSpinnerGroup != null)
                     {
                         RefreshSpinnerGroup.DOFade(RefreshPendingAlpha, 0.5f);
+                        if (RefreshSpinner != null)
+                        {
+                            RefreshSpinner.gameObject.SetActive(true);
+                            RefreshSpinner.DOColor(RefreshPendingColor, 0.5f);
+                        }
                     }
                     else
                     {
@@ -450,7 +456,11 @@ namespace Fox.UI
             if (placeHolder == null || !_containerObjects.ContainsKey(placeHolder.GameObject))
                 return;
             if (animate && placeHolder.AnimateWhenHiding)
-                placeHolder.Hide(() => { Destroy(placeHolder.GameObject); });
+                placeHolder.Hide(() =>
+                {
+                    if (placeHolder.GameObject != null && _containerObjects.ContainsKey(placeHolder.GameObject))
+                        Destroy(placeHolder.GameObject);
+                });
             else
                 Destroy(placeHolder.GameObject);
         }
