@@ -1007,9 +1007,10 @@ namespace Fox.UI
                 Destroy(screenToHide.gameObject);
             }
 
-            // Removes the screen from the history when it cannot be returned to or was left by
-            // going back. The non-short-circuit | evaluates both sides, with the same result.
-            if (!screenToHide.SupportsGoingBackTo | wasBack)
+            // Removes the screen from the history when it cannot be returned to, was left by
+            // going back, or was destroyed above. The non-short-circuit | evaluates every operand,
+            // with the same result.
+            if (!screenToHide.SupportsGoingBackTo | wasBack | !screenToHide.SupportsCaching)
             {
                 _viewList.Remove(screenToHide);
             }
