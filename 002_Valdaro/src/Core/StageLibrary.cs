@@ -36,9 +36,9 @@ namespace Valdaro.Core
 		{
 			get
 			{
-				// Cached on first access, so later changes to _stages are not reflected here. The
-				// list comes from the serialized stages, not from Contents.
-				return _towerStages ?? (_towerStages = _stages.Where(s => !s.IsEndlessModeStage).ToList());
+				// Cached on first access, so later changes to the contents are not reflected here. The
+				// list comes from Contents.
+				return _towerStages ?? (_towerStages = Contents.Where(s => !s.IsEndlessModeStage).ToList());
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace Valdaro.Core
 		{
 			get
 			{
-				return _stages;
+				return Contents;
 			}
 		}
 		public Stage EndlessStage { get { return AllStages.FirstOrDefault(s => s.IsEndlessModeStage); } }
