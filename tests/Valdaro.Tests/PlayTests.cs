@@ -209,9 +209,11 @@ namespace Valdaro.Tests
                 Assert.Contains("2/3", Look(skipped, 1));
                 Assert.Equal(197, (int)Save(host, "ucs.ld")["Balance"]);
 
-                var run = host.Run("wait 8; " + ToGoldMine + "wait 12; tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; " + Sweep(3, 6));
+                var run = host.Run("wait 8; " + ToGoldMine + "wait 12; tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; tapworld -1.5 2.9; wait 0.5; " + Sweep(3, 6));
                 Assert.Contains("Tap a floor to freeze its passengers' patience.", Look(run, 1));
-                Assert.Contains("plays PowerUpFreezeFreeze", run.Split("> tapworld -1.5 2.9")[1].Split("> press")[0]);
+                Assert.Contains("plays PowerUpFreezeFreeze", run.Split("> tapworld -1.5 2.9")[1]);
+                // A second tap on the frozen floor ends the freeze before its 3 s are up.
+                Assert.Contains("plays PowerUpFreezeUnfreeze", run.Split("> tapworld -1.5 2.9")[2].Split("> press")[0]);
                 Assert.Equal(1, (int)Save(host, "profile.ld")["PowerUps"][0]["RemainingUsages"]);
                 // A pickup seen for the first time is explained in a popup; the lift took some in passing.
                 Assert.Contains("[screen] HUDPanel, PickupPopup", run);

@@ -80,8 +80,11 @@ namespace Valdaro.Gameplay
                             if (platform.BoundingRect.Contains(normalizedPos))
                             {
                                 PlatformTapped(platform);
-                                //Coroutine ends
-                                yield break;
+                                //Wait for the finger to lift before polling for the next tap
+                                while (Input.GetMouseButton(0))
+                                {
+                                    yield return null;
+                                }
                             }
                         }
                     }
