@@ -719,7 +719,7 @@ namespace Valdaro.Gameplay
             passenger.LoadOntoLift(this);
 
             //add bounds of passengers to the lifts bounds so that level furnishing doesnt collide with any passengers
-            var newBounds = Visual.Bounds;
+            var newBounds = LiftSession.LoadedBounds ?? Visual.Bounds;
             newBounds.Encapsulate(Visual.Bounds);
             newBounds.Encapsulate(passenger.Visual.Bounds);
             LiftSession.BoundsDiff = (newBounds.center - Visual.Bounds.center).y;
