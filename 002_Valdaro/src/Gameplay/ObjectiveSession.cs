@@ -114,8 +114,8 @@ namespace Valdaro.Gameplay
             HasAllRequirementsFulfilled || _activeSession != null && _activeSession.IsCompleted;
 
         /// <summary>
-        /// Generated and Endless modes read per-attempt lists that the constructor fills only on
-        /// the first attempt; a restarted attempt starts from new ObjectiveSessionData.
+        /// Generated and Endless modes read per-attempt lists that the constructor fills on the
+        /// first attempt; Restart carries the list over to the new ObjectiveSessionData.
         /// </summary>
         public List<ObjectiveItem> Requirements
         {
@@ -267,7 +267,9 @@ namespace Valdaro.Gameplay
         /// </summary>
         public void Restart()
         {
+            var generatedRequirements = _activeSession.GeneratedRequirements;
             Setup(_session, Objective);
+            _activeSession.GeneratedRequirements = generatedRequirements;
 
             _activeSession.RestartedAt = _session.ElapsedTime;
 
