@@ -193,7 +193,7 @@ namespace Valdaro.Gameplay
 
             _passengers.Clear();
             _arrivers.Clear();
-            // _confusedArrivers is not cleared here.
+            _confusedArrivers.Clear();
             _dockedLift = null;
         }
         
