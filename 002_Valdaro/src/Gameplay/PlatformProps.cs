@@ -45,7 +45,8 @@ namespace Valdaro.Gameplay
                 _targetOnlyProps.Hide();
             // _containerToShow is set only by Build, so pooling before Build has run has no
             // container to hide.
-            _containerToShow.Hide();
+            if (_containerToShow != null)
+                _containerToShow.Hide();
         }
 
         public override void ResumePooledObject()
