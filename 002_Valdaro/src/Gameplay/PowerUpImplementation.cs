@@ -24,7 +24,7 @@ namespace Valdaro.Gameplay
         public PowerUpState State { get; private set; }
         public float? ConsumedAt { get; private set; }
         public bool HasBeenConsumed => ConsumedAt.HasValue;
-        public bool IsActiveOrPending => State != PowerUpState.Completed;
+        public bool IsActiveOrPending => State == PowerUpState.Pending || State == PowerUpState.Active;
         public event Action<PowerUpState, PowerUpState> StateChanged;
         public IPowerUp Type { get; private set; }
 
