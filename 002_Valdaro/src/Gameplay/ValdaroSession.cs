@@ -90,13 +90,13 @@ namespace Valdaro.Gameplay
         {
             get
             {
-                // Returns 0 before the first stage session is created; after that the best stage
-                // score is reported, not a sum.
+                // Returns 0 before the first stage session is created; after that the scores of
+                // all stage sessions are summed.
                 var currentSession = CurrentStage;
                 if (currentSession == null)
                     return 0;
 
-                return StageSessions.Max(s => s.Score);
+                return StageSessions.Sum(s => s.Score);
             }
         }
 
