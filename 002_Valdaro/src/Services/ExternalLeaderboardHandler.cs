@@ -232,14 +232,15 @@ namespace Valdaro.Services
             }
             else
             {
-                // Forces sign-in even after an earlier refusal, then re-enters this method once;
-                // on success the authenticated branch opens the board.
+                // Forces sign-in even after an earlier refusal; on success the board is opened
+                // directly.
                 Init(true, success =>
                 {
                     _screenManager.HideValdaroLoader();
                     if (success)
                     {
-                        ShowLeaderboard(endless);
+                        _service.ShowLeaderboardUIWithGlobalID(leaderBoard, eLeaderboardTimeScope.ALL_TIME,
+                            LeaderboardViewDismissed);
                     }
                     else
                     {
