@@ -129,9 +129,9 @@ namespace Valdaro.Services
         [UsedImplicitly]
         void Update()
         {
-            // This runs once, on the first thrust after the tutorial starts; _currentPassenger
-            // must already be set by a matching spawn, or this fails.
-            if (_userDidThrust == true && _firstMoveDone == false && _gameManager != null)
+            // This runs once, on the first thrust after the tutorial starts; it waits until a
+            // matching spawn has set _currentPassenger.
+            if (_userDidThrust == true && _firstMoveDone == false && _gameManager != null && _currentPassenger != null)
             {
                 // First tutorial segments -- passenger switch to ride & call player get idle from the start in the first step
                 _currentPassenger.Visual.Animator.SetInteger("InTutorial", 2);
@@ -267,7 +267,7 @@ namespace Valdaro.Services
                                 // The colour is only reset when the highest matching platform is
                                 // not the passenger's own platform; the colour change comes 1
                                 // second later.
-                                if (resetPlatform != passenger.Platform)
+                                if (resetPlatform != null && resetPlatform != passenger.Platform)
                                 {
                                     resetPlatform.SetToColorWithDelay(passenger.Profile, 1f);
                                 }
@@ -293,10 +293,18 @@ namespace Valdaro.Services
                                 {
                                     // The pause is applied half a second after the popup appears;
                                     // closing the popup unpauses and signals that input is ready.
-                                    Delay(0.5f, () => _gameManager.Pause());
+                                    bool popupClosed = false;
+                                    Delay(0.5f, () =>
+                                    {
+                                        if (!popupClosed)
+                                        {
+                                            _gameManager.Pause();
+                                        }
+                                    });
 
                                     _screenManager.ShowPopup<TutorialPopup>().Init(_gameManager.StageSession.CurrentObjective.Objective.LevelNumber, (() =>
                                     {
+                                        popupClosed = true;
                                         _gameManager.UnPause();
                                         ReadyForInput.SafeInvoke();
 
