@@ -6,7 +6,7 @@ namespace Valdaro.Services
 {
     public class ValdaroDataSet:IDataSet
     {
-        public IEnumerable<DataEntryBase> AllEntries { get; } = new DataEntryBase[0];
+        public IEnumerable<DataEntryBase> AllEntries { get; } = Enumerable.Empty<DataEntryBase>();
         /// <summary>
         /// True when any entry is dirty. An empty set of entries gives false.
         /// </summary>
