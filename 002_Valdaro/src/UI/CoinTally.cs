@@ -175,6 +175,7 @@ namespace Valdaro.UI
             // Restores the label colour in case it was destroyed mid-highlight.
             _label.color = _startColor;
             TrailManager.DeregisterCoinTallyTransform(_coinIcon);
+            _coinManager.BalanceChanged -= CoinBalanceChanged;
         }
     }
 }
