@@ -605,6 +605,11 @@ namespace Valdaro.UI
             _adOfferGO.transform.DOScale(1f, 1f).SetDelay(1.5f).SetEase(_screenManager.ButtonAnimationCurve);
           }
 
+          if (_spinOfferGO.activeSelf)
+          {
+            _spinOfferGO.transform.DOScale(1f, 1f).SetDelay(1.5f).SetEase(_screenManager.ButtonAnimationCurve);
+          }
+
           _spinButton.interactable = true;
 
           ShowLiftSelector();
