@@ -80,8 +80,9 @@ namespace Valdaro.UI
             if (_currentInput.Length > 0)
             {
                 // The last filled box sits at Length - 1, so it must be cleared before the string
-                // is shortened.
-                _fieldBoxes[_currentInput.Length - 1].Clear();
+                // is shortened; characters beyond the boxes have no box to clear.
+                if (_currentInput.Length <= _fieldBoxes.Count)
+                    _fieldBoxes[_currentInput.Length - 1].Clear();
                 _currentInput = _currentInput.Substring(0, _currentInput.Length - 1);
             }
 
@@ -94,7 +95,7 @@ namespace Valdaro.UI
             int currentCharCount = _currentInput.Length;
 
             // Once every box is filled, further key presses are ignored and raise no event.
-            if (currentCharCount == _fieldBoxes.Count)
+            if (currentCharCount >= _fieldBoxes.Count)
                 return;
 
             _currentInput += character;
@@ -115,7 +116,7 @@ namespace Valdaro.UI
 
             // With every box filled no box is highlighted; the previous one has already been reset
             // above.
-            if (IsComplete)
+            if (IsComplete || _currentInput.Length > _fieldBoxes.Count)
                 return;
 
             int currentCharCount = _currentInput.Length;
@@ -130,7 +131,7 @@ namespace Valdaro.UI
 
         public void SetText(string newValue)
         {
-            _currentInput = newValue;
+            _currentInput = newValue ?? "";
 
             int i = 0;
             foreach (var fieldbox in _fieldBoxes)
