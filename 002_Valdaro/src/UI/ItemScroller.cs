@@ -117,6 +117,7 @@ namespace Valdaro.UI
             _items = null;
 
             _scrollRoot.DOKill();
+            _isMovingToCurrent = false;
         }
 
         public void Pause()
