@@ -41,26 +41,27 @@ namespace Valdaro.UI {
 				.SetLoops(index).OnComplete(
 					() => {
 						// These steps are added from inside the spin tween's completion, so they
-						// are appended to the sequence while it is already playing rather than at
-						// build time.
-						_slotAnimation
+						// go into a separate sequence that starts when the spin ends rather than
+						// at build time.
+						var revealAnimation = DOTween.Sequence();
+						revealAnimation
 							.Join(_blurredRect.transform.DOLocalMoveY(450, 0)
 								.SetEase(Ease.OutQuad).SetLoops(1));
-						_slotAnimation.Append(_finalBlurredImageBottom.transform
+						revealAnimation.Append(_finalBlurredImageBottom.transform
 								.DOPunchScale(new Vector3(0.1f, 0.1f, 0.1f), 0.2f, 1, 0))
 							.SetEase(Ease.OutQuad)
 							.SetDelay(0.2f);
-						_slotAnimation.Join(_finalBlurredImageBottom.DOFade(0, 0.2f));
-						_slotAnimation.Join(_finalBlurredImageBottom.transform
+						revealAnimation.Join(_finalBlurredImageBottom.DOFade(0, 0.2f));
+						revealAnimation.Join(_finalBlurredImageBottom.transform
 								.DOPunchRotation(new Vector3(0, 0, 5f), 0.2f, 1, 0))
 							.SetEase(Ease.OutQuad)
 							.SetDelay(0.2f);
-						_slotAnimation
+						revealAnimation
 							.Join(_finalBlurredImageBottom.transform
 								.DOPunchPosition(new Vector3(0, -100f, 0), 0.2f, 5, 1))
 							.SetEase(Ease.OutQuad);
-						_slotAnimation.Join(_finalImage.DOFade(1, 0.2f));
-						_slotAnimation.Join(_edgeSoftner.DOFade(0, 0.2f));
+						revealAnimation.Join(_finalImage.DOFade(1, 0.2f));
+						revealAnimation.Join(_edgeSoftner.DOFade(0, 0.2f));
 						// Trimming the trailing "1" and appending index picks a per-slot clip,
 						// e.g. index 2 plays "ObjectivePopUpValdaroAppear2".
 						soundManager.PlayClip("ObjectivePopUpValdaroAppear1".TrimEnd('1') + index);
