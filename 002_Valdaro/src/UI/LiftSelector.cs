@@ -360,7 +360,7 @@ namespace Valdaro.UI
         }
 
         /// <summary>
-        /// Slots are prewarmed only on the first call. Every call rebuilds the holders from
+        /// Slots are prewarmed whenever none are held. Every call rebuilds the holders from
         /// _userLifts, picks the selection, then raises the row and slides in the panels.
         /// </summary>
         public void InitLifts(float showDelay = 0.35f, bool noSFX = false, ILiftProfile liftProfile = null)
@@ -368,6 +368,7 @@ namespace Valdaro.UI
             if (_allAttributes == null)
             {
                 PrewarmSlotPool();
+                _hasPooledAttributeSlots = false;
             }
 
             // Screen placement sets all three axes, so the original z is kept and put back to keep
@@ -641,6 +642,7 @@ namespace Valdaro.UI
                 return _currentSelected.Profile;
 
             float initialZ = _liftParent.transform.localPosition.z;
+            var removedLifts = _menuLifts.ToArray();
             // z is put back after the push so the next InitLifts starts at the original depth.
             _liftParent.transform.DOMoveZ(_liftParent.transform.localPosition.z + 5f, 0.5f).OnComplete(() =>
             {
@@ -650,19 +652,19 @@ namespace Valdaro.UI
             _liftParent.transform.DOMoveY(-5f, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
             {
                 // Visuals go back to the pool before their holders are destroyed.
-                foreach (var item in _menuLifts)
+                foreach (var item in removedLifts)
                 {
                     _poolHandler.AddInstanceToPool((LiftVisual)item.Visual);
                 }
 
-                foreach (var i in _menuLifts)
+                foreach (var i in removedLifts)
                 {
                     GameObject.Destroy(i.Transform.gameObject);
                 }
             });
             _currentSelected.RootGO.transform.DOScale(new Vector3(1.5f,1.5f,1.5f),0.3f);
 
-            // Slots are handed back to the pool only once in this selector's lifetime.
+            // Slots are handed back to the pool once per prewarm.
             if(!_hasPooledAttributeSlots)
             {
                 _hasPooledAttributeSlots = true;
@@ -671,6 +673,10 @@ namespace Valdaro.UI
                 {
                     _poolHandler.AddInstanceToPool(item);
                 }
+
+                _capacityAttributes.Clear();
+                _speedAttributes.Clear();
+                _allAttributes = null;
             }
 
             return _currentSelected.Profile;
