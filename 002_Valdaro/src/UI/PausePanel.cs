@@ -101,6 +101,8 @@ namespace Valdaro.UI
             // closed every time the screen shows.
             _expanderHolder.DOAnchorPosY(-40f, 0f).SetEase(Ease.InOutBack);
             _towerExpanderArrowImage.transform.DORotate(new Vector3(0f, 0f, 0f), 0f);
+            _towerExpanderBackground.DOFade(0f, 0f);
+            _towerExpanderBackground.raycastTarget = false;
             
             foreach (var layoutGroup in _layoutGroups)
             {
