@@ -160,6 +160,15 @@ namespace Valdaro.UI
 
                 if (liftToClaim != null)
                 {
+                    foreach (Transform oldSlot in _speedParent)
+                    {
+                        if (oldSlot.GetComponent<UIAttributeSlot>() != null) Destroy(oldSlot.gameObject);
+                    }
+                    foreach (Transform oldSlot in _capacityParent)
+                    {
+                        if (oldSlot.GetComponent<UIAttributeSlot>() != null) Destroy(oldSlot.gameObject);
+                    }
+
                     // One slot per point of MaxSpeed; filled slots go last and empty ones first,
                     // so the filled run ends up at the end of the row.
                     for (var i = 0; i < liftToClaim.MaxSpeed; i++)
