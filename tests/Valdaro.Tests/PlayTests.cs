@@ -142,7 +142,7 @@ namespace Valdaro.Tests
                 Seed(host, AfterTutorial, MinerLift);
                 var objective = "tap PopupBackButton; wait 4; key S down; key S up; wait 16; ";
                 var run = host.Run("wait 8; " + DebugKeys + ToGoldMine + "wait 16; " + string.Concat(Enumerable.Repeat(objective, 3)) +
-                                   "look; press UpButton; wait 4; release UpButton; wait 1; tapworld 0 3; wait 5; look; tap ClaimGiftButton; wait 14; " +
+                                   "look; press UpButton; wait 4; release UpButton; wait 1; tapworld 0 3; wait 5; look; tap ClaimGiftButton; wait 5; tap SaveCheckpointButton; wait 10; " +
                                    "look; tap PopupBackButton; wait 2; tap MenuButton; wait 3; look; tap ResumeGameButton; wait 8; look");
 
                 Assert.Contains("HandleStageCompleted", run);
@@ -160,7 +160,8 @@ namespace Valdaro.Tests
 
                 var stats = Save(host, "stats.ld");
                 Assert.Contains("Gold Mine", stats["CompletedStages"].Select(s => (string)s));
-                // ProgressPanel saved the checkpoint at the stage that comes next.
+                // ProgressPanel's save button saved the checkpoint at the stage that comes next, after its ad.
+                Assert.Contains("rewardedVideo finished", run.Split("> tap SaveCheckpointButton")[1].Split("> look")[0]);
                 Assert.Equal("Subway", (string)stats["CheckpointStage"]);
                 Assert.True((int)stats["HighestScore"] > 0);
                 Assert.Equal(300, (int)Save(host, "ucs.ld")["Balance"]);

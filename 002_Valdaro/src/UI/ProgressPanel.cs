@@ -123,7 +123,7 @@ namespace Valdaro.UI
 
         public override void Hide(bool isBackNav = false)
         {
-            base.Shown(isBackNav);
+            base.Hide(isBackNav);
             _screenManager.RemoveBlackbackground();
         }
 
@@ -176,11 +176,11 @@ namespace Valdaro.UI
             _invisibleMenuButton.gameObject.SetActive(false);
             _saveCheckpointButton.transform.localScale = Vector3.zero;
 
-            // The return leaves the whole loop, so later toggles keep their previous flag state
-            // once one toggle has no checkpoint object.
+            // Toggles without a checkpoint object are skipped, and the remaining toggles are
+            // still updated.
             foreach (var t in _towerProgressVisualizer.StageToggles)
             {
-                if (t.CheckpointGameObject == null) return;
+                if (t.CheckpointGameObject == null) continue;
                 
                 t.CheckpointGameObject.SetActive(false);
 
@@ -348,8 +348,8 @@ namespace Valdaro.UI
                 .OnComplete(() =>
                 {
                     _invisibleMenuButton.gameObject.SetActive(true);
-                    // This calls ShowAndEnableSaveCheckpointButton, which saves the checkpoint
-                    // directly. The save button itself stays hidden at scale zero.
+                    // This calls ShowAndEnableSaveCheckpointButton, which reveals and enables the
+                    // save button so the checkpoint is saved after the ad.
                     if (!_checkpointSaveAvailable) return;
 
                     ShowAndEnableSaveCheckpointButton();
@@ -358,8 +358,9 @@ namespace Valdaro.UI
 
         private void ShowAndEnableSaveCheckpointButton()
         {
-            ShowTowerCheckpointFlag(_currentStageOutroCompletedData);
-            _gameManager.TrySaveCheckpoint(_currentStageOutroCompletedData.Session.CurrentStage.Stage);
+            _saveCheckpointButton.gameObject.SetActive(true);
+            _saveCheckpointButton.interactable = true;
+            _saveCheckpointButton.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBounce);
         }
 
         private void MoveArrow()
