@@ -202,11 +202,11 @@ namespace Valdaro.UI
         public override void Show(IPanelSubmitResult previousPanelResult, IGUITheme theme, bool isBackNav = false)
         {
             base.Show(previousPanelResult, theme, isBackNav);
-            // The mode buttons start collapsed and _gamemodesOpen is false, so the next start tap
+            // The mode buttons start collapsed and _gamemodesOpen is true, so the next start tap
             // opens them.
             _endlessmodeButtonTransform.localScale = Vector3.zero;
             _towermodeButtonTransform.localScale = Vector3.zero;
-            _gamemodesOpen = false;
+            _gamemodesOpen = true;
             _startGameCanvasGroup.DOFade(1, 0.1f);
             _currentPopup = null;
             // A fresh selector is built on every show. Only on back navigation does it get the
