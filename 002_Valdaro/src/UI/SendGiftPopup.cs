@@ -83,7 +83,10 @@ namespace Valdaro.UI
             
             _linkService.Share(_linkConfig, success =>
             {
-                CompleteSharing();
+                if (_isSharing)
+                {
+                    CompleteSharing();
+                }
             });
         }
         
