@@ -91,9 +91,9 @@ namespace Valdaro.UI
 			{
 				if (stageUnlockStatus.ContainsKey(stageToggleSetup.Stage) && stageToggleSetup.Toggle != null)
 				{
-					// Toggle on means locked here; unknown stages and null toggles are left as
+					// Toggle on means unlocked here; unknown stages and null toggles are left as
 					// they are.
-					stageToggleSetup.Toggle.isOn = !stageUnlockStatus[stageToggleSetup.Stage];
+					stageToggleSetup.Toggle.isOn = stageUnlockStatus[stageToggleSetup.Stage];
 					// Snaps the image back to full opacity in case an earlier Fade left it hidden.
 					GetComponentInChildrenOnly<Image>(stageToggleSetup.Toggle.transform)?.DOFade(1, 0);
 				}
