@@ -176,7 +176,7 @@ namespace Valdaro.User {
 
         /// <summary>
         /// Only content lifts with Order above zero are added, sorted by Order. The first content
-        /// lift becomes the selected lift.
+        /// lift with Order above zero becomes the selected lift.
         /// </summary>
         public void AddDefaultLifts() {
             Lifts.AddRange(
@@ -185,7 +185,7 @@ namespace Valdaro.User {
                     .OrderBy(l => l.Order)
                     .Select(l => new UserLift(l.Id))
             );
-            var profile = GetLift(ContentManager.Lifts.First().Id);
+            var profile = GetLift(ContentManager.Lifts.First(l => l.Order > 0).Id);
             // When UnlockAllLifts is set, every lift except those in LockedLifts is owned from the
             // start. Otherwise only the first lift is.
             if (ContentManager.GameConstants.StartValues.UnlockAllLifts) {
