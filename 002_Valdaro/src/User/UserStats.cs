@@ -131,7 +131,7 @@ namespace Valdaro.User
         /// This reads UnlockedPassengerTypes without creating it first.
         /// </summary>
         public bool HasPassengerUnlocked(PassengerSetup type) {
-            return UnlockedPassengerTypes.Any(p => p.Equals(type));
+            return UnlockedPassengerTypes != null && UnlockedPassengerTypes.Any(p => p.Equals(type));
         }
 
         public bool HasCompletedStage(Stage stage) {
