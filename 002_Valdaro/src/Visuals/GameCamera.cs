@@ -139,6 +139,7 @@ namespace Valdaro.Visuals
             var isTablet = FoxUtilities.IsTabletScreen() && !forceMobileScreen;
             _startPosition = _camera.transform.localPosition;
 
+            _cameraOriginalSize = _camera.orthographicSize;
             _defaultBounds = CalcViewBounds();
             _screenMultiplier = isTablet ? 1.3333333f : 1f;
 
@@ -287,7 +288,7 @@ namespace Valdaro.Visuals
             // The first level snaps straight to its framing instead of animating into it.
             if (data.Objective.LevelNumber == 1)
             {
-                _camera.orthographicSize = _objectiveStartSize;
+                _camera.orthographicSize = _objectiveStartSize * _ratioAdjustment;
                 transform.localPosition = new Vector3(transform.localPosition.x, _targetY, transform.localPosition.z);
             }
         }
@@ -392,6 +393,9 @@ namespace Valdaro.Visuals
 
         private void HandleGameCamera(IStageSession session, float deltaTime)
         {
+            if (session.Lift == null)
+                return;
+
             // Lift height 0 to 10 maps to a 0 to 1 follow offset; 5 gives 0.5.
             _liftPos = FoxUtilities.RemapValue(session.Lift.YPosition, 0f, 10f, 0f,1f);
 
