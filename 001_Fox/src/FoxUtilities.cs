@@ -18,8 +18,7 @@ namespace Fox
             var layerMaskValue = (LayerMask) (1 << layer);
             // Compare with > 0 rather than != 0 only matters for layer 31, where the bit is the
             // sign bit and the AND goes negative, so layer 31 reads as not contained.
-            var contains = (mask.value & layerMaskValue) > 0;
-            return contains;
+            return (mask.value & layerMaskValue) > 0;
         }
 
         /// <summary>
@@ -214,10 +213,9 @@ namespace Fox
                     return type;
             }
 
-            var currentAssembly = AppDomain.CurrentDomain.GetAssemblies();
-            foreach (var assemblyName in currentAssembly)
+            var loadedAssemblies = AppDomain.CurrentDomain.GetAssemblies();
+            foreach (var assembly in loadedAssemblies)
             {
-                var assembly = assemblyName;
                 if (assembly == null)
                     continue;
                 type = assembly.GetType(typeName);
@@ -261,7 +259,7 @@ namespace Fox
                            parentAttr ??
                            new PropertyListingAttribute(false, ", ");
 
-                var fieldInfo = string.IsNullOrEmpty(prefix)
+                var path = string.IsNullOrEmpty(prefix)
                     ? property.Name
                     : prefix + "." + property.Name;
 
@@ -276,7 +274,7 @@ namespace Fox
                             // Dictionary.Add throws on a duplicate path, for example a property
                             // hiding one from a base type; the error is logged and the first value
                             // kept.
-                            result.Add(fieldInfo, value != null ? value.ToString() : "<Empty>");
+                            result.Add(path, value != null ? value.ToString() : "<Empty>");
                         }
                         catch (Exception e)
                         {
@@ -291,12 +289,12 @@ namespace Fox
                         var list = ((System.Collections.IEnumerable) value).ToDelimited("", attr.ListDelimiter);
                         // Unlike the value branch, this Add is not guarded, so a duplicate key
                         // here propagates the exception to the caller.
-                        result.Add(fieldInfo, list);
+                        result.Add(path, list);
                     }
                     else
                     {
                         // Null collections are always recorded, regardless of includeNulls.
-                        result.Add(fieldInfo, "{Empty}");
+                        result.Add(path, "{Empty}");
                     }
                 }
                 else

@@ -401,17 +401,17 @@ namespace Fox.Extensions
         /// </summary>
         public static void Scale(this GUISkin skin, float scale)
         {
-            var properties = skin.GetType()
+            var styles = skin.GetType()
                 .GetProperties(BindingFlags.Instance | BindingFlags.Public)
                 .Where(info => info.PropertyType == typeof(GUIStyle)).Select(info => (GUIStyle) info.GetValue(skin, null)).ToList()
                 .Union(skin.customStyles);
 
-            foreach (var property in properties)
+            foreach (var style in styles)
             {
-                property.fontSize = Mathf.RoundToInt(scale * property.fontSize);
-                property.fixedHeight *= scale;
-                property.fixedWidth *= scale;
-                property.contentOffset *= scale;
+                style.fontSize = Mathf.RoundToInt(scale * style.fontSize);
+                style.fixedHeight *= scale;
+                style.fixedWidth *= scale;
+                style.contentOffset *= scale;
             }
         }
 
@@ -597,14 +597,14 @@ namespace Fox.Extensions
                     for (var y = 0; y < renderTexture.height; y++)
                     {
                         var yTrans = Mathf.RoundToInt(yScale * y);
-                        var black = background.GetPixel(xTrans, yTrans);
+                        var backgroundPixel = background.GetPixel(xTrans, yTrans);
                         // Both alphas are forced to 1, so the product blends only colour and the
                         // saved image is opaque. A white background leaves the content unchanged,
                         // and black turns it black.
-                        black.a = 1;
+                        backgroundPixel.a = 1;
                         var content = texture.GetPixel(x, y);
                         content.a = 1;
-                        var composite = black * content;
+                        var composite = backgroundPixel * content;
                         texture.SetPixel(x, y, composite);
                     }
                 }
@@ -724,7 +724,7 @@ namespace Fox.Extensions
         /// Real null for a missing or destroyed Unity object, so ?. and ?? can be used on the
         /// result.
         /// </summary>
-        public static T SaveGet<T>(this T obj) where T : UnityEngine.Object
+        public static T SafeGet<T>(this T obj) where T : UnityEngine.Object
         {
             return obj != null ? obj : null;
         }

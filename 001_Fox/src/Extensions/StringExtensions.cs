@@ -19,8 +19,8 @@ namespace Fox.Extensions
             if (string.IsNullOrEmpty(input))
                 return input;
 
-            var firstWord = input.First();
-            return firstWord.ToString().ToUpper() + input.Substring(1);
+            var firstChar = input.First();
+            return firstChar.ToString().ToUpper() + input.Substring(1);
         }
 
         public static bool HasValue(this string input)
@@ -38,10 +38,10 @@ namespace Fox.Extensions
                 return false;
 
             var domainParts = addressParts.Second().Split('.');
-            var tld = domainParts.First();
-            var domain = domainParts.Last();
+            var domain = domainParts.First();
+            var tld = domainParts.Last();
 
-            if (tld.Length < 1 || domain.Length < 2)
+            if (domain.Length < 1 || tld.Length < 2)
                 return false;
 
             return true;
@@ -75,22 +75,22 @@ namespace Fox.Extensions
 
         public static string ToCamelCase(this string stringToConvert)
         {
-            var strArray = stringToConvert.Split(' ');
-            var str = strArray[0];
-            for (var index = 1; index < strArray.Length; ++index)
+            var words = stringToConvert.Split(' ');
+            var result = words[0];
+            for (var index = 1; index < words.Length; ++index)
             {
-                var str2 = strArray[index];
-                if (str2.Length == 0)
+                var word = words[index];
+                if (word.Length == 0)
                     continue;
-                str = str + str2.Substring(0, 1).ToUpper() + str2.Substring(1, str2.Length - 1);
+                result = result + word.Substring(0, 1).ToUpper() + word.Substring(1, word.Length - 1);
             }
 
             // The first letter is lowered only when the second is lower case or absent, so a leading acronym
             // keeps its case: "HTML page" gives "HTMLPage", and "Hello world" gives "helloWorld".
-            if (str.Length > 0)
-                str = (str.Length < 2 || char.IsLower(str[1]) ? str.Substring(0, 1).ToLower() : str.Substring(0, 1).ToUpper()) +
-                      str.Substring(1);
-            return str;
+            if (result.Length > 0)
+                result = (result.Length < 2 || char.IsLower(result[1]) ? result.Substring(0, 1).ToLower() : result.Substring(0, 1).ToUpper()) +
+                      result.Substring(1);
+            return result;
         }
 
         public static string ToPascalCase(this string input)

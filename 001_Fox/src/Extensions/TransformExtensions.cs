@@ -21,8 +21,7 @@ namespace Fox.Extensions
         public static void PlaceInScreenSpace(this Transform tr, Vector2 pos, Camera cam)
         {
             var dist = tr.position.z - cam.transform.position.z;
-            Vector3 viewportPosition   = cam.ViewportToWorldPoint(new Vector3(pos.x, pos.y, dist));
-            tr.position = viewportPosition;
+            tr.position = cam.ViewportToWorldPoint(new Vector3(pos.x, pos.y, dist));
         }
 
         public static Vector3 GetScreenSpacePosition(this Transform tr, Vector2 pos, Camera cam)

@@ -96,7 +96,7 @@ namespace Valdaro.Gameplay
             if (Clips.Count <= 0 || _audioSource == null)
                 return;
 
-            _sourcePool = new AudioSourcePool(gameObject, _audioSource.SaveGet());
+            _sourcePool = new AudioSourcePool(gameObject, _audioSource.SafeGet());
             _clips.Init(_sourcePool.GetSource);
         }
 
