@@ -534,8 +534,8 @@ namespace Fox.Data
             var jsonContent = JsonConvert.SerializeObject(newToken);
             if (EncryptRefreshToken)
             {
-                var encrypt = new Encrypter(EncryptionKeys, EncryptionVector);
-                jsonContent = encrypt.EncryptToString(jsonContent);
+                var encrypter = new Encrypter(EncryptionKeys, EncryptionVector);
+                jsonContent = encrypter.EncryptToString(jsonContent);
             }
 
             File.WriteAllText(RefreshTokenFile.FullName, jsonContent);
@@ -552,8 +552,8 @@ namespace Fox.Data
             try
             {
                 var content = File.ReadAllText(RefreshTokenFile.FullName);
-                var encrypt = new Encrypter(EncryptionKeys, EncryptionVector);
-                return JsonConvert.DeserializeObject<TRefreshToken>(EncryptRefreshToken ? encrypt.DecryptString(content) : content);
+                var encrypter = new Encrypter(EncryptionKeys, EncryptionVector);
+                return JsonConvert.DeserializeObject<TRefreshToken>(EncryptRefreshToken ? encrypter.DecryptString(content) : content);
             }
             catch (Exception e)
             {
@@ -652,9 +652,9 @@ namespace Fox.Data
         /// <summary>
         /// Overload with no error callback.
         /// </summary>
-        protected void LoadItems<TViewModel, TData>(Action<TData[]> items, DataEntry<TData> dataItem, params KeyValuePair<string, object>[] addtionalParams)
+        protected void LoadItems<TViewModel, TData>(Action<TData[]> itemsLoaded, DataEntry<TData> dataItem, params KeyValuePair<string, object>[] addtionalParams)
         {
-            LoadItems<TViewModel, TData>(items, null, dataItem, addtionalParams);
+            LoadItems<TViewModel, TData>(itemsLoaded, null, dataItem, addtionalParams);
         }
 
         /// <summary>
@@ -662,7 +662,7 @@ namespace Fox.Data
         /// that is not dirty is served from its cached data without a request. Stored parameters
         /// are added to the defaults, so a key present in both throws on Add.
         /// </summary>
-        protected void LoadItems<TViewModel, TData>(Action<TData[]> items, Action<string, int> errorCallback,
+        protected void LoadItems<TViewModel, TData>(Action<TData[]> itemsLoaded, Action<string, int> errorCallback,
             DataEntry<TData> dataItem, params KeyValuePair<string, object>[] addtionalParams)
         {
             var parameters = GetDefaultSendParams();
@@ -679,7 +679,7 @@ namespace Fox.Data
             
             if (!dataItem.IsDirty)
             {
-                items.SafeInvoke(dataItem.Data.ToArray());
+                itemsLoaded.SafeInvoke(dataItem.Data.ToArray());
                 return;
             }
 
@@ -694,23 +694,23 @@ namespace Fox.Data
             GetArrayData<TViewModel>(dataItem.ApiRoute, parameters, result =>
             {
                 dataItem.Load(result.Cast<TData>());
-                items.SafeInvoke(dataItem.Data.ToArray());
+                itemsLoaded.SafeInvoke(dataItem.Data.ToArray());
             }, errorCallback);
         }
 
         /// <summary>
         /// Overload with no error callback.
         /// </summary>
-        protected void LoadItem<TViewModel, TData>(Action<TData> item, SingleDataEntry<TData> dataItem, params KeyValuePair<string, object>[] addtionalParams) where TData : class
+        protected void LoadItem<TViewModel, TData>(Action<TData> itemLoaded, SingleDataEntry<TData> dataItem, params KeyValuePair<string, object>[] addtionalParams) where TData : class
         {
-            LoadItem<TViewModel, TData>(item, null, dataItem, addtionalParams);
+            LoadItem<TViewModel, TData>(itemLoaded, null, dataItem, addtionalParams);
         }
 
         /// <summary>
         /// Same caching rule as LoadItems, for a single item. A result that is not a TData is
         /// stored as null.
         /// </summary>
-        protected void LoadItem<TViewModel, TData>(Action<TData> item, Action<string, int> errorCallback,
+        protected void LoadItem<TViewModel, TData>(Action<TData> itemLoaded, Action<string, int> errorCallback,
             SingleDataEntry<TData> dataItem, params KeyValuePair<string, object>[] addtionalParams) where TData : class
         {
             var parameters = GetDefaultSendParams();
@@ -727,7 +727,7 @@ namespace Fox.Data
 
             if (!dataItem.IsDirty)
             {
-                item.SafeInvoke(dataItem.Data);
+                itemLoaded.SafeInvoke(dataItem.Data);
                 return;
             }
             
@@ -742,7 +742,7 @@ namespace Fox.Data
             GetData<TViewModel>(dataItem.ApiRoute, parameters, result =>
             {
                 dataItem.Load(result as TData);
-                item.SafeInvoke(dataItem.Data);
+                itemLoaded.SafeInvoke(dataItem.Data);
             }, errorCallback);
         }
 
@@ -992,14 +992,14 @@ namespace Fox.Data
             var bodyRaw = Encoding.UTF8.GetBytes(jsonPostData);
             AddQueryParams(queryParams, ref url);
             // With no data, a fixed text body is sent, so the PUT always has a body.
-            var postRequest = data != null ? UnityWebRequest.Put(url, bodyRaw) : UnityWebRequest.Put(url, "Placeholder");
+            var putRequest = data != null ? UnityWebRequest.Put(url, bodyRaw) : UnityWebRequest.Put(url, "Placeholder");
 
-            SetHeaders(postRequest, authHeaders, new KeyValuePair<string, string>("Content-Type", "application/json"));
+            SetHeaders(putRequest, authHeaders, new KeyValuePair<string, string>("Content-Type", "application/json"));
             Log($"PUT to {url}. Data: {jsonPostData}", LogType.Log);
-            requests.Add(postRequest);
-            yield return SendAndWait(postRequest, timeOut, longRequestWarning);
-            requests.Remove(postRequest);
-            ProcessRequestResult(postRequest, callback, expectsHttpResultWrapper);
+            requests.Add(putRequest);
+            yield return SendAndWait(putRequest, timeOut, longRequestWarning);
+            requests.Remove(putRequest);
+            ProcessRequestResult(putRequest, callback, expectsHttpResultWrapper);
         }
 
         /// <summary>
@@ -1009,7 +1009,7 @@ namespace Fox.Data
         /// this request is replaced with the new token. Token calls pass isTokenRefreshCall as
         /// true, so renewing the token never starts another renewal.
         /// </summary>
-        private IEnumerator SendAndWait(UnityWebRequest postRequest, float timeOut, float longRequestWarning, bool isTokenRefreshCall = false)
+        private IEnumerator SendAndWait(UnityWebRequest request, float timeOut, float longRequestWarning, bool isTokenRefreshCall = false)
         {
             var isUpdatingToken = false;
             if (!isTokenRefreshCall && NeedsTokenRefresh)
@@ -1023,7 +1023,7 @@ namespace Fox.Data
                         LogError("Failed to refresh token prior to loading matches.");
                         return;
                     }
-                    postRequest.SetRequestHeader(HeaderKeys.Authorization, "Bearer " + CurrentAccessToken.AccessToken);
+                    request.SetRequestHeader(HeaderKeys.Authorization, "Bearer " + CurrentAccessToken.AccessToken);
                 });
             }
 
@@ -1038,11 +1038,11 @@ namespace Fox.Data
             // The coroutine gives up after 10 seconds.
             if (timeOut > 0 || longRequestWarning > 0)
             {
-                postRequest.SendWebRequest();
+                request.SendWebRequest();
                 var start = Time.time;
-                postRequest.disposeUploadHandlerOnDispose = true;
+                request.disposeUploadHandlerOnDispose = true;
                 var sentLongRequestWarning = false;
-                while (!postRequest.isDone)
+                while (!request.isDone)
                 {
                     var diff = Time.time - start;
                     if (timeOut > 0 && diff > timeOut)
@@ -1056,7 +1056,7 @@ namespace Fox.Data
                         sentLongRequestWarning = true;
                         // The hook is called on the instance found through ThisInstance, not on
                         // this object.
-                        ThisInstance.LongRequestDetected(postRequest.url);
+                        ThisInstance.LongRequestDetected(request.url);
                     }
 
                     yield return null;
@@ -1064,7 +1064,7 @@ namespace Fox.Data
             }
             else
             {
-                yield return postRequest.SendWebRequest();
+                yield return request.SendWebRequest();
             }
         }
         

@@ -27,8 +27,7 @@ namespace Fox.Data
         /// </summary>
         public static HttpResult<T> Successful(T data = default, int? successCode = null)
         {
-            var retVal = successCode.HasValue ? successCode.Value : 200;
-            return Successful(retVal, data);
+            return Successful(successCode.HasValue ? successCode.Value : 200, data);
         }
 
         /// <summary>

@@ -44,10 +44,9 @@ namespace Fox.Helpers
 
         public Encrypter GetEncrypter() => Encrypter;
 
-        private void EncryptAsyncInternal(string content, Action<string> arg2)
+        private void EncryptAsyncInternal(string content, Action<string> callback)
         {
-            var encryptedString = Encrypter.EncryptToString(content);
-            arg2.SafeInvoke(encryptedString);
+            callback.SafeInvoke(Encrypter.EncryptToString(content));
         }
 
         public string Decrypt(string encryptedContent)
