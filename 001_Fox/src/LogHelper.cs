@@ -299,12 +299,12 @@ namespace Fox
         {
             if (condition.StartsWith(GeneralPrefix))
                 return;
-            var condition2 = condition;
+            var message = condition;
 
             // Stack traces are appended only for exceptions, which keeps captured history short.
             if (stacktrace != null && type == LogType.Exception)
             {
-                condition2 += ProcessStackTrace(stacktrace);
+                message += ProcessStackTrace(stacktrace);
             }
 
             switch (type)
@@ -312,13 +312,13 @@ namespace Fox
                 case LogType.Error:
                 case LogType.Assert:
                 case LogType.Exception:
-                    LogError(condition2);
+                    LogError(message);
                     break;
                 case LogType.Warning:
-                    LogWarning(condition2);
+                    LogWarning(message);
                     break;
                 case LogType.Log:
-                    LogInfo(condition2);
+                    LogInfo(message);
                     break;
                 default:
                     // Throws for any log type outside the five handled.
@@ -341,12 +341,12 @@ namespace Fox
 
                 // Method name is the text after the first dot and before the last opening
                 // parenthesis on the line; lines without a file path are skipped.
-                var matches = Regex.Match(line, @"(?<=\.)(.+)(?=\()");
-                if (matches.Success)
+                var methodMatch = Regex.Match(line, @"(?<=\.)(.+)(?=\()");
+                if (methodMatch.Success)
                 {
-                    var files = Regex.Match(line, @"/(.)(.+)(?=\))");
-                    if (files.Success)
-                        sb.AppendLine($"{matches.Groups[1]} ({files})");
+                    var fileMatch = Regex.Match(line, @"/(.)(.+)(?=\))");
+                    if (fileMatch.Success)
+                        sb.AppendLine($"{methodMatch.Groups[1]} ({fileMatch})");
                 }
             }
 

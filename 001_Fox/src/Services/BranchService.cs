@@ -118,16 +118,16 @@ namespace Fox.Services
 			}
 			else
 			{
-				Branch.getShortURL(shareObject, linkProperties, (pms, createLinkError) =>
+				Branch.getShortURL(shareObject, linkProperties, (url, createLinkError) =>
 				{
 					if (createLinkError != null)
 					{
 						_logger.LogError("Creating a short URL failed: " + createLinkError);
 						doneCallback.SafeInvoke(false);
 					}
-					else if (pms != null)
+					else if (url != null)
 					{
-						_logger.LogInfo("Short URL created successfully with shared params: " + pms);
+						_logger.LogInfo("Short URL created successfully with shared params: " + url);
 
 						Branch.shareLink(
 							shareObject, linkProperties, configuration.Title,

@@ -375,7 +375,7 @@ namespace Fox.UI
                     return 0;
                 }
                 var iScale = 0;
-                var fHeight = 0;
+                var iHeight = 0;
 #pragma warning disable 162
                 // In the editor the chosen debug platform decides which status bar height is used.
                 var rPlatform = Application.isEditor ? _debugPlatform : Application.platform;
@@ -384,11 +384,11 @@ namespace Fox.UI
                 switch (rPlatform)
                 {
 				    case RuntimePlatform.IPhonePlayer:
-                        fHeight = 20;
+                        iHeight = 20;
 					    iScale = (int) iOSScreen;
 					    break;
                     case RuntimePlatform.Android:
-					    fHeight = 24;
+					    iHeight = 24;
 					    iScale = (int) AndroidScreen;
 					    break;
                 }
@@ -396,7 +396,7 @@ namespace Fox.UI
                 #pragma warning restore 162
                 // The base bar height times the density multiplier. Example: Android at XHDPI
                 // gives 24 * 3 = 72; other platforms give 0.
-                return fHeight * iScale;
+                return iHeight * iScale;
             }
         }
 
@@ -809,15 +809,15 @@ namespace Fox.UI
             {
                 content = _currentScreen.GetResult();
             }
-            var rType = typeof(TScreen).Name;
-            var screenToShow = _screenArchive.ContainsKey(rType) ? (TScreen) _screenArchive[rType] : default(TScreen);
+            var rTypeName = typeof(TScreen).Name;
+            var screenToShow = _screenArchive.ContainsKey(rTypeName) ? (TScreen) _screenArchive[rTypeName] : default(TScreen);
             if (screenToShow == null)
             {
                 // LoadScreen can return null, which throws at SupportsCaching below.
-                screenToShow = LoadScreen<TScreen>(rType);
+                screenToShow = LoadScreen<TScreen>(rTypeName);
                 if (screenToShow.SupportsCaching)
                 {
-                    _screenArchive[rType] = screenToShow;
+                    _screenArchive[rTypeName] = screenToShow;
                 }
 
                 screenToShow.transform.SetParent(_canvas.transform, false);
@@ -854,10 +854,10 @@ namespace Fox.UI
             }
 			// An earlier history entry with the same object name is removed so the screen appears
 			// only once, at the top.
-			var rIndex = _viewList.FirstOrDefault(s => s.name == screenToShow.name);
-            if (rIndex != null)
+			var rEarlierEntry = _viewList.FirstOrDefault(s => s.name == screenToShow.name);
+            if (rEarlierEntry != null)
             {
-                _viewList.Remove(rIndex);
+                _viewList.Remove(rEarlierEntry);
             }
             _viewList.Add(screenToShow);
 
@@ -1027,23 +1027,23 @@ namespace Fox.UI
         /// </summary>
         public virtual TPopup ShowPopup<TPopup>(IPanelSubmitResult content = null) where TPopup : PopupBase
         {
-            var rType = typeof(TPopup).Name;
+            var rTypeName = typeof(TPopup).Name;
 
-            var popupToShow = _popupArchive.ContainsKey(rType) ? (TPopup) _popupArchive[rType] : default(TPopup);
+            var popupToShow = _popupArchive.ContainsKey(rTypeName) ? (TPopup) _popupArchive[rTypeName] : default(TPopup);
             if (popupToShow == null)
             {
-                var go = Instantiate(Resources.Load("UI/screens/Popups/" + rType)) as GameObject;
+                var go = Instantiate(Resources.Load("UI/screens/Popups/" + rTypeName)) as GameObject;
 
                 if (go == null)
                 {
-                    _logger.LogError("Unable to instantiate popup with name: " + rType);
+                    _logger.LogError("Unable to instantiate popup with name: " + rTypeName);
                     return default(TPopup);
                 }
 
                 popupToShow = go.GetComponent<TPopup>();
                 if (popupToShow.SupportsCaching)
                 {
-                    _popupArchive[rType] = popupToShow;
+                    _popupArchive[rTypeName] = popupToShow;
                 }
 
                 popupToShow.transform.SetParent(_canvas.transform, false);
