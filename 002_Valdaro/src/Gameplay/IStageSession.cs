@@ -91,7 +91,7 @@ namespace Valdaro.Gameplay
         /// Records a death; DeadPassengers and DeadPassengersBonus are derived from these calls.
         /// </summary>
         void PassengerDied(IPassenger passenger);
-        void OutroCompleted(IGift gift, GiftPickupEventData wasDoubled);
+        void OutroCompleted(IGift gift, GiftPickupEventData eventData);
         /// <summary>
         /// setupFollowing also prepares the objective after the next one, so it is ready before it
         /// is needed.

@@ -1787,28 +1787,28 @@ namespace Valdaro.Services
 				List<GameObject> targetObject = isTopLevel && visuals.SpecialPlatforms.Any() ? visuals.SpecialPlatforms : visuals.NormalPlatforms;
 				bool isGenericTarget = targetObject.Any();
 
-				PlatformVisual platformVisualFromObountyRight = allPlatformVisuals.FirstOrDefault(p => p.IsPlatform(stage.Id, objectiveId, floor, false));
-				if (platformVisualFromObountyRight == null && !isGenericTarget)
+				PlatformVisual existingRightPlatformVisual = allPlatformVisuals.FirstOrDefault(p => p.IsPlatform(stage.Id, objectiveId, floor, false));
+				if (existingRightPlatformVisual == null && !isGenericTarget)
 				{
 					_logger.LogError("Failed to locate platform on level {0}, right side", floor);
 				}
 
-				IPlatformVisual righPlatformVisual = GetInterface<IPlatformVisual>((platformVisualFromObountyRight != null ? platformVisualFromObountyRight.gameObject : Instantiate(targetObject.GetRandomElement())).transform, true);
+				IPlatformVisual rightPlatformVisual = GetInterface<IPlatformVisual>((existingRightPlatformVisual != null ? existingRightPlatformVisual.gameObject : Instantiate(targetObject.GetRandomElement())).transform, true);
 
 				
-				PlatformVisual platformVisualFromObountyLeft = allPlatformVisuals.FirstOrDefault(p => p.IsPlatform(stage.Id, objectiveId, floor, true));
-				if (platformVisualFromObountyLeft == null && !isGenericTarget)
+				PlatformVisual existingLeftPlatformVisual = allPlatformVisuals.FirstOrDefault(p => p.IsPlatform(stage.Id, objectiveId, floor, true));
+				if (existingLeftPlatformVisual == null && !isGenericTarget)
 				{
 					_logger.LogError("Failed to locate platform on level {0}, left side", floor);
 				}
 
-				IPlatformVisual leftPlatformVisual = GetInterface<IPlatformVisual>((platformVisualFromObountyLeft != null ? platformVisualFromObountyLeft.gameObject : Instantiate(targetObject.GetRandomElement())).transform, true);
+				IPlatformVisual leftPlatformVisual = GetInterface<IPlatformVisual>((existingLeftPlatformVisual != null ? existingLeftPlatformVisual.gameObject : Instantiate(targetObject.GetRandomElement())).transform, true);
 
 				Platform platformL = levelLeft.GetComponent<Platform>();
 				Platform platformR = levelRight.GetComponent<Platform>();
 
 				platformL.Setup(stageSession, neutralColor, leftPlatformVisual, 1, floor, debugNumber, _gameCamera.DefaultWidth / 2f);
-				platformR.Setup(stageSession, neutralColor, righPlatformVisual, -1, floor, debugNumber, _gameCamera.DefaultWidth / 2f);
+				platformR.Setup(stageSession, neutralColor, rightPlatformVisual, -1, floor, debugNumber, _gameCamera.DefaultWidth / 2f);
 
 				session.CreateLevel(platformL, platformR, debugNumber);
 			}

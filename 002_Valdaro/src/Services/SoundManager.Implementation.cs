@@ -228,7 +228,7 @@ namespace Valdaro.Services
 			_specialClips.SafePlayClip(clip);
 		}
 
-		private void SessionDestroyed(ValdaroSession obj1, bool obj2)
+		private void SessionDestroyed(ValdaroSession session, bool isRestart)
 		{
 			StopSfx();
 		}

@@ -32,7 +32,7 @@ public class PowerUpButton : NorreVio {
     [UsedImplicitly, SerializeField] private Button _toolTipButton;
     private IUserPowerUp _currentPowerUp;
     private IGameManager _gameManager;
-    private IInGamePowerUp _currentInGamePowerUpPowerUp;
+    private IInGamePowerUp _currentInGamePowerUp;
     private PowerUp _powerUp;
     private Tweener _timeLeftAnimation;
     private ValdaroScreenManager _screenManager;
@@ -78,9 +78,9 @@ public class PowerUpButton : NorreVio {
         // re-enables it for a not-owned power-up.
         _button.interactable = false;
 
-        _currentInGamePowerUpPowerUp = manager.ConsumePowerUp(userPowerUp.PowerUp);
+        _currentInGamePowerUp = manager.ConsumePowerUp(userPowerUp.PowerUp);
         IndicatePending();
-        _currentInGamePowerUpPowerUp.StateChanged += StateChanged;
+        _currentInGamePowerUp.StateChanged += StateChanged;
       });
     }
 
@@ -235,7 +235,7 @@ public class PowerUpButton : NorreVio {
           _image.transform.localRotation = Quaternion.identity;
           _timeLeftCircle.DOFade(1f, 0.5f);
           _timeLeftAnimation =
-              _timeLeftCircle.DOFillAmount(0f, _currentInGamePowerUpPowerUp.RemainingTime).SetEase(Ease.Linear);
+              _timeLeftCircle.DOFillAmount(0f, _currentInGamePowerUp.RemainingTime).SetEase(Ease.Linear);
           break;
         }
         case PowerUpState.Completed:

@@ -69,7 +69,7 @@ namespace Valdaro.UI
                 _soundManager.PlayClip(clipName);
             };
 
-            Action<IGift> onWinStuff = liftId =>
+            Action<IGift> onPrizeWon = gift =>
             {
                 // The null check covers a spin that finished without the press callback ever
                 // storing a snare task.
@@ -77,13 +77,13 @@ namespace Valdaro.UI
                 _soundManager.PlayClip("PrizeWheelWin");
                 _wheelCanvasGroups.ForEach(c => c.DOFade(0.25f, 0.5f));
                 
-                AwardPrize(liftId, onSpinFinished);
+                AwardPrize(gift, onSpinFinished);
             };
 
             // The wheel holds these handlers; Hidden destroys the wheel, so a later Init
             // subscribes to the new instance rather than stacking.
             _wheel.NeedleTicked += onNeedleTicked;
-            _wheel.SpinFinished += onWinStuff;
+            _wheel.SpinFinished += onPrizeWon;
         }
 
         public override void Show(IPanelSubmitResult previousPanelResult, IGUITheme theme, bool isBackNav = false)
@@ -335,12 +335,12 @@ namespace Valdaro.UI
 
         private GameObject _giftedGameObject;
         
-        public void EnableClaiming(IGift Pickup)
+        public void EnableClaiming(IGift gift)
         {
             // Cleared first so that Claim's null check reflects only this prize.
             _giftedGameObject = null;
 
-            var liftToClaim = _gameManager.GetActualLiftToClaim(Pickup);
+            var liftToClaim = _gameManager.GetActualLiftToClaim(gift);
 
             if (liftToClaim != null)
             {
@@ -371,7 +371,7 @@ namespace Valdaro.UI
             }
             else
             {
-                var go = Instantiate(Pickup.Prefab, transform.parent, false);
+                var go = Instantiate(gift.Prefab, transform.parent, false);
                 go.transform.SetParent(_giftPosition, false);
                 // A zero-duration move drops a non-lift prize 1.6 units below the gift anchor.
                 go.transform.DOLocalMoveY(-1.6f, 0, false);
@@ -379,11 +379,11 @@ namespace Valdaro.UI
             }
         }
 
-        public void Claim(IGift Pickup, bool wasDoubled, ILiftProfile actualAwardedLift)
+        public void Claim(IGift gift, bool wasDoubled, ILiftProfile actualAwardedLift)
         {
             if (actualAwardedLift == null)
             {
-                if (Pickup.AwardedCoins == 1)
+                if (gift.AwardedCoins == 1)
                 {
                     _soundManager.PlayClip("CoinCountUpSingle");
                 }
@@ -396,7 +396,7 @@ namespace Valdaro.UI
                 }
             }
 
-            DoActualClaim(Pickup, wasDoubled, actualAwardedLift);
+            DoActualClaim(gift, wasDoubled, actualAwardedLift);
 
             _soundManager.PlayClip("GiftClaim");
           

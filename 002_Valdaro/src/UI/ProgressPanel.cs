@@ -365,8 +365,8 @@ namespace Valdaro.UI
 
         private void MoveArrow()
         {
-            var dota = _pointerRect.GetComponentInChildren<DOTweenAnimation>();
-            dota.DOPause();
+            var pointerAnimation = _pointerRect.GetComponentInChildren<DOTweenAnimation>();
+            pointerAnimation.DOPause();
             var slider = _pointerRect.GetComponentInParent<Slider>();
             // This nudges the value by +0.02 and tweens From 0.05 lower, so the arrow elastically
             // settles at the nudged value after 2.5s.
@@ -377,7 +377,7 @@ namespace Valdaro.UI
             // 10s.
             Delay(10f, () =>
             {
-                dota.DORestart();
+                pointerAnimation.DORestart();
             });
         }
 

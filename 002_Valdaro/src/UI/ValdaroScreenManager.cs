@@ -251,12 +251,12 @@ namespace Valdaro.UI
                 && Valdaro.Core.ContentManager.GameConstants.UseAdsOnStageComplete)
             {
                 // Every stage except "Gold Mine" and "Subway" passes true for this ad flag.
-                bool isPlucky = data.StageSession.Stage.Id != "Gold Mine" && data.StageSession.Stage.Id != "Subway";
+                bool isRewardedVideo = data.StageSession.Stage.Id != "Gold Mine" && data.StageSession.Stage.Id != "Subway";
                 // The progress screen is shown from the ad callback whatever the ad result was.
                 _adsManager.ShowAd(_gameManager.StageSession, (related, res) =>
                 {
                     HandleStageCompletedAdResult(data);
-                }, isPlucky);
+                }, isRewardedVideo);
                 
                 return;
             }

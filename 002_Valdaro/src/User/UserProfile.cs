@@ -106,8 +106,8 @@ namespace Valdaro.User {
         /// A lift that is listed but has no acquisition time counts as not owned.
         /// </summary>
         public bool OwnsLift(LiftProfile lift) {
-            var lifterLift = Lifts.FirstOrDefault(l => l.LiftId == lift.Id);
-            return lifterLift != null && lifterLift.IsOwned;
+            var userLift = Lifts.FirstOrDefault(l => l.LiftId == lift.Id);
+            return userLift != null && userLift.IsOwned;
         }
 
         public IUserPowerUp GetPowerUp(IPowerUp powerUp)

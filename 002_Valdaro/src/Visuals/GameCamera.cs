@@ -531,10 +531,10 @@ namespace Valdaro.Visuals
         public Rect CalcViewBounds(float orthoSizeOffset = 0f)
         {
             var originalSize = _cameraOriginalSize + orthoSizeOffset;
-            var transform1 = _camera.transform;
+            var cameraTransform = _camera.transform;
             var position = _camera.transform.position;
-            var topRay = new Ray(position + transform1.up * originalSize, transform1.forward);
-            var bottomRay = new Ray(position + transform1.up * -originalSize, transform1.forward);
+            var topRay = new Ray(position + cameraTransform.up * originalSize, cameraTransform.forward);
+            var bottomRay = new Ray(position + cameraTransform.up * -originalSize, cameraTransform.forward);
 
             // A missed ray leaves its distance at 0, which places that corner on the camera plane.
             Physics.Raycast(topRay, out var topIntersection);

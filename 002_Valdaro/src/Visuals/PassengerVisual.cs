@@ -136,7 +136,7 @@ namespace Valdaro.Visuals
         #endregion
 
         private bool _playerDeadScoreDefaultLocationStored;
-        private Vector3 __playerDeadScoreDefaultLocation;
+        private Vector3 _playerDeadScoreDefaultLocation;
         private string _stackTraceOnDestroy;
         private IObjectiveSession _objectiveSession;
         private bool _isRefusing;
@@ -843,7 +843,7 @@ namespace Valdaro.Visuals
             }
 
             _playerDeadScoreDefaultLocationStored = true;
-            __playerDeadScoreDefaultLocation = _negativeScoreLabel.transform.localPosition;
+            _playerDeadScoreDefaultLocation = _negativeScoreLabel.transform.localPosition;
         }
         
         private void AnimateNegativeScore(int score)
@@ -853,7 +853,7 @@ namespace Valdaro.Visuals
 
             PlayerDeadScoreStoreDefaultLocation();
 
-            var vector3 = __playerDeadScoreDefaultLocation;
+            var defaultPosition = _playerDeadScoreDefaultLocation;
             _negativeScoreLabel.transform.localScale = Vector3.zero;
             
             _negativeScoreLabel.transform.DOScale(Vector3.one, 0.5f).OnComplete(() =>
@@ -862,9 +862,9 @@ namespace Valdaro.Visuals
             });
             // The label rises 10 units in 0.5 s, then sinks back over 1 s, while it scales and
             // fades in the same rhythm.
-            _negativeScoreLabel.transform.DOLocalMoveY(vector3.y + 10, 0.5f).SetEase(Ease.InOutSine).OnComplete(() =>
+            _negativeScoreLabel.transform.DOLocalMoveY(defaultPosition.y + 10, 0.5f).SetEase(Ease.InOutSine).OnComplete(() =>
             {
-                _negativeScoreLabel.transform.DOLocalMoveY(vector3.y, 1).SetEase(Ease.InOutSine);
+                _negativeScoreLabel.transform.DOLocalMoveY(defaultPosition.y, 1).SetEase(Ease.InOutSine);
             });
             _negativeScoreLabel.DOFade(1, 0.5f).OnComplete(() =>
             {
