@@ -286,7 +286,7 @@ namespace Fox.Extensions
         
         public static Tweener DOFillPercent(this UICircle target, int endValue, float duration)
         {
-            return DOTween.To(() => target.FillPercent, x => target.FillPercent = (int) x, endValue, duration).SetTarget(target);
+            return DOTween.To(() => target.FillPercent, x => target.FillPercent = x, endValue, duration).SetTarget(target);
         }
         
         

@@ -119,7 +119,7 @@ namespace Fox.Services
             var user = ReadFromFile<AppUser>(UserFile);
             // A missing file gives a new user with default preferences. Decrypt or parse failures
             // still throw.
-            return user ?? (user = new AppUser());
+            return user ?? new AppUser();
         }
 
         public void SaveUser()

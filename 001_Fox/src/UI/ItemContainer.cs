@@ -218,17 +218,15 @@ namespace Fox.UI
             if (!clearAllChildren)
                 return;
 
-            var root = itemRoot != null ? itemRoot : ListItemRoot;
-
             var keys = _containerObjects.Keys.ToArray();
             foreach (var obj in keys)
             {
                 // Only placeholders under this root are touched; objects whose name matches a pool
                 // key are skipped.
-                if (_itemPool != null && !_itemPool.ContainsKey(obj.name) && obj.transform.parent == root && _containerObjects[obj] is IContainerPlaceholder)
+                if (_itemPool != null && !_itemPool.ContainsKey(obj.name) && obj.transform.parent == itemRoot && _containerObjects[obj] is IContainerPlaceholder)
                 {
                     if (hasAnyItems)
-                        RemovePlaceHolder(root);
+                        RemovePlaceHolder(itemRoot);
                     else
                         Destroy(obj.gameObject);
                 }

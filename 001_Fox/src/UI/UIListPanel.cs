@@ -124,8 +124,6 @@ namespace Fox.UI
 
             foreach (var button in _sortButtons)
             {
-                // Copy of the loop variable so each listener refers to its own button.
-                var sortTemp = button;
                 // SafeAddListener is used because Shown runs again after every sort click, which
                 // would otherwise stack listeners on each button.
                 button.Button.SafeAddListener(() =>
@@ -136,7 +134,7 @@ namespace Fox.UI
                         // button cannot stop the sort.
                         try
                         {
-                            if (sortTemp.Button != otherSort.Button)
+                            if (button.Button != otherSort.Button)
                             {
                                 otherSort.MakeInactive();
                             }
@@ -149,15 +147,15 @@ namespace Fox.UI
                     
                     // Clicking the active field flips direction; a new field starts with the
                     // button's own preferred direction.
-                    if (SortingField == sortTemp.SortingField)
+                    if (SortingField == button.SortingField)
                     {
                         InvertSorting = !InvertSorting;
                     }
                     else
                     {
-                        InvertSorting = sortTemp.LowerIsBetter;
+                        InvertSorting = button.LowerIsBetter;
                     }
-                    SortingField = sortTemp.SortingField;
+                    SortingField = button.SortingField;
                     // Reruns Shown so the subclass rebuilds the list with the new sort field and
                     // direction.
                     Shown(false);

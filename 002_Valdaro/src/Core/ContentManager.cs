@@ -51,8 +51,7 @@ namespace Valdaro.Core {
             return lib;
         }
         private static ResourceRequest GetLibraryAsync<T>() where T : ContentLibrary {
-            var req = Resources.LoadAsync<T>($"Content/{typeof(T).Name}");
-            return req;
+            return Resources.LoadAsync<T>($"Content/{typeof(T).Name}");
         }
 
         //Load all the important pieces on boot and store them in memory for easy access.

@@ -154,14 +154,12 @@ namespace Valdaro.Services
             var leaderboardEntries = new ILeaderboardEntry[]{};
             if (scoresRaw != null)
             {
-                var scoreProxies = scoresRaw.Select(s => new LeadeboardProxyEntry
+                leaderboardEntries = scoresRaw.Select(s => new LeadeboardProxyEntry
                 {
                     Placement = s.Rank,
                     Name = s.User.Name,
                     Id = s.User.Identifier,
                 }.SetScoreFromRaw((int) s.Value)).ToArray();
-                
-                leaderboardEntries = scoreProxies;
             }
 
             var leaderBoardScore = new LeadeboardProxyEntry();

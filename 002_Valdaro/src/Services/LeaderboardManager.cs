@@ -40,8 +40,7 @@ namespace Valdaro.Services
 
             if (Application.isEditor)
             {
-                ILeaderboardService proxyLeaderboard = _proxyGlobalLeaderboard;
-                _globalLeaderboard = proxyLeaderboard;
+                _globalLeaderboard = _proxyGlobalLeaderboard;
             }
             else
             {

@@ -361,13 +361,11 @@ namespace Valdaro.UI
     {
       base.Initialize();
 
-      _leaderboardManager = (ILeaderboardManager) this.GetLeaderboardManager();
+      _leaderboardManager = this.GetLeaderboardManager();
       _gameManager = this.GetGameManager();
       _adsManager = this.GetAdsManager();
       _analyticsManager = this.GetAnalyticsManager();
-      // The cast to the concrete type is needed for Canvas, ButtonAnimationCurve and the
-      // gift-popup helpers, which this class uses.
-      _screenManager = (ValdaroScreenManager) this.GetScreenManager();
+      _screenManager = this.GetScreenManager();
       _soundManager = this.GetSoundManager();
       _appServices = this.GetAppServices();
       _coinManager = this.GetCoinManager();

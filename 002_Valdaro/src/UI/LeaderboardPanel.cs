@@ -156,26 +156,25 @@ namespace Valdaro.UI
                         }
                         else
                         {
-                            var localUser = localEntry;
-                            _logger.LogInfo("local user found, name is = " + localUser.Name);
+                            _logger.LogInfo("local user found, name is = " + localEntry.Name);
                             _leaderboardScroller.enabled = entriesArray.Length > 10;
                             _topPlayerItem.SetupItem(entriesArray.FirstOrDefault());
 
-                            _myPlayerItem.SetupItem(localUser);
-                            var placementString = localUser.Placement == 0 ? "-" : localUser.Placement.ToString();
+                            _myPlayerItem.SetupItem(localEntry);
+                            var placementString = localEntry.Placement == 0 ? "-" : localEntry.Placement.ToString();
                             _localPlayerBottomImageTop3Label.text = placementString;
                             _localPlayerBottomImageNotTop3Label.text = placementString;
-                            if (localUser.Placement < 4 && localUser.Placement > 0)
+                            if (localEntry.Placement < 4 && localEntry.Placement > 0)
                             {
-                                _localPlayerBottomTop3Image.sprite = _localPlayerBottomPlacementSprites.Length > localUser.Placement
-                                    ? _localPlayerBottomPlacementSprites[localUser.Placement]
+                                _localPlayerBottomTop3Image.sprite = _localPlayerBottomPlacementSprites.Length > localEntry.Placement
+                                    ? _localPlayerBottomPlacementSprites[localEntry.Placement]
                                     : _localPlayerBottomPlacementSprites[0];
 
                                 _localPlayerBottomImageTop3GO.SetActive(true);
                             }
                             else
                             {
-                                if (localUser.Placement < 0)
+                                if (localEntry.Placement < 0)
                                 {
                                     var popUp = _screenManager.ShowPopup<GenericPopup>();
                                     popUp.Init(ScriptLocalization.Leaderboards.PrivateProfileHeader,
@@ -192,7 +191,7 @@ namespace Valdaro.UI
                             _myPlayerItem.gameObject.SetActive(true);
                             _topPlayerItem.gameObject.SetActive(true);
 
-                            if (entriesArray.Length == 1 && localUser.Placement >= 0)
+                            if (entriesArray.Length == 1 && localEntry.Placement >= 0)
                             {
                                 SetupEmptyPanel(true);
                             }

@@ -106,7 +106,7 @@ namespace Valdaro.UI
                 // The constant converts radians to degrees. The cross sign picks a clockwise or
                 // anticlockwise tilt, so a downward slope turns into an angle near 360.
                 float dot = Mathf.Acos(Vector3.Dot(horizontal, tangent.normalized)) * 57.2957795f;
-                float cross = Vector3.Cross(horizontal, tangent).z > 0 ? (float)dot : 360 - dot;
+                float cross = Vector3.Cross(horizontal, tangent).z > 0 ? dot : 360 - dot;
                 Matrix4x4 matrix = Matrix4x4.TRS(new Vector3(0, y0, 0), Quaternion.Euler(0, 0, cross), Vector3.one);
 
                 sourceVertices[vertexIndex + 0] = matrix.MultiplyPoint3x4(sourceVertices[vertexIndex + 0]);

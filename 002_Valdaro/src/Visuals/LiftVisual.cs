@@ -461,8 +461,7 @@ namespace Valdaro.Visuals {
       capacitySlot.transform.SetParent(_capacityParent.transform, false);
       capacitySlot.name = "CapacitySlot";
 
-      var lls = capacitySlot.GetComponent<CapacitySlot>();
-      return lls;
+      return capacitySlot.GetComponent<CapacitySlot>();
     }
 
     private void ClearLoaded() {
