@@ -226,7 +226,7 @@ namespace Fox
             msg = Application.isEditor
                 ? "<color=#" + ColorUtility.ToHtmlStringRGB(_generalSettings.LogColor) +
                   "> #" + Tag + "</color>" + msg
-                : "#" + Tag + msg;
+                : GeneralPrefix + Tag + msg;
 
             if (args != null && args.Length > 0)
             {

@@ -323,7 +323,7 @@ namespace Fox.Data
             PostData<TAccessToken>(TokenEndpoint, data, result =>
                 {
                     SaveToken(result);
-                    var res = HttpResult<LoginResult>.Successful(200, new LoginResult());
+                    var res = HttpResult<LoginResult>.Successful(Errors.OK.Code, new LoginResult());
                     LoginDone(res);
                     
                     succeeded.SafeInvoke(result.DisplayName);
@@ -841,7 +841,7 @@ namespace Fox.Data
             // isDone is false only when SendAndWait gave up on a timeout.
             if (!request.isDone)
             {
-                errorCallback.SafeInvoke("Time out", 408);
+                errorCallback.SafeInvoke("Time out", Errors.RequestTimeout.Code);
                 request.Dispose();
                 yield break;
             }
@@ -890,7 +890,7 @@ namespace Fox.Data
             requests.Remove(getRequest);
             if (!getRequest.isDone)
             {
-                errorCallback.SafeInvoke("Time out", 408);
+                errorCallback.SafeInvoke("Time out", Errors.RequestTimeout.Code);
                 getRequest.Dispose();
                 yield break;
             }
@@ -1077,7 +1077,7 @@ namespace Fox.Data
             var responseCode = Convert.ToInt32(request.responseCode);
             if (!request.isDone)
             {
-                callback.SafeInvoke(CreateErrorResult<TResult>(request, 408));
+                callback.SafeInvoke(CreateErrorResult<TResult>(request, Errors.RequestTimeout.Code));
                 request.disposeDownloadHandlerOnDispose = true;
                 request.disposeUploadHandlerOnDispose = true;
                 request.Dispose();
@@ -1100,7 +1100,7 @@ namespace Fox.Data
             {
                 // A 204 response is never parsed as a wrapper. With the wrapper expected, an empty
                 // body becomes a failed result that carries the response code.
-                if (expectsHttpResultWrapper && responseCode != 204)
+                if (expectsHttpResultWrapper && responseCode != Errors.NoContent.Code)
                 {
                     if (!string.IsNullOrEmpty(rawContent))
                     {

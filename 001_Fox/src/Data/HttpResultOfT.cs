@@ -27,7 +27,7 @@ namespace Fox.Data
         /// </summary>
         public static HttpResult<T> Successful(T data = default, int? successCode = null)
         {
-            return Successful(successCode.HasValue ? successCode.Value : 200, data);
+            return Successful(successCode.HasValue ? successCode.Value : Errors.OK.Code, data);
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace Fox.Services
 				shareObject =>
 				{
 					shareObject.canonicalIdentifier = "invite-" + localUserId;
-					shareObject.metadata.AddCustomMetadata("InvitingUser", localUserId);
+					shareObject.metadata.AddCustomMetadata(BranchKeys.InvitingUser, localUserId);
 				});
 		}
 

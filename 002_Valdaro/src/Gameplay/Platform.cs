@@ -94,7 +94,7 @@ namespace Valdaro.Gameplay
                 // edge, the same 1.1 passed to new passengers, so a newcomer never spawns onto
                 // someone not yet clear.
                 return !_passengers.Any(
-                    p => Mathf.Abs(p.Movement) < 1.1f);
+                    p => Mathf.Abs(p.Movement) < ActualEndOfPlatform);
             }
         }
 
@@ -388,7 +388,7 @@ namespace Valdaro.Gameplay
                 this,
                 _session,
                 passengerVisuals,
-                1.1f,
+                ActualEndOfPlatform,
                 passengerNumber);
             
             passengerVisuals.Setup(_session, passenger, this, Direction);

@@ -153,7 +153,7 @@ namespace Valdaro.UI
                     switch (storeButton.Group)
                     {
                         case CoinPurchaseGroup.FacebookConnect:
-                            _facebook.Init(() => FacebookInitSucceeded(storeButton), () => { this.HandleError(2); });
+                            _facebook.Init(() => FacebookInitSucceeded(storeButton), () => { this.HandleError(Errors.FacebookConnectFailed); });
                             break;
                         case CoinPurchaseGroup.FacebookShare:
                             Debug.LogWarning("Facebook share not implemented yet");

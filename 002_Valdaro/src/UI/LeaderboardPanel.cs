@@ -144,7 +144,7 @@ namespace Valdaro.UI
                     {
                         ShowInfo(ScriptLocalization.Leaderboards.NoConnection);
                         _spinngerImage.DOFade(0f, 0.2f);
-                        this.HandleError(1);
+                        this.HandleError(Errors.FailedToLoadHighscore);
                     }
                     else
                     {

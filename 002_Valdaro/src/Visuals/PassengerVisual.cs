@@ -652,7 +652,7 @@ namespace Valdaro.Visuals
         
             // The footstep volume fades from LastSpecifiedVolume at |x| = 1.42 down to 0 at |x| =
             // 5 as the passenger walks away.
-            float volume = FoxUtilities.RemapValue(Mathf.Abs(Position.x), 1.42f, 5, _currentVisual.Clips.LastSpecifiedVolume, 0.0f, false,true);
+            float volume = FoxUtilities.RemapValue(Mathf.Abs(Position.x), GameConstants.EndOfPlatform, 5, _currentVisual.Clips.LastSpecifiedVolume, 0.0f, false,true);
             _currentVisual.SourcePool?.SetVolumeMultiplier(volume);
 
             // Confused passengers are not removed while the objective is still running, even
