@@ -15,8 +15,9 @@ using Xunit;
 namespace Valdaro.Tests
 {
     /// <summary>
-    /// J10-J13 through the host, on a save past the tutorial (200 initial coins; lift 1: capacity 2 of 4,
-    /// speed 3 of 5; raising a lift to level n costs CostPer...Upgrade[n]: 3: 40, 4: 80, 5: 120).
+    /// Coins, the coin store, lifts, the daily gift and the prize wheel through the host, on a save past the
+    /// tutorial (200 initial coins; lift 1: capacity 2 of 4, speed 3 of 5; raising a lift to level n costs
+    /// CostPer...Upgrade[n]: 3: 40, 4: 80, 5: 120).
     /// </summary>
     public class EconomyTests
     {

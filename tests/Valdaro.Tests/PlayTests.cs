@@ -17,7 +17,7 @@ namespace Valdaro.Tests
 {
     /// <summary>
     /// Playing a stage as the player starts it: the tutorial, a tower stage, its completion, pausing, pickups
-    /// and power-ups (J2, J3, J4, J6, J7).
+    /// and power-ups.
     /// </summary>
     public class PlayTests
     {

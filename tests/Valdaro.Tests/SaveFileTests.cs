@@ -11,7 +11,7 @@ using Xunit;
 namespace Valdaro.Tests
 {
     /// <summary>
-    /// J25: WriteData / ReadDataOrDefault with the scene's EncryptionService.
+    /// Save files: WriteData / ReadDataOrDefault with the scene's EncryptionService.
     /// </summary>
     public class SaveFileTests : IClassFixture<DataFolder>
     {

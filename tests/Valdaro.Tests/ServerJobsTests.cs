@@ -84,7 +84,7 @@ namespace Valdaro.Tests
     }
 
     /// <summary>
-    /// J14 gift codes, J15 deep links, J21 logs and J23 external content against the server stand-in. Network
+    /// Gift codes, deep links, logs and external content against the server stand-in. Network
     /// answers and save writes take real time while `wait` runs game time fast, so the waits are long.
     /// </summary>
     public class ServerJobsTests : IClassFixture<ServerStandIn>, IClassFixture<DataFolder>

@@ -15,7 +15,7 @@ using Xunit;
 namespace Valdaro.Tests
 {
     /// <summary>
-    /// J16-J20, J22, J24 as the player reaches them from the start: leaderboards, sharing and rating,
+    /// The services as the player reaches them from the start: leaderboards, sharing and rating,
     /// notifications, settings and language, sound, analytics, bot play and the test loop.
     /// </summary>
     public class ServicesTests
@@ -76,7 +76,7 @@ namespace Valdaro.Tests
                 var posted = int.Parse(Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard EndlessMode").Groups[1].Value);
                 var record = float.Parse(Regex.Match(host.ReadSave("stats.ld"), @"""HighestEndlessScore"": ([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
                 Assert.InRange(posted, (int)(record * 1000) - 1, (int)(record * 1000) + 1);
-                // J17: the endless score's share sheet.
+                // The endless score's share sheet.
                 Assert.Matches($@"Share sheet: text ""I kept the lift running for {record:F} seconds in Valdaro's endless mode. Can you beat it\?\nhttps://play.google.com/", run);
             }
         }
@@ -119,7 +119,7 @@ namespace Valdaro.Tests
                 Assert.Contains("Application.OpenURL market://details?id=com.calteren.valdaro", run);
                 Assert.Contains("Social_AppRate {Accepted=True", run);
                 Assert.Contains("CoinGift {Stage=Subway", run);
-                // J16: the completed stage's score goes to the tower board, which LeaderboardButton shows ranked.
+                // The completed stage's score goes to the tower board, which LeaderboardButton shows ranked.
                 var score = Regex.Match(run, @"Successfully posted the score (\d+) to the leaderboard TOP_PLAYERS").Groups[1].Value;
                 Assert.Contains($"[Game services stand-in]   1  Local Player  {score}", run);
                 // The unlocked passenger's card is shared as an image.
