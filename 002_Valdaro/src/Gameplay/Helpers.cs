@@ -7,7 +7,7 @@ namespace Valdaro.Gameplay
 {
     public static class Helpers
     {
-        private static readonly System.Random random = new System.Random();
+        private static readonly System.Random _random = new System.Random();
 
         /// <summary>
         /// Picks an item with probability proportional to its weight; weights of zero are never
@@ -17,7 +17,7 @@ namespace Valdaro.Gameplay
         {
             var itemArray = items.ToArray();
             var weights = itemArray.Sum(weightSelector);
-            var randomNumber = random.NextDouble() * weights;
+            var randomNumber = _random.NextDouble() * weights;
             float upTo = 0;
             foreach (var weightedItem in itemArray.Select(weightedItem => new { Value = weightedItem, Weight = weightSelector(weightedItem) }))
             {
