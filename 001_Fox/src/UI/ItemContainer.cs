@@ -361,19 +361,13 @@ namespace Fox.UI
         {
             switch (state)
             {
-                // The group fades when one is set; otherwise the spinner image is shown and
-                // tinted.
+                // The group fades when one is set, and the spinner image is shown and tinted.
                 case RefreshDragState.RefreshInitialized:
                     if (RefreshSpinnerGroup != null)
                     {
                         RefreshSpinnerGroup.DOFade(RefreshPendingAlpha, 0.5f);
-                        if (RefreshSpinner != null)
-                        {
-                            RefreshSpinner.gameObject.SetActive(true);
-                            RefreshSpinner.DOColor(RefreshPendingColor, 0.5f);
-                        }
                     }
-                    else
+                    if (RefreshSpinner != null)
                     {
                         RefreshSpinner.gameObject.SetActive(true);
                         RefreshSpinner.DOColor(RefreshPendingColor, 0.5f);

@@ -116,7 +116,7 @@ namespace Valdaro.UI
 
             // With every box filled no box is highlighted; the previous one has already been reset
             // above.
-            if (IsComplete || _currentInput.Length > _fieldBoxes.Count)
+            if (_currentInput.Length >= _fieldBoxes.Count)
                 return;
 
             int currentCharCount = _currentInput.Length;

@@ -160,13 +160,12 @@ namespace Valdaro.UI
 
                 if (liftToClaim != null)
                 {
-                    foreach (Transform oldSlot in _speedParent)
+                    foreach (var slotParent in new[] { _speedParent, _capacityParent })
                     {
-                        if (oldSlot.GetComponent<UIAttributeSlot>() != null) Destroy(oldSlot.gameObject);
-                    }
-                    foreach (Transform oldSlot in _capacityParent)
-                    {
-                        if (oldSlot.GetComponent<UIAttributeSlot>() != null) Destroy(oldSlot.gameObject);
+                        foreach (Transform oldSlot in slotParent)
+                        {
+                            if (oldSlot.GetComponent<UIAttributeSlot>() != null) Destroy(oldSlot.gameObject);
+                        }
                     }
 
                     // One slot per point of MaxSpeed; filled slots go last and empty ones first,

@@ -407,7 +407,7 @@ namespace Valdaro.Visuals
                 return;
 
             // While the transition tween runs, per-frame follow would overwrite its values.
-            if (session.Lift == null || _animatingCamera)
+            if (_animatingCamera)
                 return;
 
             transform.localPosition = Vector3.Lerp(transform.localPosition, new Vector3(transform.localPosition.x, _liftPos + _targetY, transform.localPosition.z), Mathf.SmoothStep(0, 1, (deltaTime * _cameraZoomSpeed)));
