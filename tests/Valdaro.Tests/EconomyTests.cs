@@ -24,12 +24,9 @@ namespace Valdaro.Tests
         private static HostRun Seeded()
         {
             var host = new HostRun();
-            Directory.CreateDirectory(Path.Combine(host.DataPath, "Debug"));
-            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "stats.ld"), "{\"HasCompletedTutorial\": true}");
+            host.WriteSave("stats.ld", "{\"HasCompletedTutorial\": true}");
             return host;
         }
-
-        private static JObject Save(HostRun host, string name) => JObject.Parse(host.ReadSave(name));
 
         [Fact]
         public void CoinsStartAtTheInitialBalanceArePaidForUpgradesAndKeptAcrossStarts()
@@ -40,7 +37,7 @@ namespace Valdaro.Tests
                 // Costs 40 and 80, then the tally; 120 for the third is more than the 80 left: the store opens.
                 Assert.Contains("| 40 | 80 | 200 |", run);
                 Assert.Contains("> look\nscreens: CoinStorePanel", run);
-                Assert.Equal(80, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(80, (int)host.Save("ucs.ld")["Balance"]);
 
                 Assert.Contains("| 80 | 120 | 80 |", host.Run("wait 8; look"));
             }
@@ -54,7 +51,7 @@ namespace Valdaro.Tests
                 var run = host.Run("wait 8; tap CoinStoreButton; wait 2; tap BuySmallButton; wait 2; tap WatchAdButton; wait 3; " +
                                   "tap WatchAdButton; wait 3; tap FacebookLikeButton; wait 3; tap FacebookLikeButton; wait 3");
                 Assert.Contains("Purchase of com.calteren.valdaro.coins500 unpaid", run);
-                var store = Save(host, "ucs.ld");
+                var store = host.Save("ucs.ld");
                 Assert.Equal(200 + 40 + 50, (int)store["Balance"]);
                 Assert.Equal(40, (int)store["AdsBonus"]["BalanceChange"]);
                 Assert.Equal(50, (int)store["FacebookLikeBonus"]["BalanceChange"]);
@@ -69,7 +66,7 @@ namespace Valdaro.Tests
                 var menu = host.Run("wait 8; tap UpgradeSpeedButton; wait 1; tap CoinStoreButton; wait 2; tap BackButton; wait 2; look");
                 Assert.DoesNotContain("[Exception]", menu);
                 Assert.Contains("screens: SelectionPanel", menu);
-                var lift = Save(host, "profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "1");
+                var lift = host.Save("profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "1");
                 Assert.Equal((1, 0), ((int)lift["SpeedUpgrades"], (int)lift["CapacityUpgrades"]));
 
                 var offer = host.Run("wait 8; tap NoAdsButton; wait 1; tap PopupBackButton; wait 1; " +
@@ -88,12 +85,12 @@ namespace Valdaro.Tests
                 var run = host.Run("wait 8; tap CoinGiftButton; wait 2; tap DailyGiftButton; wait 2; tap DoubleCoinsButton; wait 3; " +
                                   "tap ClaimGiftButton; wait 3; tap DailyGiftButton; wait 2; tap SpinWheelButton; wait 2; " +
                                   "press SpinButton; wait 14; look; tap ClaimGiftButton; wait 3; look");
-                Assert.Equal(100, (int)Save(host, "ucs.ld")["LastDailyBonus"]["BalanceChange"]);
+                Assert.Equal(100, (int)host.Save("ucs.ld")["LastDailyBonus"]["BalanceChange"]);
                 // The wheel stopped on one prize: its coins, or else the Grand lift (slot 3) and no coins.
                 var prize = Regex.Match(run, @"\[PrizeWheelPanel\]\n  texts: (\d+) ");
-                var lift = Save(host, "profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "5");
+                var lift = host.Save("profile.ld")["Lifts"].First(l => (string)l["LiftId"] == "5");
                 Assert.NotEqual(prize.Success, lift["AquiredAt"].Type != JTokenType.Null);
-                Assert.Equal(200 + 100 - 100 + (prize.Success ? int.Parse(prize.Groups[1].Value) : 0), (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(200 + 100 - 100 + (prize.Success ? int.Parse(prize.Groups[1].Value) : 0), (int)host.Save("ucs.ld")["Balance"]);
                 Assert.Contains("screens: GiftPanel", run.Split("> look").Last());
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -8,6 +7,7 @@ using UnityEngine;
 using Valdaro.Core;
 using Valdaro.Gameplay;
 using Xunit;
+using static Valdaro.Tests.HostRun;
 
 namespace Valdaro.Tests
 {
@@ -32,12 +32,8 @@ namespace Valdaro.Tests
 
         private static void Seed(HostRun host, string stats)
         {
-            Directory.CreateDirectory(Path.Combine(host.DataPath, "Debug"));
-            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "stats.ld"), stats);
+            host.WriteSave("stats.ld", stats);
         }
-
-        /// <summary>The text of the n-th "look" (1-based) of a run.</summary>
-        private static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
 
         [Fact]
         public void TowerFailRevivesWithCoinsThenAdAndQuitsToMenuAfterConfirmation()

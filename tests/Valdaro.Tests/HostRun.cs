@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace Valdaro.Tests
 {
@@ -43,6 +44,18 @@ namespace Valdaro.Tests
         }
 
         public string ReadSave(string name) => File.ReadAllText(Path.Combine(DataPath, "Debug", name));
+
+        public JObject Save(string name) => JObject.Parse(ReadSave(name));
+
+        /// <summary>Puts a save file in place before a run, as an earlier play would have left it.</summary>
+        public void WriteSave(string name, string content)
+        {
+            Directory.CreateDirectory(Path.Combine(DataPath, "Debug"));
+            File.WriteAllText(Path.Combine(DataPath, "Debug", name), content);
+        }
+
+        /// <summary>The text of the n-th "look" (1-based) of a run.</summary>
+        public static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
 
         public void Dispose()
         {

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Valdaro.Core;
 using Valdaro.Gameplay;
 using Xunit;
+using static Valdaro.Tests.HostRun;
 
 namespace Valdaro.Tests
 {
@@ -41,15 +40,9 @@ namespace Valdaro.Tests
 
         private static void Seed(HostRun host, string stats, string profile = TutorialLift)
         {
-            Directory.CreateDirectory(Path.Combine(host.DataPath, "Debug"));
-            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "stats.ld"), stats);
-            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "profile.ld"), profile);
+            host.WriteSave("stats.ld", stats);
+            host.WriteSave("profile.ld", profile);
         }
-
-        private static JObject Save(HostRun host, string name) => JObject.Parse(host.ReadSave(name));
-
-        /// <summary>The text of the n-th "look" (1-based) of a run.</summary>
-        private static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
 
         /// <summary>The lift ridden up floor by floor and back down, again and again, with the HUD's controls; after
         /// each move a popup the game put up is closed and the extra taps are made.</summary>
@@ -83,9 +76,9 @@ namespace Valdaro.Tests
                 Assert.Contains("[screen] ProgressPanel", first);
                 Assert.Contains("[screen] PassengerUnlockPanel", first);
                 Assert.Contains("screens: SelectionPanel", Look(first, 2));
-                Assert.True((bool)Save(host, "stats.ld")["HasCompletedTutorial"]);
+                Assert.True((bool)host.Save("stats.ld")["HasCompletedTutorial"]);
                 // The tutorial's gift is lift 2, chosen at once.
-                Assert.Equal("2", (string)Save(host, "profile.ld")["SelectedLiftId"]);
+                Assert.Equal("2", (string)host.Save("profile.ld")["SelectedLiftId"]);
             }
         }
 
@@ -96,10 +89,10 @@ namespace Valdaro.Tests
             {
                 var skipped = host.Run("touch 3; wait 3; touch 0; wait 3");
                 Assert.DoesNotContain("[Exception]", skipped);
-                var stats = Save(host, "stats.ld");
+                var stats = host.Save("stats.ld");
                 Assert.True((bool)stats["HasCompletedTutorial"]);
                 Assert.Equal("Gold Mine", (string)stats["CheckpointStage"]);
-                Assert.Equal("2", (string)Save(host, "profile.ld")["SelectedLiftId"]);
+                Assert.Equal("2", (string)host.Save("profile.ld")["SelectedLiftId"]);
             }
         }
 
@@ -125,11 +118,11 @@ namespace Valdaro.Tests
                 // reached are a new record (the tenth floor is announced at once).
                 Assert.Contains("HandleGameOver", run);
                 Assert.Contains("[screen] NewFloorRecordPanel", run);
-                var stats = Save(host, "stats.ld");
+                var stats = host.Save("stats.ld");
                 Assert.True((bool)stats["HasSeenGameModesPopup"]);
                 Assert.True((int)stats["HighestFloor"] > 0);
                 var coins = Regex.Matches(run, @"CoinPickup \{Stage=Gold Mine, Objective=\d, CoinsAmount=(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
-                Assert.Equal(200 + coins, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(200 + coins, (int)host.Save("ucs.ld")["Balance"]);
             }
         }
 
@@ -158,13 +151,13 @@ namespace Valdaro.Tests
                 Assert.Contains("screens: HUDPanel", Look(run, 5));
                 Assert.Contains("Subway", Look(run, 5));
 
-                var stats = Save(host, "stats.ld");
+                var stats = host.Save("stats.ld");
                 Assert.Contains("Gold Mine", stats["CompletedStages"].Select(s => (string)s));
                 // ProgressPanel's save button saved the checkpoint at the stage that comes next, after its ad.
                 Assert.Contains("rewardedVideo finished", run.Split("> tap SaveCheckpointButton")[1].Split("> look")[0]);
                 Assert.Equal("Subway", (string)stats["CheckpointStage"]);
                 Assert.True((int)stats["HighestScore"] > 0);
-                Assert.Equal(300, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(300, (int)host.Save("ucs.ld")["Balance"]);
             }
         }
 
@@ -208,19 +201,19 @@ namespace Valdaro.Tests
                 var skipped = host.Run("wait 8; " + ToGoldMine + "wait 4; tap SkipObjectiveButton; wait 3; look");
                 Assert.Contains("WasSkipped=True, SkipCost=3", skipped);
                 Assert.Contains("2/3", Look(skipped, 1));
-                Assert.Equal(197, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(197, (int)host.Save("ucs.ld")["Balance"]);
 
                 var run = host.Run("wait 8; " + ToGoldMine + "wait 12; tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; tapworld -1.5 2.9; wait 0.5; " + Sweep(3, 6));
                 Assert.Contains("Tap a floor to freeze its passengers' patience.", Look(run, 1));
                 Assert.Contains("plays PowerUpFreezeFreeze", run.Split("> tapworld -1.5 2.9")[1]);
                 // A second tap on the frozen floor ends the freeze before its 3 s are up.
                 Assert.Contains("plays PowerUpFreezeUnfreeze", run.Split("> tapworld -1.5 2.9")[2].Split("> press")[0]);
-                Assert.Equal(1, (int)Save(host, "profile.ld")["PowerUps"][0]["RemainingUsages"]);
+                Assert.Equal(1, (int)host.Save("profile.ld")["PowerUps"][0]["RemainingUsages"]);
                 // A pickup seen for the first time is explained in a popup; the lift took some in passing.
                 Assert.Contains("[screen] HUDPanel, PickupPopup", run);
                 Assert.Matches(@"Picked up: \w+", run);
                 var coins = Regex.Matches(run, @"CoinPickup \{Stage=Gold Mine, Objective=\d, CoinsAmount=(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
-                Assert.Equal(197 + coins, (int)Save(host, "ucs.ld")["Balance"]);
+                Assert.Equal(197 + coins, (int)host.Save("ucs.ld")["Balance"]);
             }
         }
     }

@@ -101,8 +101,7 @@ namespace Valdaro.Tests
         private static HostRun PastTutorial()
         {
             var host = new HostRun();
-            Directory.CreateDirectory(Path.Combine(host.DataPath, "Debug"));
-            File.WriteAllText(Path.Combine(host.DataPath, "Debug", "stats.ld"), "{ \"HasCompletedTutorial\": true }");
+            host.WriteSave("stats.ld", "{ \"HasCompletedTutorial\": true }");
             return host;
         }
 

@@ -11,6 +11,7 @@ using Valdaro.Services;
 using Valdaro.User;
 using VoxelBusters.NativePlugins;
 using Xunit;
+using static Valdaro.Tests.HostRun;
 
 namespace Valdaro.Tests
 {
@@ -45,15 +46,10 @@ namespace Valdaro.Tests
 
         private static void Seed(HostRun host, string stats = SubwayNext, int sessions = 0)
         {
-            var debug = Path.Combine(host.DataPath, "Debug");
-            Directory.CreateDirectory(debug);
-            File.WriteAllText(Path.Combine(debug, "stats.ld"), stats);
+            host.WriteSave("stats.ld", stats);
             if (sessions > 0)
-                File.WriteAllText(Path.Combine(debug, "profile.ld"), $"{{ \"AppSessionCount\": {sessions}, \"SelectedLiftId\": \"1\", \"Lifts\": [{{ \"LiftId\": \"1\", \"AquiredAt\": \"2026-01-01T00:00:00Z\" }}] }}");
+                host.WriteSave("profile.ld", $"{{ \"AppSessionCount\": {sessions}, \"SelectedLiftId\": \"1\", \"Lifts\": [{{ \"LiftId\": \"1\", \"AquiredAt\": \"2026-01-01T00:00:00Z\" }}] }}");
         }
-
-        /// <summary>The text of the n-th "look" (1-based) of a run.</summary>
-        private static string Look(string output, int n) => output.Split("> look")[n].Split("\n> ")[0];
 
         /// <summary>Plays a tower stage by completing each objective with the game's debug key, then flies up to
         /// the stage-end gift and opens it.</summary>
