@@ -203,7 +203,7 @@ namespace Valdaro.Tests
                 Assert.Contains("2/3", Look(skipped, 1));
                 Assert.Equal(197, (int)host.Save("ucs.ld")["Balance"]);
 
-                var run = host.Run("wait 8; " + ToGoldMine + "wait 12; tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; tapworld -1.5 2.9; wait 0.5; " + Sweep(3, 6));
+                var run = host.Run("wait 8; " + ToGoldMine + "wait 12; tap PopupBackButton; tap FreezeButton; wait 1; look; tapworld -1.5 2.9; wait 1; tapworld -1.5 2.9; wait 0.5; " + Sweep(3, 6));
                 Assert.Contains("Tap a floor to freeze its passengers' patience.", Look(run, 1));
                 Assert.Contains("plays PowerUpFreezeFreeze", run.Split("> tapworld -1.5 2.9")[1]);
                 // A second tap on the frozen floor ends the freeze before its 3 s are up.
