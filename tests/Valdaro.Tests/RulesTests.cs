@@ -57,6 +57,18 @@ namespace Valdaro.Tests
                 Assert.InRange(items.Count, 1, 3);
                 Assert.Contains(items, i => i.PassengerColorId == "Green" && i.PassengerTypeId == "Heavy");
             }
+
+            // A must-use type heavier than the weight still owed waits while a later one fits.
+            SetContent("_gameConstants", ScriptableObject.CreateInstance<GameConstants>().With("_maxPassengerTypesPerObjective", 4));
+            objective.UnitsToDeliver = 3;
+            var queued = objective.GenerateObjectiveRequirements(new[] { "Red:Normal", "Blue:Large" }.Select(Setup).ToList(), new[] { "Red:Heavy", "Blue:Large", "Green:Normal" }.Select(Setup));
+            Assert.Equal(new[] { "Green:Normal 1", "Red:Heavy 1" }, queued.Select(i => i.UniqueId + " " + i.Count).OrderBy(i => i));
+
+            // Must-use types that take every slot leave the rest to single units.
+            SetContent("_gameConstants", ScriptableObject.CreateInstance<GameConstants>().With("_maxPassengerTypesPerObjective", 1));
+            objective.UnitsToDeliver = 4;
+            var filled = objective.GenerateObjectiveRequirements(new[] { "Red:Normal", "Blue:Large" }.Select(Setup).ToList(), new[] { Setup("Blue:Large") });
+            Assert.Equal(new[] { "Blue:Large 1", "Red:Normal 1" }, filled.Select(i => i.UniqueId + " " + i.Count).OrderBy(i => i));
         }
 
         [Fact]

@@ -64,17 +64,17 @@ namespace Fox.Extensions
             return new Vector2(inputVector.x, newY);
         }
         
-        public static void SetX(this Vector3 inputVector, float newX)
+        public static void SetX(this ref Vector3 inputVector, float newX)
         {
             inputVector.Set(newX, inputVector.y, inputVector.z);
         }
 
-        public static void SetY(this Vector3 inputVector, float newY)
+        public static void SetY(this ref Vector3 inputVector, float newY)
         {
             inputVector.Set(inputVector.x, newY, inputVector.z);
         }
 
-        public static void SetZ(this Vector3 inputVector, float newZ)
+        public static void SetZ(this ref Vector3 inputVector, float newZ)
         {
             inputVector.Set(inputVector.x, inputVector.y, newZ);
         }

@@ -364,19 +364,28 @@ namespace Valdaro.Core
                 // 5, and only types whose weight is at most that roll are then eligible.
                 int units = UnityEngine.Random.Range(1, remainingWeight + 1);
                 //If there is no possible passenger to fit randomized weight units, just endup with spawning a bunch of small types.
-                if (!activeTypes.Any(p => p.Type.Weight <= units))
+                if (!activeTypes.Any(p => p.Type.Weight <= units) && !recentlyUnlocked.Any(p => p.Type.Weight <= remainingWeight))
                 {
-                    // The single-unit item is looked up here, not created. The single-unit type kept
-                    // in the pool above fits every roll, so this is reached only when the must-use
-                    // types took every slot and left the pool empty. All leftover weight is then
-                    // added as single units, which keeps the sum equal to UnitsToDeliver.
-                    generatedRequirements.First(i => i.PassengerTypeId == defaultSingleUnitType.TypeId).Count += remainingWeight;
+                    // The single-unit type kept in the pool above fits every roll, so this is reached
+                    // only when the must-use types took every slot, left the pool empty and no longer
+                    // fit. Its item is created when no single unit was picked yet. All leftover weight
+                    // is then added as single units, which keeps the sum equal to UnitsToDeliver.
+                    var singleUnitItem = generatedRequirements.FirstOrDefault(i => i.PassengerTypeId == defaultSingleUnitType.TypeId);
+                    if (singleUnitItem == null)
+                    {
+                        generatedRequirements.Add(singleUnitItem = new ObjectiveItem { PassengerColorId = defaultSingleUnitType.ColorId, PassengerTypeId = defaultSingleUnitType.TypeId });
+                    }
+                    singleUnitItem.Count += remainingWeight;
                     break;
                 }
 
                 // Must-use types come first, in queue order, for as long as any of them still fits
-                // the remaining weight. After that, a random active type that fits the roll is
-                // picked.
+                // the remaining weight: a head that no longer fits goes to the back. After that, a
+                // random active type that fits the roll is picked.
+                while (recentlyUnlocked.Any(p => p.Type.Weight <= remainingWeight) && recentlyUnlocked.Peek().Type.Weight > remainingWeight)
+                {
+                    recentlyUnlocked.Enqueue(recentlyUnlocked.Dequeue());
+                }
                 var selectedPassenger = recentlyUnlocked.Any(p => p.Type.Weight <= remainingWeight)
                     ? recentlyUnlocked.Dequeue()
                     : activeTypes.Where(p => p.Type.Weight <= units).GetRandomElement();
