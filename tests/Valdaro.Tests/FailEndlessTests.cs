@@ -25,8 +25,9 @@ namespace Valdaro.Tests
             ""UnlockedPassengerTypes"": [{""ColorId"": ""Blue"", ""TypeId"": ""Normal""}, {""ColorId"": ""Green"", ""TypeId"": ""Normal""},
                 {""ColorId"": ""Orange"", ""TypeId"": ""Normal""}, {""ColorId"": ""Blue"", ""TypeId"": ""Heavy""}, {""ColorId"": ""Purple"", ""TypeId"": ""Normal""}], " + Pickups + " }";
 
+        /// <summary>Every tower stage completed, and a stage that is no tower stage ("Rooftop") too.</summary>
         private const string AllStagesCompleted = @"{ ""HasCompletedTutorial"": true, ""HasSeenGameModesPopup"": true,
-            ""CompletedStages"": [""Tutorial"", ""Gold Mine"", ""Subway"", ""Carpark"", ""Warehouse"", ""Mall"", ""Office"", ""School"", ""Museum""],
+            ""CompletedStages"": [""Tutorial"", ""Gold Mine"", ""Subway"", ""Carpark"", ""Warehouse"", ""Mall"", ""Office"", ""School"", ""Museum"", ""Rooftop""],
             ""UnlockedStages"": [""Tutorial"", ""Gold Mine"", ""Subway"", ""Carpark"", ""Warehouse"", ""Mall"", ""Office"", ""School"", ""Museum""],
             ""UnlockedPassengerTypes"": [{""ColorId"": ""Blue"", ""TypeId"": ""Normal""}, {""ColorId"": ""Green"", ""TypeId"": ""Normal""}], " + Pickups + " }";
 

@@ -147,8 +147,7 @@ namespace Valdaro.User
         }
 
         /// <summary>
-        /// This compares counts, not ids. It is true once the number of completed stages equals the
-        /// number of tower stages.
+        /// True once every tower stage is among the completed stages.
         /// </summary>
         public bool HasCompletedAllStages() {
             if (ContentManager.GameConstants.BypassHasCompletedAllStages)
@@ -159,9 +158,7 @@ namespace Valdaro.User
             if (CompletedStages == null) {
                 return false;
             }
-            // Because only counts are compared, a completed stage that is not among TowerStages
-            // still adds to the count.
-            return CompletedStages.Count == ContentManager.Stages.TowerStages.Count;
+            return ContentManager.Stages.TowerStages.All(s => CompletedStages.Contains(s.Id));
         }
 
         /// <summary>
