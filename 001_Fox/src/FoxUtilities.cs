@@ -16,9 +16,8 @@ namespace Fox
             // Bit index of the layer; layer must be 0..31 for the shift to mean one layer, since
             // C# masks the shift count to five bits.
             var layerMaskValue = (LayerMask) (1 << layer);
-            // Compare with > 0 rather than != 0 only matters for layer 31, where the bit is the
-            // sign bit and the AND goes negative, so layer 31 reads as not contained.
-            return (mask.value & layerMaskValue) > 0;
+            // Compared with != 0, as for layer 31 the bit is the sign bit and the AND goes negative.
+            return (mask.value & layerMaskValue) != 0;
         }
 
         /// <summary>
@@ -53,15 +52,11 @@ namespace Fox
 
             var value = (currentValue - currentMin) / currentRange;
 
-            //Map the value as positive
-            value = value > 0f ? value : -value;
-
             var targetRange = targetMax - targetMin;
             var result = targetMin + value * targetRange;
 
-            // Output clamping also expects targetMin <= targetMax; with a descending target range
-            // the clamp collapses results.
-            return clampOutput ? Mathf.Clamp(result, targetMin, targetMax) : result;
+            // The output bounds are ordered too, to support a descending target range.
+            return clampOutput ? Mathf.Clamp(result, Mathf.Min(targetMin, targetMax), Mathf.Max(targetMin, targetMax)) : result;
         }
 
         public static int RemapValueToInt(
