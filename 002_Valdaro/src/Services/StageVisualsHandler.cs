@@ -169,12 +169,13 @@ namespace Valdaro.Services
         }
 
         /// <summary>
-        /// Without a prefab this only clears the current objects; the menu object is only created
-        /// when a prefab is passed.
+        /// Clears the current objects and builds the menu object; without a prefab it is the first
+        /// stage's menu background.
         /// </summary>
         void BuildStageMenuVisuals(GameObject menuPrefab = null)
         {
             ClearObjectsIfNeeded();
+            menuPrefab = menuPrefab ?? ContentManager.Stages.First().Visuals.MenuBackgroundPrefab;
 
             float camOffset = _gameCamera.AdjustmentOffset;
             Vector3 pos = new Vector3(0, camOffset, 0);
